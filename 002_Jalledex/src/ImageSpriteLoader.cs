@@ -1,0 +1,82 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+namespace Jalledex {
+    public class ImageSpriteLoader : MonoBehaviour
+    {
+        Image image;
+        CanvasRenderer canvasRenderer;
+        bool isLoaded;
+        string path;
+        /// <summary>
+        /// Stores the path and loads now if active; otherwise OnEnable starts the load. Without an
+        /// Image, this component removes itself.
+        /// </summary>
+        public void SetPath(string path){
+            if (image == null)
+            {
+                image = GetComponent<Image>();
+                canvasRenderer = GetComponent<CanvasRenderer>();
+            }
+            if(image==null){
+                Destroy(this);
+                return;
+            }
+            if (image.sprite == null){
+                // Hides the empty Image until a sprite arrives.
+                canvasRenderer.SetAlpha(0);
+            }
+
+            this.path = path;
+            isLoaded = false;
+            if (gameObject.activeInHierarchy)
+            {
+                StartLoad();
+            }
+        }
+
+        void StartLoad()
+        {
+                // Set before loading so that OnEnable does not start a second load.
+                isLoaded = true;
+                StartCoroutine(LoadSprite(path));
+        }
+
+        void SetSprite(Sprite sprite)
+        {
+            image.sprite = sprite;
+            if (image.sprite != null)
+            {
+                // Alpha comes back only for a non-null sprite.
+                canvasRenderer.SetAlpha(1);
+            }
+        }
+
+        IEnumerator LoadSprite(string path)
+        {
+            var op = AssetManager.LoadResourceAsync(path,typeof(Sprite));
+            // With no load operation the coroutine ends and the image stays as it is.
+            if (op == null)
+            {
+                yield break;
+            }
+            yield return StartCoroutine(op);
+            Sprite sprite = op.Asset as Sprite;
+            {
+                if (image != null)
+                {
+                    SetSprite(sprite);
+                }
+            }
+        }
+
+        void OnEnable()
+        {
+            if (!isLoaded && !string.IsNullOrEmpty(path))
+            {
+                StartLoad();
+            }
+        }
+    }
+}

@@ -1,0 +1,138 @@
+using Engine.Utility;
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using Path.Waypoint;
+using DG.Tweening;
+
+namespace Jalledex.Skills
+{
+    /// <summary>
+    /// Fires three missiles at the nearest racers still running, spaced 0.4 seconds apart.
+    /// </summary>
+    public class Scorpion : Skill
+    {
+        internal static GameObject firePrefab;
+        private static GameObject hitPrefab, waringPrefab;
+        private GameObject roundPrefab;
+
+        public override System.Collections.IEnumerator LoadResource()
+        {
+            var loadHandler = AssetManager.LoadResourceAsync("Skill/xiezijing/Xiezijing_gongjihuoqiu.preab");
+            yield return Scene.Instance.StartCoroutine(loadHandler);
+            var loadHandler22 = AssetManager.LoadResourceAsync("Skill/xiezijing/xiezijing_baozha.preab");
+            yield return Scene.Instance.StartCoroutine(loadHandler22);
+            var loadHandler2 = AssetManager.LoadResourceAsync("Skill/xiezijing/Xiezijing_shenshangjuhuo.preab");
+            yield return Scene.Instance.StartCoroutine(loadHandler2);
+
+            var loadHandler3 = AssetManager.LoadResourceAsync("Skill/xiezijing/xiezijinghudun.preab");
+            yield return Scene.Instance.StartCoroutine(loadHandler3);
+
+            firePrefab = loadHandler.Asset as GameObject;
+            hitPrefab = loadHandler22.Asset as GameObject;
+            waringPrefab = loadHandler2.Asset as GameObject;
+
+            roundPrefab = loadHandler3.Asset as GameObject;
+        }
+
+        List<KartRole> kartRoleList = new List<KartRole>();
+        public override void Begin()
+        {
+            base.Begin();
+
+            kartRoleList.Clear();
+
+            // 1. 寻找前方的玩家
+            for (int i = Scene.Instance.kartRoleList.Count - 1; i >= 0; i--)
+            {
+                var kart = Scene.Instance.kartRoleList[i];
+                if (kart == kartRole) { continue; }
+                // Racers who have finished are not targeted.
+                if (kart.finishedTime != 0) { continue; }
+                kartRoleList.Add(kart);
+            }
+            if (kartRoleList.Count > 1)
+            {
+                kartRoleList.Sort((x, y) =>
+                {
+                    // 这里没有判断谁在前瞻点之前,之后; 目前前瞻点在玩家前面500左右
+                    var xDis = MissileEffect.CircuitDistance(x.racingDistance, this.kartRole.racingDistance);
+                    var yDis = MissileEffect.CircuitDistance(y.racingDistance, this.kartRole.racingDistance);
+                    // Casting to int truncates, so racers less than 1 apart compare as equal.
+                    return (int)(xDis - yDis);
+                });
+            }
+
+            // 2. 逐个发射导弹
+            if (kartRoleList.Count > 0)
+            {
+                // Always three missiles; with fewer targets the index wraps, e.g. two targets get
+                // hit as A, B, A.
+                for (int index = 0; index < 3; index++)
+                {
+                    var target = kartRoleList[index % kartRoleList.Count];
+                    // Delays are 0.9, 1.3 and 1.7 seconds.
+                    Scene.Instance.StartCoroutine(PrepareEmission(target, (index + 1) * 0.4f + 0.5f));
+                }
+            }
+
+            // 3. 双手护盾
+            var finders = new Transform[] {
+                Util.GetChildRecursion( kartRole.rider.transform, "Bip01 L Finger1"),
+                Util.GetChildRecursion( kartRole.rider.transform, "Bip01 R Finger1"),
+            };
+            for (int i = 0; i < finders.Length; i++)
+            {
+                GameObject warnningEffect = GameObject.Instantiate(waringPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                warnningEffect.transform.SetParent(finders[i], false);
+                warnningEffect.AddComponent<AutoDestroyEffect>();
+            }
+
+            CreateVertigoTrigger(roundPrefab);
+        }
+
+        private IEnumerator PrepareEmission(KartRole target, float prepareTime)
+        {
+            yield return new WaitForSeconds(prepareTime);
+            EmissionMissile(target);
+        }
+
+
+
+
+        private void EmissionMissile(KartRole target)
+        {
+            if (this.kartRole.IsPlayer)
+            {
+                Utility.PlayAudioEffect(this.kartRole, "Audio/scorpionSkillFire.ogg");
+            }
+
+            var fireObject = GameObjectPool.Instantiate(firePrefab, Vector3.zero, Quaternion.identity);
+            var missileTrakcing = Util.GetOrAddComponent<MissileTracking>(fireObject);
+
+            // Launched 2.5 units above the caster.
+            missileTrakcing.Execute(null, kartRole, kartRole.gameObject.transform.position + new Vector3(0, 2.5f, 0), kartRole.racingDistance, 60, 20, target, OnMissileCallback);
+        }
+
+        private void OnMissileCallback(KartRole kartRole, Transform transform, bool complete)
+        {
+            // Damage only applies when the missile reached its target.
+            if (complete == false || transform == null) { return; }
+            var obj = transform.GetComponent<KartRole>();
+            // Shielded targets take no damage and get no hit effect.
+            if (transform != null && obj.shieldStatus <= 0)
+            {
+                if (obj == Scene.Instance.player)
+                {
+                    Utility.PlayAudioEffect(obj, "Audio/explode.ogg");
+                }
+
+                obj.ModifyHealth(kartRole, this.skillUserInfo.hpModify);
+
+                var effect = GameObjectPool.Instantiate(hitPrefab, Vector3.zero, Quaternion.identity);
+                effect.AddComponent<AutoDestroyEffect>();
+                effect.transform.SetParent(transform, false);
+            }
+        }
+    }
+}

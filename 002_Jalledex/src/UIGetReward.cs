@@ -1,0 +1,321 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Jalledex
+{
+    /// <summary>
+    /// Reward summary. All reward data is static so the Open overloads can fill it before the panel
+    /// is created and OnOpened reads it.
+    /// </summary>
+    public class UIGetReward : UIScriptBehaviour
+    {
+        /// <summary>
+        /// Each array is flat pairs of id or type followed by a count. For roles and cars only the
+        /// ids are read, and each is shown with a count of 1.
+        /// </summary>
+        public static int[] items;
+
+        public static int[] currencys;
+
+        public static int[] roles;
+
+        public static int[] carChips;
+
+        public static int[] cars;
+
+        public static Action OnConfirm;
+
+        public static string Tips;
+
+        public static string ButtonText;
+
+        public static void Open(int[] currencys)
+        {
+            Open(null, currencys, null, null, null);
+        }
+
+        public static void Open(int itemType, int number)
+        {
+            Open(new int[2]
+            {
+            itemType,
+            number
+            }, null, null, null, null);
+        }
+
+        public static void Open(int[] rewards, int itemLenPerReward)
+        {
+            // Splits one reward list into items, currencies, roles and car chips by the id bases
+            // passed in. itemLenPerReward is the stride between entries.
+            Open(ItemAdapterManager.GetItemArray(rewards, 200000, itemLenPerReward), ItemAdapterManager.GetItemArray(rewards, 100000, itemLenPerReward), ItemAdapterManager.GetItemArray(rewards, 400000, itemLenPerReward), ItemAdapterManager.GetItemArray(rewards, 300000, itemLenPerReward), null);
+        }
+
+        public static void Open(LuckyTemplate temp)
+        {
+            // Each reward part present in the template becomes one pair; any absent part stays
+            // null and is skipped.
+            int[] array = null;
+            int[] array2 = null;
+            int[] array3 = null;
+            if (temp.itemData != null)
+            {
+                array = new int[2]
+                {
+                (int)temp.itemData.typeEnum,
+                temp.itemData.count
+                };
+            }
+            if (temp.currencyData != null)
+            {
+                array2 = new int[2]
+                {
+                (int)temp.currencyData.typeEnum,
+                temp.currencyData.count
+                };
+            }
+            if (temp.chipsData != null)
+            {
+                array3 = new int[2]
+                {
+                temp.chipsData.templateId,
+                temp.chipsData.number
+                };
+            }
+            Open(array, array2, null, array3, null);
+        }
+
+        public static void Open(LunpanTemplate temp)
+        {
+            int[] array = null;
+            int[] array2 = null;
+            int[] array3 = null;
+            if (temp.itemData != null)
+            {
+                array = new int[2]
+                {
+                (int)temp.itemData.typeEnum,
+                temp.itemData.count
+                };
+            }
+            if (temp.currencyData != null)
+            {
+                array2 = new int[2]
+                {
+                (int)temp.currencyData.typeEnum,
+                temp.currencyData.count
+                };
+            }
+            if (temp.chipsData != null)
+            {
+                array3 = new int[2]
+                {
+                temp.chipsData.templateId,
+                temp.chipsData.number
+                };
+            }
+            Open(array, array2, null, array3, null);
+        }
+
+        public static void Open(List<LuckyTemplate> temps)
+        {
+            List<int> list = new List<int>();
+            List<int> list2 = new List<int>();
+            List<int> list3 = new List<int>();
+            foreach (LuckyTemplate temp in temps)
+            {
+                if (temp.itemData != null)
+                {
+                    list.Add((int)temp.itemData.typeEnum);
+                    list.Add(temp.itemData.count);
+                }
+                if (temp.currencyData != null)
+                {
+                    list2.Add((int)temp.currencyData.typeEnum);
+                    list2.Add(temp.currencyData.count);
+                }
+                if (temp.chipsData != null)
+                {
+                    list3.Add(temp.chipsData.templateId);
+                    list3.Add(temp.chipsData.number);
+                }
+            }
+            // Empty lists turn into empty arrays, so those loops simply do nothing.
+            Open(list.ToArray(), list2.ToArray(), null, list3.ToArray(), null);
+        }
+
+        public static void Open(int[] items, int[] currencys, int[] roles, int[] carChips, int[] cars)
+        {
+            // Opening only displays the rewards. Crediting them happens separately through
+            // AddRewardToAccount.
+            Account.Save();
+            UIGetReward.items = items;
+            UIGetReward.currencys = currencys;
+            UIGetReward.roles = roles;
+            UIGetReward.carChips = carChips;
+            UIGetReward.cars = cars;
+            // These are reset on every Open. A caller that wants a callback, tips or button text
+            // must set them after Open returns.
+            OnConfirm = null;
+            Tips = string.Empty;
+            ButtonText = string.Empty;
+            UIPanelItem uIPanelItem = new UIPanelItem();
+            uIPanelItem.hideBelowUI = false;
+            uIPanelItem.isModal = true;
+            Utility.PushUI<UIGetReward>("UI/GetReward.prefab", uIPanelItem);
+        }
+
+        public override System.Collections.IEnumerator OnOpened()
+        {
+            Util.GetChildRecursion(item.panel, "Text_Tips").GetComponent<Text>().text = Tips;
+            // An empty ButtonText keeps the prefab's own label.
+            if (!string.IsNullOrEmpty(ButtonText))
+            {
+                Util.GetChildRecursion(item.panel, "Text_Button").GetComponent<Text>().text = ButtonText;
+            }
+            Util.GetOrAddComponent<EventTrigger>(Util.GetChildRecursion(item.panel, "Button_OK")).onClicked += OnConfirmClicked;
+            InitItems();
+            return null;
+        }
+
+        /// <summary>
+        /// Virtual so subclasses can format the number, for example using the reward name.
+        /// </summary>
+        protected virtual void InitTextNumber(Text text, string name, int number)
+        {
+            text.text = number.ToString();
+        }
+
+        protected void InitItems()
+        {
+            GameObject gameObject = Util.GetChildRecursion(item.panel, "Content");
+            // The first child is a template that is cloned for each entry and destroyed at the
+            // end.
+            GameObject gameObject2 = gameObject.transform.GetChild(0).gameObject;
+            GameObject gameObject3 = null;
+            if (currencys != null)
+            {
+                // Arrays are read in pairs, so an odd length would index past the end.
+                for (int i = 0; i < currencys.Length; i += 2)
+                {
+                    int num = currencys[i];
+                    int num2 = currencys[i + 1];
+                    gameObject3 = (GameObject)Instantiate(gameObject2);
+                    gameObject3.transform.SetParent(gameObject.transform, false);
+                    Util.GetChildRecursion(gameObject3, "Image_Icon").GetComponent<Image>().sprite = CurrencyTool.getMoneyIconSprite((CurrencyType)num);
+                    InitTextNumber(Util.GetChildRecursion(gameObject3, "Text_Number").GetComponent<Text>(), CurrencyTool.getMoneyTypeNameCN((CurrencyType)num), num2);
+                }
+            }
+            if (items != null)
+            {
+                for (int j = 0; j < items.Length; j += 2)
+                {
+                    int num3 = items[j];
+                    int num4 = items[j + 1];
+                    ItemTemplate row = Singleton<GameAssetMgr>.Instance.itemDB.GetRow<ItemTemplate>(num3);
+                    gameObject3 = (GameObject)Instantiate(gameObject2);
+                    gameObject3.transform.SetParent(gameObject.transform, false);
+                    Util.GetChildRecursion(gameObject3, "Image_Icon").GetComponent<Image>().sprite = row.iconSprite;
+                    InitTextNumber(Util.GetChildRecursion(gameObject3, "Text_Number").GetComponent<Text>(), row.name, num4);
+                }
+            }
+            if (roles != null)
+            {
+                for (int k = 0; k < roles.Length; k += 2)
+                {
+                    gameObject3 = (GameObject)Instantiate(gameObject2);
+                    gameObject3.transform.SetParent(gameObject.transform, false);
+                    RoleTemplate row2 = Singleton<GameAssetMgr>.Instance.roleDB.GetRow<RoleTemplate>(roles[k]);
+                    Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(gameObject3, "Image_Icon")).SetPath(row2.headIconPath);
+                    InitTextNumber(Util.GetChildRecursion(gameObject3, "Text_Number").GetComponent<Text>(), row2.name, 1);
+                }
+            }
+            if (carChips != null)
+            {
+                for (int l = 0; l < carChips.Length; l += 2)
+                {
+                    gameObject3 = (GameObject)Instantiate(gameObject2);
+                    gameObject3.transform.SetParent(gameObject.transform, false);
+                    CarTemplate row3 = Singleton<GameAssetMgr>.Instance.carDB.GetRow<CarTemplate>(carChips[l]);
+                    int num5 = carChips[l + 1];
+                    Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(gameObject3, "Image_Icon")).SetPath(row3.chipsIconPath);
+                    InitTextNumber(Util.GetChildRecursion(gameObject3, "Text_Number").GetComponent<Text>(), row3.name, num5);
+                }
+            }
+            if (cars != null)
+            {
+                for (int m = 0; m < cars.Length; m += 2)
+                {
+                    gameObject3 = (GameObject)Instantiate(gameObject2);
+                    gameObject3.transform.SetParent(gameObject.transform, false);
+                    CarTemplate row4 = Singleton<GameAssetMgr>.Instance.carDB.GetRow<CarTemplate>(cars[m]);
+                    Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(gameObject3, "Image_Icon")).SetPath(row4.chipsIconPath);
+                    InitTextNumber(Util.GetChildRecursion(gameObject3, "Text_Number").GetComponent<Text>(), row4.name, 1);
+                }
+            }
+            Destroy(gameObject2);
+        }
+
+        /// <summary>
+        /// Credits whatever the static arrays currently hold, independent of any open panel. Each
+        /// call credits them again.
+        /// </summary>
+        public static void AddRewardToAccount()
+        {
+            if (currencys != null)
+            {
+                for (int i = 0; i < currencys.Length; i += 2)
+                {
+                    int type = currencys[i];
+                    int count = currencys[i + 1];
+                    Account.Instance.currency.AddMoney((CurrencyType)type, count, false);
+                }
+            }
+            if (items != null)
+            {
+                for (int j = 0; j < items.Length; j += 2)
+                {
+                    int type2 = items[j];
+                    int count2 = items[j + 1];
+                    Account.Instance.item.AddItem((ItemType)type2, count2);
+                }
+            }
+            if (roles != null)
+            {
+                for (int k = 0; k < roles.Length; k += 2)
+                {
+                    Account.Instance.role.AddRole(roles[k]);
+                }
+            }
+            if (carChips != null)
+            {
+                for (int l = 0; l < carChips.Length; l += 2)
+                {
+                    CarUserInfo carUserInfo = Account.Instance.car.GetCarUserInfo(carChips[l]);
+                    int num = carChips[l + 1];
+                    // Chips are added to the count the player already has for that car.
+                    carUserInfo.chipCount += num;
+                }
+            }
+            if (cars != null)
+            {
+                for (int m = 0; m < cars.Length; m += 2)
+                {
+                    Account.Instance.car.AddCar(cars[m]);
+                }
+            }
+        }
+
+        private void OnConfirmClicked(EventTrigger go, PointerEventData data)
+        {
+            // Popped before the callback so the callback can open another panel on top.
+            Singleton<UIPanelManager>.Instance.PopUI(item.panel);
+            if (OnConfirm != null)
+            {
+                OnConfirm();
+            }
+        }
+    }
+}
