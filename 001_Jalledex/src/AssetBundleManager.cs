@@ -83,7 +83,7 @@ namespace Jalledex
         public static string GetValidURL(string assetBundleName)
         {
             // A copy in the patch folder is used ahead of the streaming assets copy.
-            string prefix = File.Exists(AssetManager.ExternalPath + assetBundleName) ? ExternalLocalURL : BaseLocalURL;
+            string prefix = File.Exists(AssetManager.ExternalPath + "Bundles/" + assetBundleName) ? ExternalLocalURL + "Bundles/" : BaseLocalURL;
             return prefix + assetBundleName;
         }
 
@@ -96,7 +96,8 @@ namespace Jalledex
             }
 
             // 理论上用hash检查应该快, 但已处理过的asset会从ref中找到, 没有被处理的asset只能去manifest被查询, 综合下来这样更合理
-            return !Mainfest.GetAssetBundleHash(assetBundleName).ToString().Equals("0000000000000000b091984201000000");
+            // A bundle the manifest does not list has an empty (invalid) hash.
+            return Mainfest.GetAssetBundleHash(assetBundleName).isValid;
         }
 
         internal LoadOperation GetLoadOperation(string assetBundleName, string assetName)
@@ -397,9 +398,7 @@ namespace Jalledex
                 return assetBundleName.Substring(start, dotIndex - start);
             }
 
-            // A name passed by the caller is never returned; the result is empty. Callers then
-            // treat it as a failed lookup.
-            return string.Empty;
+            return assetName;
         }
 
         /// <summary>
@@ -602,9 +601,7 @@ namespace Jalledex
                 LoadOperation editorOp = GetLoadOperation(assetBundleName, levelName);
                 if (editorOp == null)
                 {
-                    // The editor operation is keyed on the bundle name, so the lookup by levelName
-                    // above does not match it and repeated calls start new loads.
-                    editorOp = new EditorLoadLevelOperation(assetBundleName, assetBundleName, isAdditive);
+                    editorOp = new EditorLoadLevelOperation(assetBundleName, levelName, isAdditive);
                     loadingOperations.Add(editorOp);
                 }
 
@@ -612,9 +609,9 @@ namespace Jalledex
                 return editorOp;
             }
 
+            // The scene name defaults to the file name, as in the editor branch.
+            levelName = GetAssetName(assetBundleName, levelName, false);
             string path = FormatAssetPath(assetBundleName);
-            // levelName is often null here, so duplicate detection matches any pending operation
-            // for that path with a null asset name.
             LoadOperation op = GetLoadOperation(path, levelName);
             if (op == null)
             {

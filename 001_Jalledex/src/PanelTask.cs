@@ -22,7 +22,7 @@ namespace Jalledex {
 			UIPanelItem topItem = stack.GetTop();
 			
 			//if the top panel is this prefab, pop it
-			if(topItem.panel == prefab) {
+			if(topItem != null && topItem.panel == prefab) {
 				// Pops only when the top panel is this prefab.
 				Engine.Instance.StartCoroutine(stack.DoPopTopUI(topItem, this));
 				return;

@@ -70,14 +70,11 @@ namespace Jalledex
 
         /// <summary>
         /// Raises the level without checking the cap or taking any money; the caller has to do
-        /// both.
+        /// both. A negative count (LevelDB npcIds) gives the level below 0 of a computer kart.
         /// </summary>
         public void Upgrade(int upgradeLevel = 1)
         {
-            for (int i = 0; i < upgradeLevel;i++)
-            {
-                this.level++;
-            }
+            this.level += upgradeLevel;
         }
         /// <summary>
         /// True only when the next level exists in the upgrade table and the player can currently

@@ -32,6 +32,7 @@ namespace Jalledex
 		public DeathType deathType { get; private set; }
         public Action<Item> ShopItemUse;
         public int shieldStatus { get; set; }
+        public float lockPlayerInputTime { get; set; }
         public int gotGoldCount { get; set; }
 
 		/// <summary>

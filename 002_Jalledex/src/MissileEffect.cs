@@ -174,5 +174,10 @@ namespace Jalledex
 			// An exact tie gives 0 and returns the full circuit length, not zero.
 			return value + Singleton<WaypointPathFinding>.Instance.circuit.Length;
 		}
+
+		public static float CircuitDistance(Vector3 p1, Vector3 p2)
+		{
+			return CircuitDistance(Singleton<WaypointPathFinding>.Instance.CalculateCircuitDistance(p1), Singleton<WaypointPathFinding>.Instance.CalculateCircuitDistance(p2));
+		}
 	}
 }

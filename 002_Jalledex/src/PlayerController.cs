@@ -43,6 +43,8 @@ namespace Jalledex
 			// Keyboard and on-screen steering are added together. With accelerometer steering,
 			// readings below 0.1 count as no input, to filter out sensor noise.
 			var horizontalAxis = Input.GetAxis("Horizontal") + UIMatch.Horizontal;
+			if (Time.time < role.lockPlayerInputTime)
+				horizontalAxis = 0.0f;
 			var inputing = false;
 			if (Account.Instance.setting.isUseAccel)
 			{

@@ -103,6 +103,8 @@ namespace Jalledex
                 // The level scene must be the active scene for raycasts against it to work.
                 SceneManager.SetActiveScene(activeScene);
             }
+            // The circuit may live in the track scene, loaded only now.
+            WaypointPathFinding.Instance.Initiation();
             //load ui count down
             yield return StartCoroutine(UICountDown321.LoadResource());
 

@@ -13,6 +13,7 @@ namespace Jalledex
         void OnTriggerEnter(Collider collider)
         {
             var kart = collider.GetKartComponent<KartRole>();
+            if (kart == null) return;
             var kartRole = kart;
             // Damage and hit effect apply only when the kart has no active shield.
             kart.AutoUseShieldItem(() =>

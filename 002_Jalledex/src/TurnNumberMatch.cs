@@ -24,6 +24,7 @@ namespace Jalledex
         void OnTriggerEnter(Collider other)
         {
             var kartRole = other.GetKartComponent<KartRole>();
+            if (kartRole == null) return;
             // A lap counts only after the kart has covered 10% of the circuit, which ignores
             // crossing the line at the start.
             if (kartRole.turnNumber <= turnNumber && kartRole.racingDistance >= WaypointPathFinding.Instance.circuit.Length * 0.1f)

@@ -50,11 +50,11 @@ namespace Jalledex
 
             // Splits the gift items by type into the shared UIGetReward arrays that
             // AddRewardToAccount later grants.
-            UIGetReward.items = ItemAdapterManager.GetItemArray(shopItem.giftItems, ItemType.ItemType_Item, 2);
-            UIGetReward.currencys = ItemAdapterManager.GetItemArray(shopItem.giftItems, ItemType.ItemType_Currency, 2);
-            UIGetReward.roles = ItemAdapterManager.GetItemArray(shopItem.giftItems, ItemType.ItemType_Role, 2);
-            UIGetReward.carChips = ItemAdapterManager.GetItemArray(shopItem.giftItems, ItemType.ItemType_CarChip, 2);
-            UIGetReward.cars = ItemAdapterManager.GetItemArray(shopItem.giftItems, ItemType.ItemType_Car, 2);
+            UIGetReward.items = ItemAdapterManager.GetItemArray(shopItem.giftItems, ItemAdapterManager.ItemAdapter, 2);
+            UIGetReward.currencys = ItemAdapterManager.GetItemArray(shopItem.giftItems, ItemAdapterManager.CurrencyAdapter, 2);
+            UIGetReward.roles = ItemAdapterManager.GetItemArray(shopItem.giftItems, ItemAdapterManager.RoleAdapter, 2);
+            UIGetReward.carChips = ItemAdapterManager.GetItemArray(shopItem.giftItems, ItemAdapterManager.CarChipsAdapter, 2);
+            UIGetReward.cars = ItemAdapterManager.GetItemArray(shopItem.giftItems, ItemAdapterManager.CarAdapter, 2);
 
             // Clears leftovers from any earlier reward popup that used the same statics.
             UIGetReward.OnConfirm = null;

@@ -28,7 +28,7 @@ namespace Jalledex
         {
             LoadOperation loadOperation = AssetManager.LoadResourceAsync("UI/CountDown321.prefab");
             yield return MonoSingleton<Scene>.Instance.StartCoroutine(loadOperation);
-            GameObject gameObject = (GameObject)Instantiate(loadOperation.Asset);
+            GameObject gameObject = (GameObject)Instantiate(loadOperation.Asset as GameObject);
             UIPanelItem uIPanelItem = new UIPanelItem();
             uIPanelItem.hideBelowUI = false;
             Singleton<UIPanelManager>.Instance.PushUI<UICountDown321>(gameObject, uIPanelItem);

@@ -111,7 +111,7 @@ namespace Jalledex
 
             for (int i = 0; i < chapter.levels.Count; ++i)
             {
-                GameObject child = GameObject.Instantiate(levelTemplate);
+                GameObject child = GameObject.Instantiate(this.levelTemplate);
                 child.SetActive(true);
                 child.transform.SetParent(Util.GetChildRecursion(chapterGo.transform, "LevelContent"), false);
 
@@ -267,13 +267,13 @@ namespace Jalledex
         // 钻石礼包
         void OnGift1Clicked(EventTrigger trigger, UnityEngine.EventSystems.PointerEventData data)
         {
-            ShopDatabase shopDatabase = GameAssetMgr.Instance.shopDB;
+            ExcelDatabase shopDatabase = GameAssetMgr.Instance.shopDB;
             UIBuyGift.Open(shopDatabase.GetRow<ShopTemplate>(11), null, false, true);
         }
         // 金币礼包
         void OnGift2Clicked(EventTrigger trigger, UnityEngine.EventSystems.PointerEventData data)
         {
-            ShopDatabase shopDatabase = GameAssetMgr.Instance.shopDB;
+            ExcelDatabase shopDatabase = GameAssetMgr.Instance.shopDB;
             UIBuyGift.Open(shopDatabase.GetRow<ShopTemplate>(12), null, false, true);
         }
 

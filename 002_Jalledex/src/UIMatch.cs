@@ -5,8 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Jalledex.Skills;
-using EngineModel.Account;
-using EngineModel.Config;
 
 namespace Jalledex
 {
@@ -486,7 +484,7 @@ namespace Jalledex
 			ResetBuySkill();
 		}
 
-        void SetShopItem(Transform itemTransform, AccountData.ItemData itemData, Item_userInfo itemInfo)
+        void SetShopItem(Transform itemTransform, ItemData itemData, Item_userInfo itemInfo)
 		{
 			Button button = itemTransform.GetComponent<Button>();
 			Image icon = Util.GetChildRecursion(itemTransform, "Icon").GetComponent<Image>();

@@ -112,7 +112,7 @@ namespace Jalledex
 		private void OnHighEndValueChanged(bool isOn)
 		{
 			Account.Instance.setting.isPowerSave = isOn;
-			Utility.SetFPS(Account.Instance.setting.isPowerSave?30:55);
+			Utility.SetFPS(Account.Instance.setting.isPowerSave?30:55, 30);
 		}
 		
 		private void OnExitClicked(EventTrigger go, UnityEngine.EventSystems.PointerEventData data)

@@ -335,6 +335,19 @@ namespace Jalledex
             return effect;
         }
 
+        public static GameObject CreateSmogEffect(KartRole kartRole, GameObject smogPrefab)
+        {
+            GameObject smog = BasePool<GameObjectPool, GameObject>.Instantiate(smogPrefab, Vector3.zero, Quaternion.identity);
+            smog.transform.SetParent(kartRole.transform, false);
+            smog.AddComponent<AutoDestroyEffect>();
+            return smog;
+        }
+
+        public static void DecelerationEffect(KartRole kartRole, Action<Jalledex.DecelerationEffect> execute)
+        {
+            execute(kartRole.gameObject.AddComponent<Jalledex.DecelerationEffect>());
+        }
+
         public static IEnumerator SetImageSprite(Image image, string iconPath)
         {
             LoadOperation loadOperation = AssetManager.LoadResourceAsync(iconPath, typeof(Sprite));

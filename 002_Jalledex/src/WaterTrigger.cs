@@ -30,6 +30,7 @@ namespace Jalledex
         void OnTriggerEnter(Collider collider)
         {
             var kartRole = collider.GetKartComponent<KartRole>();
+            if (kartRole == null) return;
             var effect = kartRole.gameObject.AddComponent<DecelerationEffect>();
             // Tagging the effect with this transform lets the exit handler remove only the effect
             // this volume added.
@@ -48,6 +49,7 @@ namespace Jalledex
         void OnTriggerExit(Collider collider)
         {
             var kartRole = collider.GetKartComponent<KartRole>();
+            if (kartRole == null) return;
             kartRole.gameObject.GetComponents<DecelerationEffect>(resultList);
             for (int i = 0; i < resultList.Count; ++i)
             {

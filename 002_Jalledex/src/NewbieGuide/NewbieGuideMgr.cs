@@ -131,7 +131,7 @@ namespace Jalledex.NewbieGuide
         /// Points the arrow at an element; with a callback, the first matching input releases the
         /// overlay and then runs the callback.
         /// </summary>
-        public void GuideSelectable(RectTransform rectTransform, System.Action callback, SelectedType selectedType)
+        public void GuideSelectable(RectTransform rectTransform, System.Action callback = null, SelectedType selectedType = SelectedType.Automatic)
         {
             if (callback != null)
             {

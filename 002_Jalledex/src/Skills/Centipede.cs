@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Engine.Utility;
-using Path.Waypoint;
 using DG.Tweening;
 
 namespace Jalledex.Skills

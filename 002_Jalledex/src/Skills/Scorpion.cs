@@ -1,8 +1,6 @@
-using Engine.Utility;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Path.Waypoint;
 using DG.Tweening;
 
 namespace Jalledex.Skills

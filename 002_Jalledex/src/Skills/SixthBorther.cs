@@ -1,4 +1,3 @@
-using Engine.Utility;
 using UnityEngine;
 using System.Collections.Generic;
 
@@ -55,7 +54,7 @@ namespace Jalledex.Skills
 
             // 发射导弹
             missileObject = GameObjectPool.Instantiate(missilePrefab, kartRole.gameObject.transform.position + new Vector3(0, 4, 0), Quaternion.identity);
-            missileObject.transform.SetParent(kartRole.gameObject.transform, false);
+            missileObject.transform.SetParent(kartRole.gameObject.transform, true);
 
             var missileTracking = Util.GetOrAddComponent<MissileTrailingWithTarget>(missileObject);
             missileTracking.Execute(kartRole, skillUserInfo.missileAddiction.triggerDistance, missileTracking.gameObject.transform.position, GetTargetEnemy(kartRole), () =>
@@ -97,7 +96,7 @@ namespace Jalledex.Skills
             {
                 var kart = list[i];
                 if (kart == kartRole) { continue; }
-                if (kart.finishedTime != 0) { continue; }
+                if (kart.finishedTime != 0 || kart.shieldStatus > 0) { continue; }
                 kartRoleList.Add(new PositionNode(kart.gameObject));
             }
 
@@ -114,8 +113,21 @@ namespace Jalledex.Skills
                 return (int)(xDis - yDis);
             });
 
-            // An empty list, when every other kart has finished, makes this index fail.
-            return kartRoleList[0].kartRole;
+            // No target when every other kart has finished or is shielded.
+            return kartRoleList.Count > 0 ? kartRoleList[0].kartRole : null;
+        }
+
+        public override void End()
+        {
+            base.End();
+
+            // Gives back the extra shield of Begin; the equipment fades out.
+            kartRole.shieldStatus -= 1;
+            if (skillObject != null)
+            {
+                skillObject.AddComponent<AutoDestroyEffect>();
+                skillObject = null;
+            }
         }
 
     }

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Engine.Utility;
-using Path.Waypoint;
 using DG.Tweening;
 
 namespace Jalledex.Skills
@@ -41,16 +39,17 @@ namespace Jalledex.Skills
             base.Begin();
 
             kartRoleList.Clear();
+            processIndex = 0;
             // 1. 收集玩家前方的玩家
             for (int i = Scene.Instance.kartRoleList.Count - 1; i >= 0; i--)
             {
                 var kart = Scene.Instance.kartRoleList[i];
                 if (kart == kartRole) { continue; }
-                if (kart.finishedTime != 0) { continue; }
+                if (kart.finishedTime != 0 || kart.shieldStatus > 0) { continue; }
                 kartRoleList.Add(kart);
             }
 
-            // Sorted nearest first; an empty list makes the indexing below fail.
+            // Sorted nearest first.
             kartRoleList.Sort((x, y) =>
             {
                 // 这里没有判断谁在前瞻点之前,之后; 目前前瞻点在玩家前面500左右
@@ -60,7 +59,8 @@ namespace Jalledex.Skills
             });
 
             // 2. 发射炮弹
-            Scene.Instance.StartCoroutine(PrepareEmission(kartRoleList[0], 1f));
+            if (kartRoleList.Count > 0)
+                Scene.Instance.StartCoroutine(PrepareEmission(kartRoleList[0], 1f));
 
             // 3. 双手护盾
             var finders = new Transform[] {
@@ -107,17 +107,15 @@ namespace Jalledex.Skills
             foreach (var kart in this.kartRoleList)
             {
                 // Any racer within triggerDistance ahead of the one just hit stops the chain.
-                if (kartRole.racingDistance + kart.skill.skillUserInfo.missileAddiction.triggerDistance >= kart.racingDistance)
+                if (kartRole.racingDistance + skillUserInfo.missileAddiction.triggerDistance >= kart.racingDistance)
                 {
                     lastMissile = true;
                     break;
                 }
             }
 
-            if (lastMissile == false)
+            if (lastMissile == false && processIndex + 1 < kartRoleList.Count)
             {
-                // Index advances each time; it is not reset in Begin and no bound check keeps it
-                // within the list.
                 Scene.Instance.StartCoroutine(PrepareEmission(kartRoleList[++processIndex], 0));
             }
         }

@@ -1,0 +1,12 @@
+// Engine stand-in: UnityEngine.CameraClearFlags (kept as camera state).
+namespace UnityEngine
+{
+	public enum CameraClearFlags
+	{
+		Skybox = 1,
+		Color = 2,
+		SolidColor = 2,
+		Depth = 3,
+		Nothing = 4
+	}
+}

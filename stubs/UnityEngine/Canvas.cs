@@ -1,0 +1,89 @@
+// Engine stand-in: UnityEngine.Canvas and RenderMode. A canvas keeps its render settings; nested
+// canvases sort with their root canvas unless overrideSorting is on. Nothing is drawn: dirty
+// graphics rebuild their mesh in ForceUpdateCanvases.
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+	public enum RenderMode
+	{
+		ScreenSpaceOverlay = 0,
+		ScreenSpaceCamera = 1,
+		WorldSpace = 2
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public sealed class Canvas : Behaviour
+	{
+		[SerializeField]
+		private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
+		[SerializeField]
+		private Camera m_Camera;
+		[SerializeField]
+		private bool m_OverrideSorting;
+		[SerializeField]
+		private int m_SortingOrder;
+		[SerializeField]
+		private string m_SortingLayerName = "Default";
+
+		public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
+		public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
+		public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
+		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
+		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value ?? "Default"; } }
+
+		/// <summary>No active and enabled canvas above this one.</summary>
+		public bool isRootCanvas
+		{
+			get { return FindParentCanvas(transform.parent) == null; }
+		}
+
+		public Canvas rootCanvas
+		{
+			get
+			{
+				Canvas root = this;
+				for (var c = FindParentCanvas(transform.parent); c != null; c = FindParentCanvas(c.transform.parent)) root = c;
+				return root;
+			}
+		}
+
+		/// <summary>The order the canvas draws with: its own when root or overriding, else its parent canvas's.</summary>
+		internal int EffectiveSortingOrder
+		{
+			get
+			{
+				Canvas c = this;
+				while (!c.overrideSorting)
+				{
+					var parent = FindParentCanvas(c.transform.parent);
+					if (parent == null) break;
+					c = parent;
+				}
+				return c.sortingOrder;
+			}
+		}
+
+		/// <summary>The first active and enabled canvas from t up its parents.</summary>
+		internal static Canvas FindParentCanvas(Transform t)
+		{
+			for (; t != null; t = t.parent)
+			{
+				var canvas = t.GetComponent<Canvas>();
+				if (canvas != null && canvas.isActiveAndEnabled) return canvas;
+			}
+			return null;
+		}
+
+		/// <summary>Rebuilds the meshes of every graphic marked dirty.</summary>
+		public static void ForceUpdateCanvases()
+		{
+			SendWillRenderCanvases();
+		}
+
+		internal static void SendWillRenderCanvases()
+		{
+			Graphic.RebuildDirty();
+		}
+	}
+}

@@ -1,0 +1,22 @@
+// Engine stand-in: UnityEngine.EventSystems.AbstractEventData and BaseEventData.
+namespace UnityEngine.EventSystems
+{
+	public abstract class AbstractEventData
+	{
+		protected bool m_Used;
+
+		public virtual void Reset() { m_Used = false; }
+		public virtual void Use() { m_Used = true; }
+		public virtual bool used { get { return m_Used; } }
+	}
+
+	public class BaseEventData : AbstractEventData
+	{
+		private readonly EventSystem m_EventSystem;
+
+		public BaseEventData(EventSystem eventSystem)
+		{
+			m_EventSystem = eventSystem;
+		}
+	}
+}

@@ -1,0 +1,18 @@
+// Engine stand-in: UnityEngine.EventSystems.UIBehaviour, the base of the UI components.
+namespace UnityEngine.EventSystems
+{
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		protected virtual void Awake() { }
+		protected virtual void OnEnable() { }
+		protected virtual void Start() { }
+		protected virtual void OnDisable() { }
+		protected virtual void OnDestroy() { }
+
+		/// <summary>Active and enabled.</summary>
+		public virtual bool IsActive()
+		{
+			return isActiveAndEnabled;
+		}
+	}
+}

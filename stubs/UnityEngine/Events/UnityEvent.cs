@@ -1,0 +1,63 @@
+// Engine stand-in: UnityEngine.Events.UnityEvent. Serializable; the runtime listeners live in a
+// non-serialized list created on first use, so a clone of a prefab does not carry them over.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	[Serializable]
+	public abstract class UnityEventBase
+	{
+		[NonSerialized]
+		private List<Delegate> m_Calls;
+
+		protected void AddCall(Delegate call)
+		{
+			if (call == null) return;
+			if (m_Calls == null) m_Calls = new List<Delegate>();
+			m_Calls.Add(call);
+		}
+
+		protected void RemoveCall(Delegate call)
+		{
+			if (m_Calls == null || call == null) return;
+			// Removes every registration of the same target and method, as Unity does.
+			m_Calls.RemoveAll(d => d.Method == call.Method && Equals(d.Target, call.Target));
+		}
+
+		public void RemoveAllListeners()
+		{
+			if (m_Calls != null) m_Calls.Clear();
+		}
+
+		/// <summary>Listeners at the time of the call; ones added or removed meanwhile do not change this round.</summary>
+		protected Delegate[] GetCalls()
+		{
+			return m_Calls == null || m_Calls.Count == 0 ? Array.Empty<Delegate>() : m_Calls.ToArray();
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) { AddCall(call); }
+		public void RemoveListener(UnityAction call) { RemoveCall(call); }
+
+		public void Invoke()
+		{
+			foreach (var call in GetCalls()) ((UnityAction)call)();
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) { AddCall(call); }
+		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
+
+		public void Invoke(T0 arg0)
+		{
+			foreach (var call in GetCalls()) ((UnityAction<T0>)call)(arg0);
+		}
+	}
+}

@@ -1,0 +1,245 @@
+// Engine stand-in: UnityEngine.Quaternion with Unity's semantics (Euler order Z, then X, then Y).
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Quaternion : IEquatable<Quaternion>
+	{
+		public const float kEpsilon = 1E-06f;
+
+		public float x;
+		public float y;
+		public float z;
+		public float w;
+
+		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+
+		public Vector3 eulerAngles
+		{
+			get { return ToEuler(this); }
+			set { this = Euler(value); }
+		}
+
+		public Quaternion normalized { get { return Normalize(this); } }
+
+		public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
+
+		public static Quaternion Normalize(Quaternion q)
+		{
+			float mag = (float)Math.Sqrt(Dot(q, q));
+			if (mag < Mathf.Epsilon) return identity;
+			return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
+		}
+
+		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+
+		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		{
+			Vector3 n = axis.normalized;
+			if (n.sqrMagnitude < Mathf.Epsilon) return identity;
+			float half = angle * Mathf.Deg2Rad * 0.5f;
+			float s = (float)Math.Sin(half);
+			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
+		}
+
+		public void ToAngleAxis(out float angle, out Vector3 axis)
+		{
+			Quaternion q = Normalize(this);
+			float cw = Mathf.Clamp(q.w, -1f, 1f);
+			angle = 2f * (float)Math.Acos(cw) * Mathf.Rad2Deg;
+			float s = (float)Math.Sqrt(1f - cw * cw);
+			axis = s < 1E-06f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
+		}
+
+		/// <summary>Rotation by z degrees about z, then x degrees about x, then y degrees about y.</summary>
+		public static Quaternion Euler(float x, float y, float z)
+		{
+			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+		}
+		public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
+
+		static float NormalizeAngle(float a)
+		{
+			a %= 360f;
+			if (a < 0f) a += 360f;
+			if (a >= 360f) a -= 360f;
+			return a + 0f;
+		}
+
+		static Vector3 ToEuler(Quaternion q)
+		{
+			q = Normalize(q);
+			float m01 = 2f * (q.x * q.y - q.w * q.z);
+			float m02 = 2f * (q.x * q.z + q.w * q.y);
+			float m10 = 2f * (q.x * q.y + q.w * q.z);
+			float m11 = 1f - 2f * (q.x * q.x + q.z * q.z);
+			float m12 = 2f * (q.y * q.z - q.w * q.x);
+			float m20 = 2f * (q.x * q.z - q.w * q.y);
+			float m22 = 1f - 2f * (q.x * q.x + q.y * q.y);
+			float m00 = 1f - 2f * (q.y * q.y + q.z * q.z);
+			float sx = Mathf.Clamp(-m12, -1f, 1f);
+			float ex = (float)Math.Asin(sx);
+			float ey, ez;
+			if (Math.Abs(sx) < 0.9999f)
+			{
+				ey = (float)Math.Atan2(m02, m22);
+				ez = (float)Math.Atan2(m10, m11);
+			}
+			else
+			{
+				ey = (float)Math.Atan2(-m20, m00);
+				ez = 0f;
+			}
+			return new Vector3(NormalizeAngle(ex * Mathf.Rad2Deg), NormalizeAngle(ey * Mathf.Rad2Deg), NormalizeAngle(ez * Mathf.Rad2Deg));
+		}
+
+		/// <summary>The rotation whose columns are the given orthonormal axes.</summary>
+		internal static Quaternion FromAxes(Vector3 xa, Vector3 ya, Vector3 za)
+		{
+			float m00 = xa.x, m10 = xa.y, m20 = xa.z;
+			float m01 = ya.x, m11 = ya.y, m21 = ya.z;
+			float m02 = za.x, m12 = za.y, m22 = za.z;
+			float trace = m00 + m11 + m22;
+			Quaternion q;
+			if (trace > 0f)
+			{
+				float s = (float)Math.Sqrt(trace + 1f) * 2f;
+				q = new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s);
+			}
+			else if (m00 > m11 && m00 > m22)
+			{
+				float s = (float)Math.Sqrt(1f + m00 - m11 - m22) * 2f;
+				q = new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
+			}
+			else if (m11 > m22)
+			{
+				float s = (float)Math.Sqrt(1f + m11 - m00 - m22) * 2f;
+				q = new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s);
+			}
+			else
+			{
+				float s = (float)Math.Sqrt(1f + m22 - m00 - m11) * 2f;
+				q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s);
+			}
+			return Normalize(q);
+		}
+
+		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
+		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+		{
+			if (forward.sqrMagnitude < Mathf.Epsilon)
+			{
+				return identity;
+			}
+			Vector3 zAxis = forward.normalized;
+			Vector3 xAxis = Vector3.Cross(upwards, zAxis);
+			if (xAxis.sqrMagnitude < 1E-10f)
+			{
+				// Up parallel to forward: turn from z to forward by the shortest arc.
+				return FromToRotation(Vector3.forward, zAxis);
+			}
+			xAxis = xAxis.normalized;
+			Vector3 yAxis = Vector3.Cross(zAxis, xAxis);
+			return FromAxes(xAxis, yAxis, zAxis);
+		}
+
+		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+		{
+			Vector3 f = fromDirection.normalized, t = toDirection.normalized;
+			if (f.sqrMagnitude < Mathf.Epsilon || t.sqrMagnitude < Mathf.Epsilon) return identity;
+			float dot = Mathf.Clamp(Vector3.Dot(f, t), -1f, 1f);
+			if (dot > 0.999999f) return identity;
+			Vector3 axis;
+			if (dot < -0.999999f)
+			{
+				axis = Vector3.Cross(f, Vector3.right);
+				if (axis.sqrMagnitude < 1E-06f) axis = Vector3.Cross(f, Vector3.up);
+				return AngleAxis(180f, axis.normalized);
+			}
+			axis = Vector3.Cross(f, t);
+			return AngleAxis((float)Math.Acos(dot) * Mathf.Rad2Deg, axis);
+		}
+
+		public static Quaternion Inverse(Quaternion rotation)
+		{
+			float n = Dot(rotation, rotation);
+			if (n < Mathf.Epsilon) return identity;
+			return new Quaternion(-rotation.x / n, -rotation.y / n, -rotation.z / n, rotation.w / n);
+		}
+
+		public static float Angle(Quaternion a, Quaternion b)
+		{
+			float dot = Math.Min(Math.Abs(Dot(Normalize(a), Normalize(b))), 1f);
+			return dot > 1f - kEpsilon ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
+		}
+
+		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
+		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+		{
+			if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+			Quaternion r = new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
+			return Normalize(r);
+		}
+
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
+		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+		{
+			a = Normalize(a);
+			b = Normalize(b);
+			float dot = Dot(a, b);
+			if (dot < 0f)
+			{
+				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+				dot = -dot;
+			}
+			if (dot > 0.9995f) return LerpUnclamped(a, b, t);
+			double theta = Math.Acos(dot);
+			double sinTheta = Math.Sin(theta);
+			float wa = (float)(Math.Sin((1 - t) * theta) / sinTheta);
+			float wb = (float)(Math.Sin(t * theta) / sinTheta);
+			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
+		}
+
+		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
+		{
+			float angle = Angle(from, to);
+			if (angle == 0f) return to;
+			return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
+		}
+
+		public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
+		{
+			return new Quaternion(
+				lhs.w * rhs.x + lhs.x * rhs.w + lhs.y * rhs.z - lhs.z * rhs.y,
+				lhs.w * rhs.y + lhs.y * rhs.w + lhs.z * rhs.x - lhs.x * rhs.z,
+				lhs.w * rhs.z + lhs.z * rhs.w + lhs.x * rhs.y - lhs.y * rhs.x,
+				lhs.w * rhs.w - lhs.x * rhs.x - lhs.y * rhs.y - lhs.z * rhs.z);
+		}
+
+		public static Vector3 operator *(Quaternion rotation, Vector3 point)
+		{
+			float x2 = rotation.x * 2f, y2 = rotation.y * 2f, z2 = rotation.z * 2f;
+			float xx = rotation.x * x2, yy = rotation.y * y2, zz = rotation.z * z2;
+			float xy = rotation.x * y2, xz = rotation.x * z2, yz = rotation.y * z2;
+			float wx = rotation.w * x2, wy = rotation.w * y2, wz = rotation.w * z2;
+			return new Vector3(
+				(1f - (yy + zz)) * point.x + (xy - wz) * point.y + (xz + wy) * point.z,
+				(xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z,
+				(xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z);
+		}
+
+		public static bool operator ==(Quaternion lhs, Quaternion rhs) { return Dot(lhs, rhs) > 1f - kEpsilon; }
+		public static bool operator !=(Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
+
+		public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }
+		public bool Equals(Quaternion other) { return x == other.x && y == other.y && z == other.z && w == other.w; }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
+		public override string ToString()
+		{
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Engine stand-in: UnityEngine.QueryTriggerInteraction, whether queries hit trigger colliders.
+namespace UnityEngine
+{
+	public enum QueryTriggerInteraction
+	{
+		UseGlobal = 0,
+		Ignore = 1,
+		Collide = 2
+	}
+}

@@ -1,0 +1,10 @@
+// Engine stand-in: UnityEngine.RigidbodyInterpolation (kept as state; the stand-in does not interpolate).
+namespace UnityEngine
+{
+	public enum RigidbodyInterpolation
+	{
+		None = 0,
+		Interpolate = 1,
+		Extrapolate = 2
+	}
+}

@@ -1,0 +1,12 @@
+// Engine stand-in: UnityEngine.SkinnedMeshRenderer, a Renderer of its own mesh (not deformed).
+namespace UnityEngine
+{
+	public class SkinnedMeshRenderer : Renderer
+	{
+		[SerializeField] Mesh m_Mesh;
+
+		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
+
+		internal override Mesh BoundsMesh { get { return m_Mesh; } }
+	}
+}

@@ -1,0 +1,20 @@
+// Engine stand-in: UnityEngine.UI.MaskableGraphic, a Graphic that masks can clip.
+namespace UnityEngine.UI
+{
+	public abstract class MaskableGraphic : Graphic
+	{
+		[SerializeField]
+		private bool m_Maskable = true;
+
+		public bool maskable
+		{
+			get { return m_Maskable; }
+			set
+			{
+				if (value == m_Maskable) return;
+				m_Maskable = value;
+				SetMaterialDirty();
+			}
+		}
+	}
+}
