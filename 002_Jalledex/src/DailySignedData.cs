@@ -35,8 +35,8 @@ namespace Jalledex
         {
             DateTime curTime = DateTime.Today;
             lastSignedDate = curTime.Year * 10000 + curTime.Month * 100 + curTime.Day;
-            // The count runs from 0 to 15 and then wraps back to 0.
-            signedAmount = (signedAmount + 1) % (MaxSignedAmount + 1);
+            // The count runs from 1 to 15 and then starts again at 1, the day whose row is paid.
+            signedAmount = signedAmount % MaxSignedAmount + 1;
         }
 
     }

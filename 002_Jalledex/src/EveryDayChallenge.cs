@@ -152,7 +152,7 @@ namespace Jalledex
             // Keeps the best star result for the day; gold is added on every win.
             cData.star = System.Math.Max(cData.star, star);
             Account.Instance.currency.AddMoney(CurrencyType.Gold, gold);
-            var levelData = Account.Instance.level.GetLevelUserInfo(cupId);
+            var levelData = Account.Instance.level.GetLevelUserInfo(levelId);
             Singleton<EventDispatcher>.Instance.Dispatch(EventDefine.dailyChallengeWin, levelData, cupId, gold, 0, gotGoldCount);
         }
     }

@@ -82,6 +82,7 @@ namespace Jalledex
 
         public override IEnumerator OnOpened()
         {
+            base.OnOpened();
             Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(gameObject, "Bg")).SetPath(shopItem.bgPath);
 
             var mode = Util.GetChildRecursion(transform, "Mode");

@@ -61,7 +61,7 @@ var btn_comp = btn_goback.GetComponent<Button> ();
 btn_comp.enabled = false;
 
 // 随机生成一个结果.
-var arrowIndex = Account.Instance.lunpan.AllIndexList [Random.Range (1, Account.Instance .lunpan.AllIndexList.Count) - 1];
+var arrowIndex = Account.Instance.lunpan.AllIndexList [Random.Range (0, Account.Instance .lunpan.AllIndexList.Count)];
 
 var obj = Util.GetChildRecursion (item.panel, "Arrow");
 

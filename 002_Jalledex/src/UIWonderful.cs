@@ -35,7 +35,8 @@ namespace Jalledex
         void InitUI()
         {
             waData = Account.Instance.wonderful;
-            nowShowItemId = waData.AllTemplateList[0].templateId;
+            // 0: RefreshUI shows the first offer still listed.
+            nowShowItemId = 0;
 
             //初始化通用
             EventTrigger trigger = Util.GetOrAddChildComponent<EventTrigger>(item.panel, "Button_Back");
@@ -151,6 +152,7 @@ namespace Jalledex
                 UIConfirmDialog.Open(Utility.GetTxt("ui/key22"), () => { }, null);
                 if(!template.canBuyRepeatedly)
                 {
+                    nowShowItemId = 0;
                     RefreshUI();
                 }
             }finally

@@ -45,16 +45,23 @@ namespace UnityEngine
 
 		public static string streamingAssetsPath { get { return BaseDir + "/StreamingAssets"; } }
 
+		static string s_PersistentEnv;
+		static string s_PersistentPath;
+
 		public static string persistentDataPath
 		{
 			get
 			{
-				string path = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+				string env = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+				if (s_PersistentPath != null && env == s_PersistentEnv) return s_PersistentPath;
+				string path = env;
 				if (string.IsNullOrEmpty(path))
 					path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".jalledex");
 				path = path.TrimEnd('/', '\\').Replace('\\', '/');
 				try { Directory.CreateDirectory(path); }
 				catch (Exception) { }
+				s_PersistentEnv = env;
+				s_PersistentPath = path;
 				return path;
 			}
 		}

@@ -1,4 +1,5 @@
-// Engine stand-in: UnityEngine.Canvas and RenderMode. A canvas keeps its render settings; nested
+// Engine stand-in: UnityEngine.Canvas and RenderMode. A canvas keeps its render settings (a root
+// Screen Space - Camera canvas stands planeDistance in front of its camera); nested
 // canvases sort with their root canvas unless overrideSorting is on. Nothing is drawn: dirty
 // graphics rebuild their mesh in ForceUpdateCanvases.
 using UnityEngine.UI;
@@ -25,9 +26,12 @@ namespace UnityEngine
 		private int m_SortingOrder;
 		[SerializeField]
 		private string m_SortingLayerName = "Default";
+		[SerializeField]
+		private float m_PlaneDistance = 100f;
 
 		public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
-		public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
+		public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; PlaceOnCamera(); } }
+		public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; PlaceOnCamera(); } }
 		public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
 		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
 		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value ?? "Default"; } }
@@ -75,6 +79,21 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>
+		/// A root Screen Space - Camera canvas stands planeDistance in front of its camera, facing it,
+		/// scaled so that one canvas unit is one pixel of the camera's view.
+		/// </summary>
+		internal void PlaceOnCamera()
+		{
+			if (m_RenderMode != RenderMode.ScreenSpaceCamera || m_Camera == null || !isRootCanvas) return;
+			Transform cam = m_Camera.transform;
+			float viewHeight = m_Camera.orthographic ? 2f * m_Camera.orthographicSize : 2f * m_PlaneDistance * Mathf.Tan(m_Camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float scale = viewHeight / m_Camera.pixelHeight;
+			transform.rotation = cam.rotation;
+			transform.position = cam.position + cam.forward * m_PlaneDistance;
+			transform.localScale = new Vector3(scale, scale, scale);
+		}
+
 		/// <summary>Rebuilds the meshes of every graphic marked dirty.</summary>
 		public static void ForceUpdateCanvases()
 		{
@@ -83,6 +102,7 @@ namespace UnityEngine
 
 		internal static void SendWillRenderCanvases()
 		{
+			foreach (Canvas canvas in FindObjectsOfType<Canvas>()) canvas.PlaceOnCamera();
 			Graphic.RebuildDirty();
 		}
 	}

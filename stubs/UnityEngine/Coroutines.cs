@@ -25,68 +25,65 @@ namespace UnityEngine
 		// Runs the routine until it yields something to wait for, or ends.
 		internal static void Advance(Coroutine co)
 		{
-			while (true)
+			if (co.m_Done) return;
+			if (co.m_Owner == null || co.m_Owner.m_Destroyed) { Finish(co); return; }
+			co.m_Wait = Coroutine.WaitKind.None;
+			bool more;
+			try
 			{
-				if (co.m_Done) return;
-				if (co.m_Owner == null || co.m_Owner.m_Destroyed) { Finish(co); return; }
-				co.m_Wait = Coroutine.WaitKind.None;
-				bool more;
-				try
-				{
-					more = co.m_Routine.MoveNext();
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
-					more = false;
-				}
-				if (co.m_Done) return;
-				if (!more) { Finish(co); return; }
+				more = co.m_Routine.MoveNext();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+				more = false;
+			}
+			if (co.m_Done) return;
+			if (!more) { Finish(co); return; }
 
-				object current = co.m_Routine.Current;
-				co.m_SuspendFrame = Time.frameCount;
-				if (current == null)
-				{
-					co.m_Wait = Coroutine.WaitKind.NextFrame;
-					return;
-				}
-				WaitForSeconds wfs = current as WaitForSeconds;
-				if (wfs != null)
-				{
-					co.m_Wait = Coroutine.WaitKind.Seconds;
-					co.m_ResumeTime = Time.time + wfs.m_Seconds;
-					return;
-				}
-				if (current is WaitForEndOfFrame) { co.m_Wait = Coroutine.WaitKind.EndOfFrame; return; }
-				Coroutine other = current as Coroutine;
-				if (other != null)
-				{
-					if (other.m_Done) continue;
-					co.m_Wait = Coroutine.WaitKind.Other;
-					other.m_Waiters.Add(co);
-					return;
-				}
-				AsyncOperation op = current as AsyncOperation;
-				if (op != null)
-				{
-					if (op.isDone) continue;
-					co.m_Wait = Coroutine.WaitKind.Other;
-					op.m_Waiters.Add(co);
-					return;
-				}
-				IEnumerator nested = current as IEnumerator;
-				if (nested != null)
-				{
-					Coroutine inner = Start(co.m_Owner, nested, null);
-					if (inner.m_Done) continue;
-					co.m_Wait = Coroutine.WaitKind.Other;
-					inner.m_Waiters.Add(co);
-					return;
-				}
-				// Anything else waits one frame, as null does.
+			object current = co.m_Routine.Current;
+			co.m_SuspendFrame = Time.frameCount;
+			if (current == null)
+			{
 				co.m_Wait = Coroutine.WaitKind.NextFrame;
 				return;
 			}
+			WaitForSeconds wfs = current as WaitForSeconds;
+			if (wfs != null)
+			{
+				co.m_Wait = Coroutine.WaitKind.Seconds;
+				co.m_ResumeTime = Time.time + wfs.m_Seconds;
+				return;
+			}
+			if (current is WaitForEndOfFrame) { co.m_Wait = Coroutine.WaitKind.EndOfFrame; return; }
+			Coroutine other = current as Coroutine;
+			if (other != null)
+			{
+				// Something already finished lets the routine go on at the next frame.
+				if (other.m_Done) { co.m_Wait = Coroutine.WaitKind.NextFrame; return; }
+				co.m_Wait = Coroutine.WaitKind.Other;
+				other.m_Waiters.Add(co);
+				return;
+			}
+			AsyncOperation op = current as AsyncOperation;
+			if (op != null)
+			{
+				if (op.isDone) { co.m_Wait = Coroutine.WaitKind.NextFrame; return; }
+				co.m_Wait = Coroutine.WaitKind.Other;
+				op.m_Waiters.Add(co);
+				return;
+			}
+			IEnumerator nested = current as IEnumerator;
+			if (nested != null)
+			{
+				Coroutine inner = Start(co.m_Owner, nested, null);
+				if (inner.m_Done) { co.m_Wait = Coroutine.WaitKind.NextFrame; return; }
+				co.m_Wait = Coroutine.WaitKind.Other;
+				inner.m_Waiters.Add(co);
+				return;
+			}
+			// Anything else waits one frame, as null does.
+			co.m_Wait = Coroutine.WaitKind.NextFrame;
 		}
 
 		static void Finish(Coroutine co)

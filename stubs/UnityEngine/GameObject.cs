@@ -325,7 +325,6 @@ namespace UnityEngine
 			if (!Messages.SendToObject(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-
 	}
 
 	public class MissingReferenceException : Exception

@@ -47,8 +47,8 @@ namespace Jalledex.NewbieGuide
             centerEffect = newbieGuide.transform.Find("Canvas/CenterEffect") as RectTransform;
             guideText = newbieGuide.transform.Find("Canvas/GuideText") as RectTransform;
             guideCenterText = newbieGuide.transform.Find("Canvas/GuideCenterText") as RectTransform;
-            guideTextObject = guideText.GetComponentInChildren<Text>();
-            guideCenterTextObject = guideCenterText.GetComponentInChildren<Text>();
+            guideTextObject = guideText.GetComponentInChildren<Text>(true);
+            guideCenterTextObject = guideCenterText.GetComponentInChildren<Text>(true);
             maskImage = overMask.GetComponent<Image>();
             overMaskCanvas = overMask.GetComponent<Canvas>();
             guideCanvas = rectMask.GetComponent<Canvas>();

@@ -30,10 +30,19 @@ namespace UnityEngine.Events
 			if (m_Calls != null) m_Calls.Clear();
 		}
 
-		/// <summary>Listeners at the time of the call; ones added or removed meanwhile do not change this round.</summary>
+		/// <summary>
+		/// Listeners at the time of the call; ones added or removed meanwhile do not change this round.
+		/// As in Unity, a listener whose target is a destroyed Object is not called.
+		/// </summary>
 		protected Delegate[] GetCalls()
 		{
-			return m_Calls == null || m_Calls.Count == 0 ? Array.Empty<Delegate>() : m_Calls.ToArray();
+			return m_Calls == null || m_Calls.Count == 0 ? Array.Empty<Delegate>() : m_Calls.FindAll(AllowInvoke).ToArray();
+		}
+
+		static bool AllowInvoke(Delegate call)
+		{
+			UnityEngine.Object target = call.Target as UnityEngine.Object;
+			return ReferenceEquals(target, null) || target != null;
 		}
 	}
 
