@@ -68,15 +68,15 @@ namespace Jalledex
             // 随机稀有一个
             int finalNum = 0;
             int allrareSelectRate = AllRareSelectRate;
-            // Roll in [0, total); subtracting weights until the value drops below 1 picks an
-            // entry. The loop always ends on the last entry it checks, because the weights sum to
-            // the total.
+            // Roll in [0, total); subtracting weights until the value drops below 0 picks an
+            // entry, each with a chance of its weight. The loop always ends on the last entry it
+            // checks, because the weights sum to the total.
             int random = ra.Next(0, allrareSelectRate);
             for (int i = AllRareTemplateList.Count - 1; i >= 0; i--)
             {
                 LuckyTemplate temp = AllRareTemplateList[i];
                 random -= temp.selectWeight;
-                if(random < 1)
+                if(random < 0)
                 {
                     // This lowers the common total by a rare weight, so the common rolls run on a
                     // smaller range than the commons still hold.
@@ -98,7 +98,7 @@ namespace Jalledex
                 {
                     LuckyTemplate temp = commonLukyTemps[j];
                     random -= temp.selectWeight;
-                    if (random < 1)
+                    if (random < 0)
                     {
                         commonLukyTemps.RemoveAt(j);
                         commonAllRate -= temp.selectWeight;

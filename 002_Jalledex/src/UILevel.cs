@@ -353,7 +353,7 @@ namespace Jalledex
 
                 GameObject child = trigger.GetUserData<GameObject>("item");
                 this.UpdateChapter(child, template);
-                this.UpdateLevel(child.transform.GetChild(0).gameObject, firstLevel);
+                this.UpdateLevel(Util.GetChildRecursion(child.transform, "LevelContent").GetChild(0).gameObject, firstLevel);
             }
         }
     }

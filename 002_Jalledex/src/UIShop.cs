@@ -180,7 +180,7 @@ namespace Jalledex
             }
             else
             {
-                if (CurrencyTool.ConsumeMoney(priceType, (int)item.price))
+                if (CurrencyTool.ConsumeMoney(priceType, (int)item.price, false))
                 {
                     Account.Instance.currency.AddMoney(type, item.count);
                     Account.Save();

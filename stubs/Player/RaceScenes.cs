@@ -38,7 +38,9 @@ namespace Player
 					Physics.IgnoreLayerCollision(18, i);
 			}
 
+			// The grid sits a little before the finish line, so no kart starts inside the trigger.
 			GameObject grid = new GameObject("Scene");
+			grid.transform.position = new Vector3(0f, 0f, -6f);
 			grid.SetActive(false);
 			grid.AddComponent<Scene>().artistScenePath = "Scene/" + Track + ".unity";
 			grid.SetActive(true);

@@ -104,6 +104,7 @@ namespace UnityEngine
 			PlayerPrefs.Reset();
 			AsyncOperation.Reset();
 			Application.s_QuitRequested = false;
+			Application.targetFrameRate = -1;
 			s_Swipes.Clear();
 			ResetUI();
 			ResetWorld();
