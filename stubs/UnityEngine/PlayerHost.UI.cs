@@ -15,12 +15,19 @@ namespace UnityEngine
 		/// handles clicks is the one that took the press. Nothing happens when the object's canvas
 		/// has no enabled GraphicRaycaster, when a CanvasGroup above it blocks raycasts, or when a
 		/// higher-sorted raycasting canvas holds a raycast-target Graphic stretched over it (a modal
-		/// cover). False when the object is missing or inactive or the tap is blocked, else true
-		/// (whether or not anything on the object listened).
+		/// cover). Of several active objects with that name or path, the first the tap reaches is
+		/// tapped, as a player taps the one in view. False when the object is missing or inactive
+		/// or the tap is blocked, else true (whether or not anything on the object listened).
 		/// </summary>
 		public static bool Click(string nameOrPath)
 		{
-			var go = Find(nameOrPath);
+			foreach (var go in new List<GameObject>(FindAll(nameOrPath)))
+				if (Tap(go)) return true;
+			return false;
+		}
+
+		private static bool Tap(GameObject go)
+		{
 			if (go == null || !go.activeInHierarchy) return false;
 
 			var canvas = Canvas.FindParentCanvas(go.transform);

@@ -118,7 +118,14 @@ namespace UnityEngine
 		/// </summary>
 		public static GameObject Find(string nameOrPath)
 		{
-			if (string.IsNullOrEmpty(nameOrPath)) return null;
+			foreach (GameObject go in FindAll(nameOrPath)) return go;
+			return null;
+		}
+
+		/// <summary>Every active object with that name or path, in creation order.</summary>
+		internal static IEnumerable<GameObject> FindAll(string nameOrPath)
+		{
+			if (string.IsNullOrEmpty(nameOrPath)) yield break;
 			string[] parts = nameOrPath.Trim('/').Split('/');
 			foreach (GameObject go in EngineLoop.LiveGameObjects())
 			{
@@ -130,9 +137,8 @@ namespace UnityEngine
 					t = t.parent;
 					if (t == null || t.gameObject.m_Name != parts[i]) { match = false; break; }
 				}
-				if (match) return go;
+				if (match) yield return go;
 			}
-			return null;
 		}
 	}
 }

@@ -72,7 +72,7 @@ namespace Jalledex.Tests
 			PlayerHost.Run(0.5f);
 		}
 
-		static void ResetAll()
+		public static void ResetAll()
 		{
 			PlayerHost.Reset();
 			ResetStatics();
