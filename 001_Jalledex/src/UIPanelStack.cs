@@ -283,7 +283,9 @@ namespace Jalledex {
 
 		/// <summary>
 		/// Gives each panel its sorting order by its place on the stack (the modal backdrop one
-		/// below), and shows the panels from the top down to the first hideBelowUI one.
+		/// below), and shows the panels from the top down to the first hideBelowUI one. The ones
+		/// under it are hidden by disabling their canvas: not drawn and not clicked, but still
+		/// active, so their scripts and coroutines keep running.
 		/// </summary>
 		void Refresh() {
 			bool visible = true;
@@ -292,6 +294,7 @@ namespace Jalledex {
 				item.canvasOrder = (i + 1) * OrderStep;
 				if (item.canvas != null) {
 					item.canvas.sortingOrder = item.canvasOrder;
+					item.canvas.enabled = visible;
 				}
 
 				Canvas modalCanvas = GetModalComponent<Canvas>(item);
@@ -300,9 +303,6 @@ namespace Jalledex {
 				}
 
 				item.isHidden = !visible;
-				if (item.panel != null && item.panel.activeSelf != visible) {
-					item.panel.SetActive(visible);
-				}
 
 				if (item.hideBelowUI) {
 					visible = false;
@@ -379,8 +379,7 @@ namespace Jalledex {
 		}
 
 		/// <summary>
-		/// Runs OnOpened on the engine, so hiding the panel does not stop it; it ends with the
-		/// panel.
+		/// Runs OnOpened on the engine; it ends with the panel.
 		/// </summary>
 		IEnumerator RunOpened(UIScriptBehaviour script, IEnumerator opened) {
 			while (script != null && opened.MoveNext()) {

@@ -231,7 +231,7 @@ namespace Jalledex
         /// </summary>
         public void StartGuided(UIMatch uiObject)
         {
-            // Two bombs are granted before the tutorial asks the player to fire one.
+            // Two skill books are granted for the skill step, which the player reaches later.
             Item_userInfo userInfo = Account.Instance.item.FindUserItem((int)ShopType.EmpBomb);
             if (userInfo != null)
             {

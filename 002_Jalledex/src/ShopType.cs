@@ -5,6 +5,6 @@ namespace Jalledex
 	/// </summary>
 	public enum ShopType
 	{
-		EmpBomb = (int)ItemType.DaoDan,
+		EmpBomb = (int)ItemType.SkillBook,
 	}
 }

@@ -327,7 +327,7 @@ namespace Jalledex
         {      
             RoleUserInfo roleUserInfo = Account.Instance.role.GetCurRoleUserInfo();
             CarUserInfo carUserInfo = Account.Instance.car.GetCurCarUserInfo();
-            Singleton<Engine>.Instance.StartCoroutine(UpdateStrengthEffect(true, carUserInfo.template, roleUserInfo.template));
+            StartCoroutine(UpdateStrengthEffect(true, carUserInfo.template, roleUserInfo.template));
         }
 
         Transform platform;
@@ -373,7 +373,7 @@ namespace Jalledex
                 // GetChild(0) checks below see only the new model.
                 Util.DestroyChildrenImmediate(Platform.gameObject);
 
-                yield return Singleton<Engine>.Instance.StartCoroutine(Utility.ShowRoleModel(Singleton<Engine>.Instance.MainBehaviour, () => Platform.gameObject, carTemplate, roleTemplate));
+                yield return StartCoroutine(Utility.ShowRoleModel(this, () => Platform.gameObject, carTemplate, roleTemplate));
             }
 
             // The first child of the platform is taken as the car object. If ShowRoleModel added
@@ -416,7 +416,7 @@ namespace Jalledex
                 
                 if (strengthTemplate != null)
                 {
-                    yield return Singleton<Engine>.Instance.StartCoroutine(Utility.ShowCarStrengthEffect(Singleton<Engine>.Instance.MainBehaviour, carObject.gameObject, strengthTemplate));
+                    yield return StartCoroutine(Utility.ShowCarStrengthEffect(this, carObject.gameObject, strengthTemplate));
                 }
             }
 

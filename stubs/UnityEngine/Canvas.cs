@@ -79,6 +79,17 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>A disabled canvas on t or above it: Unity neither draws nor raycasts what it holds.</summary>
+		internal static bool UnderDisabledCanvas(Transform t)
+		{
+			for (; t != null; t = t.parent)
+			{
+				var canvas = t.GetComponent<Canvas>();
+				if (canvas != null && !canvas.enabled) return true;
+			}
+			return false;
+		}
+
 		/// <summary>
 		/// A root Screen Space - Camera canvas stands planeDistance in front of its camera, facing it,
 		/// scaled so that one canvas unit is one pixel of the camera's view.

@@ -16,8 +16,9 @@ namespace UnityEngine
 		/// has no enabled GraphicRaycaster, when a CanvasGroup above it blocks raycasts, or when a
 		/// higher-sorted raycasting canvas holds a raycast-target Graphic stretched over it (a modal
 		/// cover). Of several active objects with that name or path, the first the tap reaches is
-		/// tapped, as a player taps the one in view. False when the object is missing or inactive
-		/// or the tap is blocked, else true (whether or not anything on the object listened).
+		/// tapped, as a player taps the one in view. False when the object is missing, inactive or
+		/// under a disabled canvas, or the tap is blocked, else true (whether or not anything on the
+		/// object listened).
 		/// </summary>
 		public static bool Click(string nameOrPath)
 		{
@@ -106,7 +107,7 @@ namespace UnityEngine
 				var raycaster = module as GraphicRaycaster;
 				if (raycaster == null || !raycaster.isActiveAndEnabled) continue;
 				var canvas = raycaster.GetComponent<Canvas>();
-				if (canvas == null || canvas == target || !canvas.isActiveAndEnabled) continue;
+				if (canvas == null || canvas == target || !canvas.isActiveAndEnabled || Canvas.UnderDisabledCanvas(canvas.transform)) continue;
 				if (canvas.EffectiveSortingOrder <= order) continue;
 				var graphics = new List<Graphic>();
 				Graphic.CollectGraphics(canvas, graphics);
@@ -134,8 +135,9 @@ namespace UnityEngine
 
 		/// <summary>
 		/// The active UI: every active object under each active root canvas (lowest sortingOrder
-		/// first), one a line, indented two spaces a level, with a Text's contents in quotes,
-		/// [on]/[off] for a Toggle and (disabled) for a Button that cannot be pressed.
+		/// first) and under no disabled canvas, one a line, indented two spaces a level, with a
+		/// Text's contents in quotes, [on]/[off] for a Toggle and (disabled) for a Button that
+		/// cannot be pressed.
 		/// </summary>
 		public static string DescribeUI()
 		{
@@ -159,7 +161,7 @@ namespace UnityEngine
 
 		private static void DescribeObject(Transform t, int depth, StringBuilder sb)
 		{
-			if (!t.gameObject.activeInHierarchy) return;
+			if (!t.gameObject.activeInHierarchy || Canvas.UnderDisabledCanvas(t)) return;
 			sb.Append(' ', depth * 2).Append(t.gameObject.name);
 			foreach (var component in t.GetComponents<Component>())
 			{

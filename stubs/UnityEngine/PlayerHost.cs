@@ -114,7 +114,7 @@ namespace UnityEngine
 
 		/// <summary>
 		/// An active object by name, or by path "Root/Child/Leaf" where the path may start at any
-		/// object (not only at a root).
+		/// object (not only at a root); one under a disabled canvas is not shown, so not found.
 		/// </summary>
 		public static GameObject Find(string nameOrPath)
 		{
@@ -122,14 +122,14 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>Every active object with that name or path, in creation order.</summary>
+		/// <summary>Every shown object with that name or path, in creation order.</summary>
 		internal static IEnumerable<GameObject> FindAll(string nameOrPath)
 		{
 			if (string.IsNullOrEmpty(nameOrPath)) yield break;
 			string[] parts = nameOrPath.Trim('/').Split('/');
 			foreach (GameObject go in EngineLoop.LiveGameObjects())
 			{
-				if (go.m_Name != parts[parts.Length - 1] || !go.activeInHierarchy) continue;
+				if (go.m_Name != parts[parts.Length - 1] || !go.activeInHierarchy || Canvas.UnderDisabledCanvas(go.transform)) continue;
 				Transform t = go.transform;
 				bool match = true;
 				for (int i = parts.Length - 2; i >= 0; i--)

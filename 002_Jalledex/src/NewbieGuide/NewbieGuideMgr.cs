@@ -103,7 +103,7 @@ namespace Jalledex.NewbieGuide
         public void RemoveOverMaskEvent()
         {
             var component = overMask.GetComponent<ISelectedEvent>();
-            if (component != null) GameObject.DestroyObject(component as Object);
+            if (component != null) Object.DestroyImmediate(component as Object);
         }
 
         public void EnableMaskAlpha(bool enable)

@@ -269,8 +269,8 @@ namespace UnityEngine.UI
 			if (!t.gameObject.activeInHierarchy) return;
 			if (t != c.transform)
 			{
-				var nested = t.GetComponent<Canvas>();
-				if (nested != null && nested.isActiveAndEnabled) return;
+				// An enabled nested canvas holds its own graphics; a disabled one shows none.
+				if (t.GetComponent<Canvas>() != null) return;
 			}
 			foreach (var g in t.GetComponents<Graphic>())
 			{

@@ -64,7 +64,7 @@ namespace UnityEngine.UI
 		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
 		{
 			var c = canvas;
-			if (c == null || !c.isActiveAndEnabled) return;
+			if (c == null || !c.isActiveAndEnabled || Canvas.UnderDisabledCanvas(c.transform)) return;
 			var graphics = new List<Graphic>();
 			Graphic.CollectGraphics(c, graphics);
 			Vector2 point = eventData.position;
