@@ -337,6 +337,9 @@ namespace UnityEngine
 		// One frame of deltaTime seconds of real time.
 		internal static void Step(float deltaTime)
 		{
+			// What a host call between frames (a Click) destroyed goes first, as at the end of the
+			// frame it was called in.
+			ProcessDestroys();
 			Time.BeginFrame(deltaTime);
 			SceneManagement.SceneManager.ProcessPendingLoads();
 			Input.BeginFrame();
