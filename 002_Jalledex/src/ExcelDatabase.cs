@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
 namespace Jalledex
@@ -172,7 +173,7 @@ namespace Jalledex
 				List<object> items = new List<object>();
 				if (trimmed.StartsWith("["))
 				{
-					foreach (object node in (List<object>)JsonSerializer.Parse(trimmed))
+					foreach (JsonNode node in JsonNode.Parse(trimmed).AsArray())
 						items.Add(FromNode(node, elementType));
 				}
 				else if (trimmed.Length > 0)
@@ -184,28 +185,32 @@ namespace Jalledex
 			}
 
 			if (IsPlainClass(type))
-				return trimmed.Length == 0 ? null : FromNode(JsonSerializer.Parse(trimmed), type);
+				return trimmed.Length == 0 ? null : FromNode(JsonNode.Parse(trimmed), type);
 
 			if (trimmed.Length == 0)
 				return type.IsValueType ? Activator.CreateInstance(type) : null;
 
-			return JsonSerializer.ToScalar(trimmed, type);
+			if (type.IsEnum)
+				return Enum.Parse(type, trimmed, true);
+			if (type == typeof(bool))
+				return trimmed == "1" || string.Equals(trimmed, "true", StringComparison.OrdinalIgnoreCase);
+			return Convert.ChangeType(trimmed, type, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
 		/// A value from a JSON cell: objects fill public fields by name.
 		/// </summary>
-		static object FromNode(object node, Type type)
+		static object FromNode(JsonNode node, Type type)
 		{
 			if (node == null)
 				return type.IsValueType ? Activator.CreateInstance(type) : null;
 
-			Dictionary<string, object> map = node as Dictionary<string, object>;
+			JsonObject map = node as JsonObject;
 			if (map != null)
 			{
 				object obj = Activator.CreateInstance(type, true);
 				Dictionary<string, FieldInfo> fields = GetPublicFields(type);
-				foreach (KeyValuePair<string, object> pair in map)
+				foreach (KeyValuePair<string, JsonNode> pair in map)
 				{
 					FieldInfo field;
 					if (fields.TryGetValue(pair.Key, out field))
@@ -214,19 +219,17 @@ namespace Jalledex
 				return obj;
 			}
 
-			List<object> array = node as List<object>;
+			JsonArray array = node as JsonArray;
 			if (array != null)
 			{
 				Type elementType = GetElementType(type) ?? typeof(object);
 				List<object> items = new List<object>();
-				foreach (object element in array)
+				foreach (JsonNode element in array)
 					items.Add(FromNode(element, elementType));
 				return MakeList(items, type, elementType);
 			}
 
-			if (type == typeof(string))
-				return Convert.ToString(node, CultureInfo.InvariantCulture);
-			return JsonSerializer.ToScalar(node, type);
+			return ParseCell(node.ToString(), type);
 		}
 
 		static object MakeList(List<object> items, Type type, Type elementType)
