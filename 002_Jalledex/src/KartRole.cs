@@ -231,6 +231,8 @@ namespace Jalledex
 			{
 				DestroyObject (headUpDisplay);
 			}
+			// A missile still on its way when the race is left never clears the warning itself.
+			DestroyWarning ();
 		}
 
 		public void GameStart ()

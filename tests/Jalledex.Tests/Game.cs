@@ -76,6 +76,8 @@ namespace Jalledex.Tests
 		{
 			PlayerHost.Reset();
 			ResetStatics();
+			// Every test draws the same random numbers (the AI karts' driving, the items picked up).
+			UnityEngine.Random.InitState(0);
 		}
 
 		// The game's static state as a new process has it: every static field of the game's types

@@ -72,11 +72,20 @@ namespace Jalledex.Tests
 
 		static LevelTemplate Row(int id) { return GameAssetMgr.Instance.levelDB.GetRow<LevelTemplate>(id); }
 
-		// Into a race of that tile, up to the start (the countdown over).
+		// Into a race of that tile, up to the start (the countdown over). The computer karts keep the
+		// items they pick up, so no hit decides the race the tests mean the player to win.
 		static void StartRace(string tile, float steer = 0.5f)
 		{
 			Enter(tile, steer);
 			RunUntil(() => Race != null && Race.startGame, 10);
+			foreach (NpcController npc in UnityEngine.Object.FindObjectsOfType<NpcController>())
+				npc.autoUseItem = false;
+		}
+
+		// To the end of the race and the ranking list the settlement queues.
+		static void RunToTheRanking()
+		{
+			RunUntil(() => Settlement.isFinish && UnityEngine.Object.FindObjectOfType<UIRankingList>() != null, 60);
 		}
 
 		// From the ranking list through the reward, star reward and card flip back to the main menu.
@@ -166,7 +175,7 @@ namespace Jalledex.Tests
 			int hearts = Account.Instance.currency.heart, gold = Account.Instance.currency.gold;
 			StartRace("01-01");
 			Assert.Equal(hearts - 1, Account.Instance.currency.heart);
-			RunUntil(() => Settlement.isFinish, 60);
+			RunToTheRanking();
 			Assert.Equal(1, Race.player.ranking);
 			Assert.True(Settlement.IsVictory());
 			int stars = Settlement.CalculateStarNumber();
@@ -188,7 +197,7 @@ namespace Jalledex.Tests
 			Row(1).rewards = Enumerable.Repeat(new[] { 100003, 100, 1 }, 6).SelectMany(r => r).ToArray();
 			GameAssetMgr.Instance.gameConfig.giftMode = UIBuyGift.GiftMode.PuTong;
 			StartRace("01-01");
-			RunUntil(() => Settlement.isFinish, 60);
+			RunToTheRanking();
 			Tap("RankingList/Next");
 			Game.Run(3);
 			Tap("StarReward/Button_Yes");
@@ -288,7 +297,7 @@ namespace Jalledex.Tests
 			// Rank 3 or better, within 5 s (missed), at least 0 gold (met, but after a miss).
 			Row(1).starsCondition = new[] { 0, 3, 1, 5, 5, 0 };
 			StartRace("01-01");
-			RunUntil(() => Settlement.isFinish, 60);
+			RunToTheRanking();
 			Assert.True(Settlement.IsVictory());
 			Assert.Equal(1, Settlement.CalculateStarNumber());
 			Assert.Equal(1, Account.Instance.level.GetLevelUserInfo(1).star);
@@ -299,7 +308,7 @@ namespace Jalledex.Tests
 			int gold = Account.Instance.currency.gold, wins = Account.Instance.level.GetLevelUserInfo(1).winCount;
 			ReopenMap();
 			StartRace("01-01");
-			RunUntil(() => Settlement.isFinish, 60);
+			RunToTheRanking();
 			Assert.False(Settlement.IsVictory());
 			Assert.Equal(gold, Account.Instance.currency.gold);
 			Assert.Equal(wins, Account.Instance.level.GetLevelUserInfo(1).winCount);
@@ -317,7 +326,7 @@ namespace Jalledex.Tests
 		{
 			ToLevelMap();
 			StartRace("01-01");
-			RunUntil(() => Settlement.isFinish, 60);
+			RunToTheRanking();
 			int gold = Account.Instance.currency.gold, stars = Account.Instance.currency.star;
 			Settlement.Settlement();
 			SettlementManager.Instance.UpdateRankingList();
