@@ -114,7 +114,7 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void The_level_map_pages_chapters_locks_levels_by_stars_and_opens_chests_and_cups()
+		public void TheLevelMapPagesChaptersLocksLevelsByStarsAndOpensChestsAndCups()
 		{
 			ToLevelMap();
 			LevelData levels = Account.Instance.level;
@@ -169,7 +169,7 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void A_level_from_the_map_runs_to_the_card_flip_and_the_result_is_kept()
+		public void ALevelFromTheMapRunsToTheCardFlipAndTheResultIsKept()
 		{
 			ToLevelMap();
 			int hearts = Account.Instance.currency.heart, gold = Account.Instance.currency.gold;
@@ -191,7 +191,7 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void A_flipped_card_is_credited_and_get_all_is_paid_through_the_plugin()
+		public void AFlippedCardIsCreditedAndGetAllIsPaidThroughThePlugin()
 		{
 			ToLevelMap();
 			Row(1).rewards = Enumerable.Repeat(new[] { 100003, 100, 1 }, 6).SelectMany(r => r).ToArray();
@@ -213,7 +213,7 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void An_item_picked_up_on_the_track_is_used_from_the_bag()
+		public void AnItemPickedUpOnTheTrackIsUsedFromTheBag()
 		{
 			ToLevelMap();
 			StartRace("01-01");
@@ -233,7 +233,7 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void A_skill_is_cast_with_a_skill_book_once_it_has_cooled_down()
+		public void ASkillIsCastWithASkillBookOnceItHasCooledDown()
 		{
 			ToLevelMap();
 			Account.Instance.role.GetCurRoleUserInfo().Upgrade(10);
@@ -255,7 +255,7 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void An_elimination_level_puts_out_the_last_kart_until_one_is_left()
+		public void AnEliminationLevelPutsOutTheLastKartUntilOneIsLeft()
 		{
 			ToLevelMap();
 			Row(3).eliminationStartTime = 3;
@@ -279,7 +279,7 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void Laps_are_counted_at_the_line_and_karts_rank_in_finish_order()
+		public void LapsAreCountedAtTheLineAndKartsRankInFinishOrder()
 		{
 			ToLevelMap();
 			StartRace("01-01");
@@ -291,7 +291,7 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void Stars_count_the_conditions_met_in_a_row_and_a_loss_records_nothing()
+		public void StarsCountTheConditionsMetInARowAndALossRecordsNothing()
 		{
 			ToLevelMap();
 			// Rank 3 or better, within 5 s (missed), at least 0 gold (met, but after a miss).
@@ -322,7 +322,7 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void Settlement_grants_gold_and_stars_once()
+		public void SettlementGrantsGoldAndStarsOnce()
 		{
 			ToLevelMap();
 			StartRace("01-01");
@@ -337,7 +337,7 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void Leaving_a_race_asks_and_records_nothing()
+		public void LeavingARaceAsksAndRecordsNothing()
 		{
 			ToLevelMap();
 			int hearts = Account.Instance.currency.heart;
@@ -364,7 +364,7 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void A_story_level_tells_its_story_before_the_countdown()
+		public void AStoryLevelTellsItsStoryBeforeTheCountdown()
 		{
 			ToLevelMap();
 			Account.Instance.level.GetLevelUserInfo(2).isLocked = false;
