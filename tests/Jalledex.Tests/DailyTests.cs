@@ -15,23 +15,6 @@ namespace Jalledex.Tests
 	{
 		static CurrencyData Money { get { return Account.Instance.currency; } }
 
-		static void ToMenu(bool boot = true)
-		{
-			if (boot)
-				Game.Boot();
-			Game.Click("Button_Start");
-			Game.Run(2);
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIMain>());
-			// The main menu opens with a gift offer: declined.
-			UIBuyGift gift = UnityEngine.Object.FindObjectOfType<UIBuyGift>();
-			if (gift != null)
-			{
-				Transform mode = gift.transform.Find("Mode");
-				Game.Click(mode.Cast<Transform>().First(t => t.gameObject.activeSelf).name + "/Button_Back");
-				Game.Run(0.5f);
-			}
-		}
-
 		static void Open(string button)
 		{
 			Game.Click(button);
@@ -90,7 +73,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void SignInPaysTheDayAndKeepsItAcrossARestart()
 		{
-			ToMenu();
+			Game.ToMenu();
 			DailySignedTemplate day1 = GameAssetMgr.Instance.dailySignedDB.GetRow<DailySignedTemplate>(1);
 			Assert.Equal(ItemAdapterManager.CurrencyAdapter + (int)CurrencyType.Gold, day1.itemAdapterType);
 			int gold = Money.gold;
@@ -107,7 +90,7 @@ namespace Jalledex.Tests
 			CloseReward();
 
 			Game.Restart();
-			ToMenu(false);
+			Game.ToMenu(false);
 			Assert.Equal(gold + day1.number, Money.gold);
 			Open("activityIcon/Button_a1");
 			Assert.True(Active("Content/Day1/Signed"));
@@ -117,7 +100,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void SignInIsOnceACalendarDayAndTheCalendarStartsAgainAfterDayFifteen()
 		{
-			ToMenu();
+			Game.ToMenu();
 			Open("activityIcon/Button_a1");
 			Game.Click("ControllPanel/SignIn");
 			Game.Run(1);
@@ -160,7 +143,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void ChallengeStarTiersAreClaimedOnceAndChallengeGoesToTheDaysLevel()
 		{
-			ToMenu();
+			Game.ToMenu();
 			EveryDayChallengeUserData today = Account.Instance.everyDayChallenge.CurrentChallengeUserData;
 			Open("activityIcon/Button_a2");
 			Assert.Equal(7, Regex(Game.UI, "Tab\\(Clone\\)"));
@@ -181,7 +164,7 @@ namespace Jalledex.Tests
 			CloseReward();
 
 			Game.Restart();
-			ToMenu(false);
+			Game.ToMenu(false);
 			Open("activityIcon/Button_a2");
 			Assert.Equal(gold + today.template.GetGold(1), Money.gold);
 			Assert.False(Pressable("Items/Item1/Button_Get"));
@@ -200,7 +183,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void AStarTierIsNotPaidBeforeItsStarsAreWon()
 		{
-			ToMenu();
+			Game.ToMenu();
 			EveryDayChallengeUserData today = Account.Instance.everyDayChallenge.CurrentChallengeUserData;
 			Account.Instance.everyDayChallenge.OnMatchResult(today.template.levelId, -1, true, 1, 0, 0);
 			Open("activityIcon/Button_a2");
@@ -257,7 +240,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void LuckyBoxDrawsOneThenAllThenDealsAgain()
 		{
-			ToMenu();
+			Game.ToMenu();
 			CurrencyTool.AddMoney(CurrencyType.Diamond, 100);
 			Open("System/Button_s2");
 			Assert.Equal(LuckyTemplate.LUCKY_NUM, Regex(Game.UI, "Card\\(Clone\\)"));
@@ -286,7 +269,7 @@ namespace Jalledex.Tests
 
 			var kept = Holdings();
 			Game.Restart();
-			ToMenu(false);
+			Game.ToMenu(false);
 			foreach (var pair in kept.Where(p => p.Key.Item1 == "money"))
 				Assert.Equal(pair.Value, Held(pair.Key.Item1, pair.Key.Item2));
 		}
@@ -294,7 +277,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void LuckyBoxWithTooFewDiamondsOpensTheShopAndDrawsNothing()
 		{
-			ToMenu();
+			Game.ToMenu();
 			CurrencyTool.AddMoney(CurrencyType.Diamond, LuckyTemplate.PAY_ALL_MONEY - 1);
 			Open("System/Button_s2");
 			Game.Click("Button_All");
@@ -309,7 +292,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void RouletteSpinsOnceADayStopsOnTheDrawnSlotAndPaysIt()
 		{
-			ToMenu();
+			Game.ToMenu();
 			LunpanData wheel = Account.Instance.lunpan;
 			// A draw of the last entry of the list: the last slot.
 			int seed = Enumerable.Range(0, 1000).First(s => { UnityEngine.Random.InitState(s); return UnityEngine.Random.Range(0, wheel.AllIndexList.Count) == wheel.AllIndexList.Count - 1; });
@@ -330,7 +313,7 @@ namespace Jalledex.Tests
 			CloseReward();
 
 			Game.Restart();
-			ToMenu(false);
+			Game.ToMenu(false);
 			Assert.Equal(held + prize.count, Held(prize.kind, prize.id));
 			Open("Menu/Button_m4");
 			Assert.Contains("Times \"0\"", Game.UI);
@@ -347,7 +330,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void TasksCountTheGamesEventsAndPayOnce()
 		{
-			ToMenu();
+			Game.ToMenu();
 			// A level won and 100 diamonds spent, through the game's own code.
 			LevelTemplate level = GameAssetMgr.Instance.levelDB.GetRow<LevelTemplate>(GameAssetMgr.Instance.levelDB.GetKey(1));
 			Account.Instance.level.OnMatchResult(level.templateId, -1, true, 1, 0, 0);
@@ -372,7 +355,7 @@ namespace Jalledex.Tests
 			CloseReward();
 
 			Game.Restart();
-			ToMenu(false);
+			Game.ToMenu(false);
 			Assert.Equal(gold + 3200, Money.gold);
 			Open("Menu/Button_m3");
 			Game.Click("Toggle_Reward");
@@ -385,7 +368,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void AnUnfinishedTaskPaysNothing()
 		{
-			ToMenu();
+			Game.ToMenu();
 			Open("Menu/Button_m3");
 			int gold = Money.gold;
 			Assert.False(Pressable(FirstDailyTask + "/Button_Get"));
@@ -400,7 +383,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void AnActivityBoughtOnceIsNoLongerOffered()
 		{
-			ToMenu();
+			Game.ToMenu();
 			WonderfulActivityData activities = Account.Instance.wonderful;
 			ActivityTemplate first = activities.AllTemplateList[0];
 			Assert.False(first.canBuyRepeatedly);
@@ -417,7 +400,7 @@ namespace Jalledex.Tests
 			Assert.Contains("Text_Price2 \"" + activities.AllTemplateList[1].price + "\"", Game.UI);
 
 			Game.Restart();
-			ToMenu(false);
+			Game.ToMenu(false);
 			activities = Account.Instance.wonderful;
 			Open("System/Button_s1");
 			Assert.Equal(activities.AllTemplateList.Count - 1, Regex(Game.UI, "Offer\\(Clone\\)"));

@@ -54,6 +54,27 @@ namespace Jalledex.Tests
 			PlayerHost.Run(seconds);
 		}
 
+		/// <summary>From the title (after a boot unless asked otherwise) to the main menu, the gift offers it opens declined.</summary>
+		public static void ToMenu(bool boot = true)
+		{
+			if (boot)
+				Boot();
+			Click("Button_Start");
+			Run(2);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIMain>());
+			DeclineGifts();
+		}
+
+		/// <summary>Declines the gift offers that are up: the menu, the map and a race open them by themselves.</summary>
+		public static void DeclineGifts()
+		{
+			while (UnityEngine.Object.FindObjectOfType<UIBuyGift>() != null)
+			{
+				Click("Mode/" + UIBuyGift.mode + "/Button_Back");
+				Run(0.5f);
+			}
+		}
+
 		/// <summary>Taps the active object with that name or path; fails the test when the tap does not land.</summary>
 		public static void Click(string nameOrPath)
 		{

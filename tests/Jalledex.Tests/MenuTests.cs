@@ -7,24 +7,6 @@ namespace Jalledex.Tests
 {
 	public class MenuTests
 	{
-		/// <summary>A new player (tutorial done) taps Start and closes the welcome gift.</summary>
-		internal static void OpenMenu()
-		{
-			Game.Boot();
-			Game.Click("Button_Start");
-			Game.Run(1f);
-			CloseGift();
-		}
-
-		/// <summary>Closes the gift offer on top, if one is up.</summary>
-		internal static void CloseGift()
-		{
-			if (PlayerHost.Find("UIStack/BuyGift") == null)
-				return;
-			Game.Click("Mode/" + UIBuyGift.mode + "/Button_Back");
-			Game.Run(0.5f);
-		}
-
 		internal static string Text(string path)
 		{
 			return PlayerHost.Find(path).GetComponent<Text>().text;
@@ -73,7 +55,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void MainMenuShowsTheAccountAndEveryButtonOpensItsScreen()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			Assert.Equal("0", Text("Text_Gold"));
 			Assert.Equal("10/10", Text("Text_Heart"));
 			Assert.Equal("", Text("Text_HeartTime"));
@@ -103,7 +85,7 @@ namespace Jalledex.Tests
 				Game.Click(button);
 				Game.Run(1f);
 				Assert.True(IsOpen(panel), button + " did not open " + panel + ":\n" + Game.UI);
-				CloseGift();
+				Game.DeclineGifts();
 				if (panel != "BuyGift")
 					Escape();
 				Assert.False(IsOpen(panel), panel + " did not close:\n" + Game.UI);
@@ -119,13 +101,13 @@ namespace Jalledex.Tests
 		[Fact]
 		public void GarageBuysUpgradesTradesChipsAndEquipsAddOnsAndKeepsThem()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			CurrencyTool.AddMoney(CurrencyType.Gold, 20000);
 			CurrencyTool.AddMoney(CurrencyType.Diamond, 600);
 			Account.Instance.car.GetCarUserInfo(7000).chipCount = 50;
 			Game.Click("Menu/Button_m1");
 			Game.Run(1f);
-			CloseGift();
+			Game.DeclineGifts();
 
 			Browse("Comet");
 			Game.Click("Button_Buy_Car");
@@ -174,10 +156,10 @@ namespace Jalledex.Tests
 		[Fact]
 		public void GarageWithTooLittleMoneyOffersAGiftAndSaysWhy()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			Game.Click("Menu/Button_m1");
 			Game.Run(1f);
-			CloseGift();
+			Game.DeclineGifts();
 			Browse("Comet");
 
 			Game.Click("Button_Buy_Car");
@@ -194,11 +176,11 @@ namespace Jalledex.Tests
 		[Fact]
 		public void DriversBuyUpgradeAndTheLastOwnedOneViewedDrivesOn()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			CurrencyTool.AddMoney(CurrencyType.Gold, 10000);
 			Game.Click("Menu/Button_m2");
 			Game.Run(1f);
-			CloseGift();
+			Game.DeclineGifts();
 
 			Browse("Bomber");
 			Game.Click("Button_Buy_Car");
@@ -222,14 +204,14 @@ namespace Jalledex.Tests
 		[Fact]
 		public void AnUpgradeWithoutTheMoneyOpensTheShopAndChangesNothing()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			Game.Click("Menu/Button_m2");
 			Game.Run(1f);
-			CloseGift();
+			Game.DeclineGifts();
 
 			Game.Click("Button_Upgrade_Car");
 			Game.Run(1f);
-			CloseGift();
+			Game.DeclineGifts();
 			Assert.True(IsOpen("Shop"));
 			Assert.Contains("Toggle_Gold [on]", Game.UI);
 			Assert.Equal(0, Account.Instance.role.GetCurRoleUserInfo().level);
@@ -238,7 +220,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void TheModelOpensThePlayerInfoAndHelpCallsThePhone()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			UIMain.onModelClicked();
 			Game.Run(0.5f);
 			Assert.StartsWith("0/", Text("PlayerInfo/Text_Star"));

@@ -18,33 +18,18 @@ namespace Jalledex.Tests
 		// From the title to the main menu (a gift offer declined), then the level map.
 		static void ToLevelMap()
 		{
-			Game.Boot();
-			Game.Click("Button_Start");
-			Game.Run(2);
-			DeclineGift();
+			Game.ToMenu();
 			UILevel.Open();
 			Game.Run(1);
-			DeclineGift();
+			Game.DeclineGifts();
 		}
 
 		// A tap after the gift offers that came up are declined.
 		static void Tap(string path)
 		{
-			DeclineGift();
+			Game.DeclineGifts();
 			Game.Click(path);
 			Game.Run(0.5f);
-		}
-
-		// The gift offer the main menu and the level map open with.
-		static void DeclineGift()
-		{
-			UIBuyGift gift = UnityEngine.Object.FindObjectOfType<UIBuyGift>();
-			while (gift != null)
-			{
-				Game.Click(gift.transform.Find("Mode").Cast<Transform>().First(t => t.gameObject.activeSelf).name + "/Button_Back");
-				Game.Run(0.5f);
-				gift = UnityEngine.Object.FindObjectOfType<UIBuyGift>();
-			}
 		}
 
 		// Taps the level tile named like "01-02" on the map, then Yes on its confirm panel.
@@ -63,7 +48,7 @@ namespace Jalledex.Tests
 		{
 			for (float t = 0; t < seconds && !done(); t += 0.5f)
 			{
-				DeclineGift();
+				Game.DeclineGifts();
 				Game.Run(0.5f);
 			}
 			Assert.True(done(), "not reached in " + seconds + " s; karts: " + (Race == null || Race.kartRoleList == null ? "" : string.Join(" | ", Race.kartRoleList.Select(k => k.name + " d=" + k.racingDistance.ToString("0") + " lap=" + k.turnNumber + " p=" + k.transform.position + " v=" + k.carController.CurrentSpeed.ToString("0") + " " + k.deathType)))
@@ -110,7 +95,7 @@ namespace Jalledex.Tests
 			UIPanelManager.Instance.Clear();
 			UILevel.Open();
 			Game.Run(1);
-			DeclineGift();
+			Game.DeclineGifts();
 		}
 
 		[Fact]
@@ -164,7 +149,7 @@ namespace Jalledex.Tests
 			{
 				Tap(gift);
 				Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIBuyGift>());
-				DeclineGift();
+				Game.DeclineGifts();
 			}
 		}
 
@@ -241,7 +226,7 @@ namespace Jalledex.Tests
 			StartRace("01-01");
 			Tap("SkillItem");
 			Assert.False(Race.player.skill.isExecuting);
-			DeclineGift();
+			Game.DeclineGifts();
 			Assert.Equal(1, Account.Instance.item.FindUserItem(6).number);
 			RunUntil(() => Race.player.skill.isCooldown, 15);
 			int shield = Race.player.shieldStatus;

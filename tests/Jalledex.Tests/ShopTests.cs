@@ -30,7 +30,7 @@ namespace Jalledex.Tests
 		{
 			Game.Click(button);
 			Game.Run(1f);
-			CloseGift();
+			Game.DeclineGifts();
 		}
 
 		static AccoutPlugin.Result Paid()
@@ -41,7 +41,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void ItemShopSellsAtThePriceEquipsIntoTheSlotsAndKeepsBoth()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			CurrencyTool.AddMoney(CurrencyType.Gold, 1000);
 			OpenShop("System/Button_s3");
 
@@ -71,7 +71,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void AnItemWithoutTheMoneyOpensTheCurrencyShop()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			OpenShop("System/Button_s3");
 			OpenShop("PreviewGroup/Button_Buy");
 			Assert.True(IsOpen("Shop"));
@@ -82,7 +82,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void CurrencyShopExchangesInGameMoneyAndKeepsIt()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			CurrencyTool.AddMoney(CurrencyType.Diamond, 10);
 			OpenShop("Button_Shop");
 
@@ -110,7 +110,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void RealMoneyGoesToThePluginWhichAnswersUnpaidUnlessTheTestPays()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			OpenShop("Button_Shop");
 
 			Game.Click("Page_Diamond/Scroll View/Viewport/Content/Item(Clone)");
@@ -132,7 +132,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void AGiftListsItsContentsPaysThroughThePluginAndTellsTheCaller()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			Money.leftTimeGiftSeconds = 100;
 			Game.Run(0.5f);
 			Game.Click("Button_Gift1");
@@ -169,12 +169,12 @@ namespace Jalledex.Tests
 		[Fact]
 		public void AGiftKeyShowsItsOfferUntilBoughtUpToTheLimit()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			bool? told = null;
 			Assert.True(SwitchDefine.ShowGift("3", bought => told = bought));
 			Game.Run(0.5f);
 			Assert.Contains("Text_Number \"Lightspeed x1\"", Game.UI);
-			CloseGift();
+			Game.DeclineGifts();
 			Assert.False(told);
 
 			Account.Instance.shop.GetShopUserInfo(14).buyCount = 1;
@@ -184,7 +184,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void AGiftCodeIsSentOnlyWhenTypedAndAnAnsweredRewardIsCredited()
 		{
-			OpenMenu();
+			Game.ToMenu();
 			UICDKey.Open();
 			Game.Run(0.5f);
 			Game.Click("CDKey/Button");
