@@ -44,15 +44,23 @@ namespace Player
 					PlayerHost.Run(float.Parse(arg, CultureInfo.InvariantCulture));
 					break;
 				case "click":
-					if (!PlayerHost.Click(arg))
+					int space = arg.LastIndexOf(' '), count;
+					if (space < 0 || !int.TryParse(arg.Substring(space + 1), out count))
+					{
+						space = arg.Length;
+						count = 1;
+					}
+					if (!PlayerHost.Click(arg.Substring(0, space), count))
 						Console.WriteLine("nothing clicked: " + arg);
 					break;
+				case "tap":
+					if (PlayerHost.PointAt(arg))
+						PressAndRelease(KeyCode.Mouse0);
+					else
+						Console.WriteLine("nothing to tap: " + arg);
+					break;
 				case "key":
-					KeyCode key = Enum.Parse<KeyCode>(arg, true);
-					PlayerHost.PressKey(key);
-					PlayerHost.Step(PlayerHost.FrameTime);
-					PlayerHost.ReleaseKey(key);
-					PlayerHost.Step(PlayerHost.FrameTime);
+					PressAndRelease(Enum.Parse<KeyCode>(arg, true));
 					break;
 				case "steer":
 					PlayerHost.SetAxis("Horizontal", float.Parse(arg, CultureInfo.InvariantCulture));
@@ -64,9 +72,17 @@ namespace Player
 					Console.Write(PlayerHost.DescribeUI());
 					break;
 				default:
-					Console.WriteLine("unknown command: " + command + " (wait S, click NAME, key K, steer X, swipe up|down|left|right, show, quit)");
+					Console.WriteLine("unknown command: " + command + " (wait S, click NAME [N], tap NAME, key K, steer X, swipe up|down|left|right, show, quit)");
 					break;
 			}
+		}
+
+		static void PressAndRelease(KeyCode key)
+		{
+			PlayerHost.PressKey(key);
+			PlayerHost.Step(PlayerHost.FrameTime);
+			PlayerHost.ReleaseKey(key);
+			PlayerHost.Step(PlayerHost.FrameTime);
 		}
 
 		static Vector2 SwipeDirection(string name)

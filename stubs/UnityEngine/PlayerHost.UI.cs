@@ -27,6 +27,31 @@ namespace UnityEngine
 			return false;
 		}
 
+		/// <summary>
+		/// Taps the n-th (from 1) active object with that name or path, counted in DescribeUI's
+		/// order; false when there are fewer or the tap is blocked.
+		/// </summary>
+		public static bool Click(string nameOrPath, int n)
+		{
+			var matches = new HashSet<GameObject>(FindAll(nameOrPath));
+			var shown = new List<GameObject>();
+			VisitShown((t, depth) => { if (matches.Contains(t.gameObject)) shown.Add(t.gameObject); });
+			return n >= 1 && n <= shown.Count && Tap(shown[n - 1]);
+		}
+
+		/// <summary>
+		/// Places the mouse at the screen point where the main camera sees the named world object;
+		/// false when there is no such object or no main camera.
+		/// </summary>
+		public static bool PointAt(string nameOrPath)
+		{
+			var go = Find(nameOrPath);
+			var cam = Camera.main;
+			if (go == null || cam == null) return false;
+			Input.s_MousePosition = cam.WorldToScreenPoint(go.transform.position);
+			return true;
+		}
+
 		private static bool Tap(GameObject go)
 		{
 			if (go == null || !go.activeInHierarchy) return false;
@@ -141,6 +166,14 @@ namespace UnityEngine
 		/// </summary>
 		public static string DescribeUI()
 		{
+			var sb = new StringBuilder();
+			VisitShown((t, depth) => DescribeObject(t, depth, sb));
+			return sb.ToString();
+		}
+
+		/// <summary>Every object DescribeUI prints, in its order, with its depth.</summary>
+		private static void VisitShown(System.Action<Transform, int> visit)
+		{
 			var roots = new List<Canvas>();
 			foreach (var canvas in Object.FindObjectsOfType<Canvas>())
 			{
@@ -154,14 +187,18 @@ namespace UnityEngine
 				while (i > 0 && sorted[i - 1].sortingOrder > c.sortingOrder) i--;
 				sorted.Insert(i, c);
 			}
-			var sb = new StringBuilder();
-			foreach (var canvas in sorted) DescribeObject(canvas.transform, 0, sb);
-			return sb.ToString();
+			foreach (var canvas in sorted) VisitShown(canvas.transform, 0, visit);
+		}
+
+		private static void VisitShown(Transform t, int depth, System.Action<Transform, int> visit)
+		{
+			if (!t.gameObject.activeInHierarchy || Canvas.UnderDisabledCanvas(t)) return;
+			visit(t, depth);
+			for (int i = 0; i < t.childCount; i++) VisitShown(t.GetChild(i), depth + 1, visit);
 		}
 
 		private static void DescribeObject(Transform t, int depth, StringBuilder sb)
 		{
-			if (!t.gameObject.activeInHierarchy || Canvas.UnderDisabledCanvas(t)) return;
 			sb.Append(' ', depth * 2).Append(t.gameObject.name);
 			foreach (var component in t.GetComponents<Component>())
 			{
@@ -182,7 +219,6 @@ namespace UnityEngine
 				}
 			}
 			sb.Append('\n');
-			for (int i = 0; i < t.childCount; i++) DescribeObject(t.GetChild(i), depth + 1, sb);
 		}
 
 		/// <summary>Forgets the UI's static state (event systems, raycasters, dirty graphics); part of Reset.</summary>

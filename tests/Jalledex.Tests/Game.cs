@@ -81,6 +81,12 @@ namespace Jalledex.Tests
 			Assert.True(PlayerHost.Click(nameOrPath), "the click on " + nameOrPath + " did not land; UI:\n" + UI);
 		}
 
+		/// <summary>Taps the n-th active object with that name or path, in the order the UI tree shows them.</summary>
+		public static void Click(string nameOrPath, int n)
+		{
+			Assert.True(PlayerHost.Click(nameOrPath, n), "the click on " + nameOrPath + " " + n + " did not land; UI:\n" + UI);
+		}
+
 		static void Start()
 		{
 			Player.Scenes.Register();

@@ -24,20 +24,18 @@ namespace Jalledex.Tests
 			Game.DeclineGifts();
 		}
 
-		// A tap after the gift offers that came up are declined.
-		static void Tap(string path)
+		// A tap (on the n-th of that name) after the gift offers that came up are declined.
+		static void Tap(string path, int n = 1)
 		{
 			Game.DeclineGifts();
-			Game.Click(path);
+			Game.Click(path, n);
 			Game.Run(0.5f);
 		}
 
-		// Taps the level tile named like "01-02" on the map, then Yes on its confirm panel.
-		static void Enter(string tile, float steer = 0.5f)
+		// Taps the n-th level tile on the map (1: 01-01, 2: 01-02, 5: 02-01), then Yes on its confirm panel.
+		static void Enter(int tile, float steer = 0.5f)
 		{
-			Text name = UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Text_Name" && t.text == tile);
-			name.transform.parent.name = "Tile_" + tile;
-			Game.Click("Tile_" + tile);
+			Game.Click("Level(Clone)", tile);
 			Game.Run(0.5f);
 			PlayerHost.SetAxis("Horizontal", steer);
 			Game.Click("LevelConfirm/Button_Yes");
@@ -59,7 +57,7 @@ namespace Jalledex.Tests
 
 		// Into a race of that tile, up to the start (the countdown over). The computer karts keep the
 		// items they pick up, so no hit decides the race the tests mean the player to win.
-		static void StartRace(string tile, float steer = 0.5f)
+		static void StartRace(int tile, float steer = 0.5f)
 		{
 			Enter(tile, steer);
 			RunUntil(() => Race != null && Race.startGame, 10);
@@ -104,8 +102,7 @@ namespace Jalledex.Tests
 			ToLevelMap();
 			LevelData levels = Account.Instance.level;
 			Assert.True(Shown(Tile("01-02"), "LockGroup"));
-			Tile("01-02").name = "Locked";
-			Tap("Locked");
+			Tap("Level(Clone)", 2);
 			Assert.Null(UnityEngine.Object.FindObjectOfType<UILevelConfirm>());
 
 			PageArrowControl arrows = UnityEngine.Object.FindObjectOfType<PageArrowControl>();
@@ -133,8 +130,7 @@ namespace Jalledex.Tests
 			Assert.NotNull(PlayerHost.Find("Image_Reward_Open"));
 
 			// A cup level races its current round as part of the cup.
-			Tile("01-04").name = "Cup";
-			Tap("Cup");
+			Tap("Level(Clone)", 4);
 			Assert.Equal("Spring Cup", PlayerHost.Find("LevelCup/Text_Title").GetComponent<Text>().text);
 			PlayerHost.SetAxis("Horizontal", 0.5f);
 			Tap("LevelCup/Button_Yes");
@@ -158,7 +154,7 @@ namespace Jalledex.Tests
 		{
 			ToLevelMap();
 			int hearts = Account.Instance.currency.heart, gold = Account.Instance.currency.gold;
-			StartRace("01-01");
+			StartRace(1);
 			Assert.Equal(hearts - 1, Account.Instance.currency.heart);
 			RunToTheRanking();
 			Assert.Equal(1, Race.player.ranking);
@@ -181,7 +177,7 @@ namespace Jalledex.Tests
 			ToLevelMap();
 			Row(1).rewards = Enumerable.Repeat(new[] { 100003, 100, 1 }, 6).SelectMany(r => r).ToArray();
 			GameAssetMgr.Instance.gameConfig.giftMode = UIBuyGift.GiftMode.PuTong;
-			StartRace("01-01");
+			StartRace(1);
 			RunToTheRanking();
 			Tap("RankingList/Next");
 			Game.Run(3);
@@ -201,7 +197,7 @@ namespace Jalledex.Tests
 		public void AnItemPickedUpOnTheTrackIsUsedFromTheBag()
 		{
 			ToLevelMap();
-			StartRace("01-01");
+			StartRace(1);
 			RunUntil(() => Race.player.obtainedItem != null && Race.player.obtainedItem.type != ItemType.Random, 20);
 			ItemType type = Race.player.obtainedItem.type;
 			Game.Click("BagItems/ObtainedItem");
@@ -223,7 +219,7 @@ namespace Jalledex.Tests
 			ToLevelMap();
 			Account.Instance.role.GetCurRoleUserInfo().Upgrade(10);
 			Account.Instance.item.AddItem(ItemType.SkillBook, 1);
-			StartRace("01-01");
+			StartRace(1);
 			Tap("SkillItem");
 			Assert.False(Race.player.skill.isExecuting);
 			Game.DeclineGifts();
@@ -247,7 +243,7 @@ namespace Jalledex.Tests
 			Row(3).eliminationIntervalTime = 2;
 			Account.Instance.level.GetLevelUserInfo(3).isLocked = false;
 			ReopenMap();
-			StartRace("01-03");
+			StartRace(3);
 			Assert.False(PlayerHost.Find("Finish") != null, "no finish line in an elimination race");
 			var order = new System.Collections.Generic.List<KartRole>();
 			RunUntil(() =>
@@ -267,7 +263,7 @@ namespace Jalledex.Tests
 		public void LapsAreCountedAtTheLineAndKartsRankInFinishOrder()
 		{
 			ToLevelMap();
-			StartRace("01-01");
+			StartRace(1);
 			RunUntil(() => Race.kartRoleList.All(k => k.completed), 90);
 			KartRole[] ranked = Race.kartRoleList.OrderBy(k => k.ranking).ToArray();
 			Assert.All(ranked, k => Assert.Equal(Row(1).turnNumber, k.turnNumber));
@@ -281,7 +277,7 @@ namespace Jalledex.Tests
 			ToLevelMap();
 			// Rank 3 or better, within 5 s (missed), at least 0 gold (met, but after a miss).
 			Row(1).starsCondition = new[] { 0, 3, 1, 5, 5, 0 };
-			StartRace("01-01");
+			StartRace(1);
 			RunToTheRanking();
 			Assert.True(Settlement.IsVictory());
 			Assert.Equal(1, Settlement.CalculateStarNumber());
@@ -292,7 +288,7 @@ namespace Jalledex.Tests
 			Row(1).starsCondition = new[] { 0, 0, 1, 500, 5, 0 };
 			int gold = Account.Instance.currency.gold, wins = Account.Instance.level.GetLevelUserInfo(1).winCount;
 			ReopenMap();
-			StartRace("01-01");
+			StartRace(1);
 			RunToTheRanking();
 			Assert.False(Settlement.IsVictory());
 			Assert.Equal(gold, Account.Instance.currency.gold);
@@ -310,7 +306,7 @@ namespace Jalledex.Tests
 		public void SettlementGrantsGoldAndStarsOnce()
 		{
 			ToLevelMap();
-			StartRace("01-01");
+			StartRace(1);
 			RunToTheRanking();
 			int gold = Account.Instance.currency.gold, stars = Account.Instance.currency.star;
 			Settlement.Settlement();
@@ -326,7 +322,7 @@ namespace Jalledex.Tests
 		{
 			ToLevelMap();
 			int hearts = Account.Instance.currency.heart;
-			StartRace("01-01");
+			StartRace(1);
 			int gold = Account.Instance.currency.gold;
 			PlayerHost.PressKey(KeyCode.Escape);
 			Game.Run(0.1f);
@@ -354,7 +350,7 @@ namespace Jalledex.Tests
 			ToLevelMap();
 			Account.Instance.level.GetLevelUserInfo(2).isLocked = false;
 			ReopenMap();
-			Enter("01-02");
+			Enter(2);
 			Game.Run(6);
 			Assert.False(Race.startGame);
 			Assert.Equal("Who blocks the road?", PlayerHost.Find("DialogueDown/Text").GetComponent<Text>().text);

@@ -16,16 +16,6 @@ namespace Jalledex.Tests
 			get { return Account.Instance.currency; }
 		}
 
-		// A tap on the n-th of the rows a list clones under one name.
-		static void ClickRow(string content, int index)
-		{
-			GameObject row = PlayerHost.Find(content).transform.GetChild(index).gameObject;
-			PointerEventData tap = new PointerEventData(EventSystem.current);
-			ExecuteEvents.Execute(row, tap, ExecuteEvents.pointerDownHandler);
-			ExecuteEvents.Execute(row, tap, ExecuteEvents.pointerClickHandler);
-			Game.Run(0.2f);
-		}
-
 		static void OpenShop(string button)
 		{
 			Game.Click(button);
@@ -50,13 +40,15 @@ namespace Jalledex.Tests
 			Assert.Equal(1, Account.Instance.item.FindUserItem(1).number);
 			Assert.Equal("1", Text(Rows + "/Item(Clone)/Text_Number"));
 
-			ClickRow(Rows, 1);
+			Game.Click(Rows + "/Item(Clone)", 2);
+			Game.Run(0.2f);
 			Game.Click("PreviewGroup/Button_Equip");
 			Game.Run(0.2f);
 			Assert.Equal(new List<int> { 2, 1, 4 }, Account.Instance.item.useItems);
 			Assert.Equal(4, PlayerHost.Find("EquipGroup/Items").transform.childCount);
 
-			ClickRow(Rows, 0);
+			Game.Click(Rows + "/Item(Clone)", 1);
+			Game.Run(0.2f);
 			Game.Click("PreviewGroup/Button_Equip");
 			Game.Run(0.5f);
 			Assert.Contains("This item cannot be equipped here.", Game.UI);
