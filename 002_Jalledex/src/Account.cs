@@ -149,7 +149,7 @@ namespace Jalledex
 
 		public static void Save()
 		{
-			if (Instance == null)
+			if (instance == null)
 				return;
 
 			string json = JsonSerializer.Serialize(Instance);
@@ -180,7 +180,7 @@ namespace Jalledex
 		{
 			try
 			{
-				if (Instance == null)
+				if (instance == null)
 					return;
 
 				instance.currency.OnSaveGame();

@@ -392,11 +392,11 @@ namespace Jalledex
                 leftAddHeartSeconds -= deltaTime;
                 if (leftAddHeartSeconds <= 0)
                 {
-                    leftAddHeartSeconds = DefaultAddHeartInterval;
                     if (heart < MaxHeartCount)
                     {
                         heart += 1;
                     }
+                    leftAddHeartSeconds = DefaultAddHeartInterval;
                 }
                 return true;
             }, TimerUpdateMode.GameSpeed)

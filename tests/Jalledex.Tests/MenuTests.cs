@@ -99,6 +99,20 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
+		public void TheHeartThatFillsUpToTenLeavesNoCountdown()
+		{
+			Game.ToMenu();
+			CurrencyTool.ConsumeMoney(CurrencyType.Heart, 1);
+			Game.Run(1.1f);
+			Assert.StartsWith("09:5", Text("Text_HeartTime"));
+			// One frame of ten minutes' real time: the refill timer adds the heart in it.
+			PlayerHost.Step(CurrencyData.DefaultAddHeartInterval);
+			Game.Run(1.1f);
+			Assert.Equal("10/10", Text("Text_Heart"));
+			Assert.Equal("", Text("Text_HeartTime"));
+		}
+
+		[Fact]
 		public void GarageBuysUpgradesTradesChipsAndEquipsAddOnsAndKeepsThem()
 		{
 			Game.ToMenu();
@@ -112,6 +126,7 @@ namespace Jalledex.Tests
 			Browse("Comet");
 			Game.Click("Button_Buy_Car");
 			Game.Run(0.5f);
+			Game.Click("Toggle_Prop");
 			for (int level = 1; level <= 10; level++)
 			{
 				Game.Click("Button_Upgrade_Car");
@@ -126,6 +141,7 @@ namespace Jalledex.Tests
 			Game.Click("Button_Chip");
 			Browse("Road Guard");
 			Game.Click("Button_Buy_Car");
+			Game.Click("Toggle_Item");
 			Game.Click("ItemGroup/Scroll View/Viewport/Content/2/Buy/Button_Buy");
 			Game.Run(0.5f);
 			Assert.Equal(50, Money.diamond);

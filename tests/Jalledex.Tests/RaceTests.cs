@@ -236,6 +236,23 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
+		public void ASkillCastWhileAHitHoldsTheKartComesAliveWithIt()
+		{
+			ToLevelMap();
+			Account.Instance.role.GetCurRoleUserInfo().Upgrade(10);
+			Account.Instance.item.AddItem(ItemType.SkillBook, 1);
+			StartRace(1);
+			Game.DeclineGifts();
+			RunUntil(() => Race.player.skill.isCooldown, 15);
+			Race.player.carController.Enable = false;
+			Game.Click("SkillItem");
+			Assert.Empty(PlayerHost.Exceptions);
+			Race.player.carController.Enable = true;
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<VertigoTrigger>());
+			RunUntil(() => !Race.player.skill.isExecuting, 10);
+		}
+
+		[Fact]
 		public void AnEliminationLevelPutsOutTheLastKartUntilOneIsLeft()
 		{
 			ToLevelMap();

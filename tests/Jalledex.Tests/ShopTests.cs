@@ -78,6 +78,8 @@ namespace Jalledex.Tests
 			CurrencyTool.AddMoney(CurrencyType.Diamond, 10);
 			OpenShop("Button_Shop");
 
+			Game.Click("Toggle_Gold");
+			Assert.DoesNotContain("Page_Diamond", Game.UI);
 			Game.Click("Page_Gold/Scroll View/Viewport/Content/Item(Clone)");
 			Game.Run(0.5f);
 			Assert.Contains("You got 1000 Gold!", Game.UI);

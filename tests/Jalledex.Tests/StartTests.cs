@@ -25,6 +25,21 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
+		public void AQuitDuringTheFirstSplashLeavesANewAccountWholeAtTheNextStart()
+		{
+			Game.Boot();
+			File.Delete(Path.Combine(Game.Folder, "sav.data"));
+			Game.ResetAll();
+			PlayerHost.LoadFirstScene(Player.Scenes.First);
+			PlayerHost.Step(PlayerHost.FrameTime);
+
+			Game.Restart();
+			Assert.Equal(10, Account.Instance.currency.heart);
+			Assert.Single(Account.Instance.car.carInfos);
+			Assert.Single(Account.Instance.role.roleInfos);
+		}
+
+		[Fact]
 		public void SettingsChangeTheGameAndSurviveAQuitAndANewStart()
 		{
 			Game.Boot();

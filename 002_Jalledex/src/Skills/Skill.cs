@@ -135,7 +135,7 @@ namespace Jalledex.Skills
 			GameObject roundObject = GameObject.Instantiate (prefab, Vector3.zero, Quaternion.identity) as GameObject;
 			roundObject.transform.SetParent (kartRole.carController.Motor.PhysicsGameObject.transform, false);
 
-			VertigoTrigger bombTrigger = roundObject.GetComponentInChildren<VertigoTrigger> ();
+			VertigoTrigger bombTrigger = roundObject.GetComponentInChildren<VertigoTrigger> (true);
 			bombTrigger.triggerNotify = VertigoTrigger.HitFlyTrigger;
 			bombTrigger.hpModify = skillUserInfo.hpModify;
 			bombTrigger.sourceRole = this.kartRole;
