@@ -10,34 +10,6 @@ namespace UnityEngine
 		[SerializeField] Keyframe[] m_Curve;
 
 		public AnimationCurve() { m_Curve = new Keyframe[0]; }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		public Keyframe[] keys
-		{
-			get { return (Keyframe[])(m_Curve ?? new Keyframe[0]).Clone(); }
-			set
-			{
-				Keyframe[] k = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-				Array.Sort(k, (a, b) => a.time.CompareTo(b.time));
-				m_Curve = k;
-			}
-		}
-
-		public int length { get { return m_Curve == null ? 0 : m_Curve.Length; } }
-		public Keyframe this[int index] { get { return m_Curve[index]; } }
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-		public int AddKey(Keyframe key)
-		{
-			Keyframe[] k = keys;
-			for (int i = 0; i < k.Length; i++) if (k[i].time == key.time) return -1;
-			Keyframe[] n = new Keyframe[k.Length + 1];
-			Array.Copy(k, n, k.Length);
-			n[k.Length] = key;
-			keys = n;
-			for (int i = 0; i < m_Curve.Length; i++) if (m_Curve[i].time == key.time) return i;
-			return -1;
-		}
 
 		public float Evaluate(float time)
 		{
@@ -58,16 +30,6 @@ namespace UnityEngine
 			float h01 = -2f * t3 + 3f * t2;
 			float h11 = t3 - t2;
 			return h00 * a.value + h10 * dt * a.outTangent + h01 * b.value + h11 * dt * b.inTangent;
-		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

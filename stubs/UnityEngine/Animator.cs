@@ -1,5 +1,5 @@
 // Engine stand-in: UnityEngine.Animator. It plays no clips; it keeps its parameters (floats, ints,
-// bools, triggers, by name hash) and the state each layer was last told to play.
+// bools, triggers, by name hash).
 using System.Collections.Generic;
 using System.Text;
 
@@ -9,11 +9,7 @@ namespace UnityEngine
 	{
 		readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
 		readonly Dictionary<int, float> m_FloatVelocities = new Dictionary<int, float>();
-		readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
 		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
-		readonly Dictionary<int, string> m_States = new Dictionary<int, string>();
-
-		public float speed { get; set; } = 1f;
 
 		/// <summary>CRC-32 of the UTF-8 name, as Unity hashes state and parameter names.</summary>
 		public static int StringToHash(string name)
@@ -41,28 +37,12 @@ namespace UnityEngine
 		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
 		public float GetFloat(int id) { float v; return m_Floats.TryGetValue(id, out v) ? v : 0f; }
 
-		public void SetInteger(string name, int value) { m_Ints[StringToHash(name)] = value; }
-		public int GetInteger(string name) { int v; return m_Ints.TryGetValue(StringToHash(name), out v) ? v : 0; }
-
 		public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }
-		public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(StringToHash(name), out v) && v; }
 
 		/// <summary>A trigger is a bool that stays set until reset (no controller here consumes it).</summary>
 		public void SetTrigger(string name) { m_Bools[StringToHash(name)] = true; }
-		public void ResetTrigger(string name) { m_Bools[StringToHash(name)] = false; }
 
-		public void Play(string stateName) { Play(stateName, -1); }
-		/// <summary>Layer -1 means the base layer.</summary>
-		public void Play(string stateName, int layer)
-		{
-			m_States[layer < 0 ? 0 : layer] = stateName;
-		}
-
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-		{
-			string state;
-			m_States.TryGetValue(layerIndex, out state);
-			return new AnimatorStateInfo(state);
-		}
+		public void Play(string stateName) { }
+		public void Play(string stateName, int layer) { }
 	}
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 		IPhonePlayer = 8,
 		Android = 11,
 		LinuxPlayer = 13,
-		LinuxEditor = 16
 	}
 
 	public class Application

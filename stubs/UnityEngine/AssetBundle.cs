@@ -108,7 +108,6 @@ namespace UnityEngine
 			return Find(path, type) ?? Resources.Load(Path.ChangeExtension(path, null), type);
 		}
 
-		public Object LoadAsset(string name) { return Find(name, typeof(Object)); }
 		public T LoadAsset<T>(string name) where T : Object { return (T)Find(name, typeof(T)); }
 		public Object LoadAsset(string name, Type type) { return Find(name, type); }
 
@@ -223,7 +222,6 @@ namespace UnityEngine
 			m_u32_0 = u32_0; m_u32_1 = u32_1; m_u32_2 = u32_2; m_u32_3 = u32_3;
 		}
 
-
 		public bool isValid { get { return m_u32_0 != 0 || m_u32_1 != 0 || m_u32_2 != 0 || m_u32_3 != 0; } }
 
 		public static Hash128 Parse(string hashString)
@@ -248,7 +246,5 @@ namespace UnityEngine
 		public bool Equals(Hash128 other) { return m_u32_0 == other.m_u32_0 && m_u32_1 == other.m_u32_1 && m_u32_2 == other.m_u32_2 && m_u32_3 == other.m_u32_3; }
 		public override bool Equals(object obj) { return obj is Hash128 && Equals((Hash128)obj); }
 		public override int GetHashCode() { return (int)(m_u32_0 ^ m_u32_1 ^ m_u32_2 ^ m_u32_3); }
-		public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
-		public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
 	}
 }

@@ -74,14 +74,9 @@ namespace UnityEngine
 					if (tex == null) return null;
 					result = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 				}
-				else
-				{
-					int w, h;
-					ImageSize(read(), out w, out h);
-					result = new Texture2D(w, h);
-				}
+				else result = new Texture2D(1, 1);
 			}
-			else if (Is(ext, AudioExt)) result = LoadAudio(ext, read());
+			else if (Is(ext, AudioExt)) result = new AudioClip();
 			else if (ext == ".mat") result = new Material(Shader.Find("Standard"));
 			else if (ext == ".shader") result = Shader.Find(stem);
 			else if (Is(ext, ModelExt)) result = type == typeof(Mesh) ? (Object)new Mesh() : new GameObject(stem, true);
@@ -101,48 +96,6 @@ namespace UnityEngine
 			if (go == null) return;
 			foreach (Component c in go.m_Components) c.m_IsAsset = true;
 			foreach (Transform t in go.m_Transform.m_Children) MarkAsset(t.m_GameObject);
-		}
-
-		// ---- placeholders ----
-
-		static void ImageSize(byte[] b, out int w, out int h)
-		{
-			w = h = 1;
-			if (b == null) return;
-			// PNG: the IHDR chunk holds width and height, big-endian, at bytes 16-23.
-			if (b.Length >= 24 && b[0] == 0x89 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G')
-			{
-				w = (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19];
-				h = (b[20] << 24) | (b[21] << 16) | (b[22] << 8) | b[23];
-			}
-			if (w <= 0) w = 1;
-			if (h <= 0) h = 1;
-		}
-
-		static AudioClip LoadAudio(string ext, byte[] b)
-		{
-			AudioClip clip = new AudioClip();
-			// A RIFF/WAVE file gives its length: data size / byte rate.
-			if (ext == ".wav" && b != null && b.Length >= 44 && b[0] == 'R' && b[1] == 'I' && b[8] == 'W')
-			{
-				int channels = b[22] | (b[23] << 8);
-				int rate = BitConverter.ToInt32(b, 24);
-				int byteRate = BitConverter.ToInt32(b, 28);
-				int pos = 12;
-				while (pos + 8 <= b.Length)
-				{
-					int size = BitConverter.ToInt32(b, pos + 4);
-					if (b[pos] == 'd' && b[pos + 1] == 'a' && b[pos + 2] == 't' && b[pos + 3] == 'a')
-					{
-						if (byteRate > 0) clip.m_Length = (float)size / byteRate;
-						break;
-					}
-					pos += 8 + Math.Max(0, size);
-				}
-				if (channels > 0) clip.m_Channels = channels;
-				if (rate > 0) clip.m_Frequency = rate;
-			}
-			return clip;
 		}
 
 		// ---- .asset ----

@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		public TextAsset() { }
 
-
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes ?? new byte[0]; }
 
 		public string text
@@ -27,27 +26,18 @@ namespace UnityEngine
 			}
 		}
 
-		public byte[] bytes { get { return m_Bytes; } }
-
 		public override string ToString() { return text; }
 	}
 
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		ARGB4444 = 2,
 		RGB24 = 3,
 		RGBA32 = 4,
-		ARGB32 = 5,
-		RGB565 = 7
 	}
 
 	public enum TextureWrapMode
 	{
-		Repeat = 0,
 		Clamp = 1,
-		Mirror = 2,
-		MirrorOnce = 3
 	}
 
 	public class Texture : Object
@@ -77,7 +67,6 @@ namespace UnityEngine
 
 		internal Texture2D() { }
 
-
 		// Reads from the active render target; nothing is drawn here, so the texture stays blank.
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
 		public void Apply() { }
@@ -86,7 +75,6 @@ namespace UnityEngine
 	public sealed class Sprite : Object
 	{
 		[SerializeField] internal Texture2D m_Texture;
-		[SerializeField] internal Rect m_Rect;
 		[SerializeField] internal Vector2 m_Pivot;
 		[SerializeField] internal float m_PixelsPerUnit = 100f;
 
@@ -101,7 +89,6 @@ namespace UnityEngine
 		{
 			Sprite s = new Sprite();
 			s.m_Texture = texture;
-			s.m_Rect = rect;
 			s.m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
 			s.m_PixelsPerUnit = pixelsPerUnit;
 			s.m_Name = texture != null ? texture.name : "";
@@ -109,19 +96,14 @@ namespace UnityEngine
 		}
 
 		public Texture2D texture { get { return m_Texture; } }
-		public Rect rect { get { return m_Rect; } }
-		public Vector2 pivot { get { return m_Pivot; } }
 	}
 
 	public sealed class AudioClip : Object
 	{
-		[SerializeField] internal float m_Length;
-		[SerializeField] internal int m_Frequency = 44100;
-		[SerializeField] internal int m_Channels = 1;
-
 		internal AudioClip() { }
 
-		public float length { get { return m_Length; } }
+		// A blank placeholder: no sound, so no length.
+		public float length { get { return 0f; } }
 	}
 
 	public class Shader : Object
@@ -147,27 +129,16 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		[SerializeField] internal Shader m_Shader;
 		[SerializeField] internal Color m_Color = Color.white;
 		[SerializeField] internal Texture m_MainTexture;
 
 		public Material(Shader shader)
 		{
-			m_Shader = shader;
 			m_Name = "";
-		}
-
-		public Material(Material source)
-		{
-			m_Shader = source.m_Shader;
-			m_Color = source.m_Color;
-			m_MainTexture = source.m_MainTexture;
-			m_Name = source.m_Name;
 		}
 
 		internal Material() { }
 
-		public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
 		public Color color { get { return m_Color; } set { m_Color = value; } }
 		public Texture mainTexture { get { return m_MainTexture; } set { m_MainTexture = value; } }
 	}
@@ -197,7 +168,6 @@ namespace UnityEngine
 			get { return (int[])m_Triangles.Clone(); }
 			set { m_Triangles = value == null ? new int[0] : (int[])value.Clone(); }
 		}
-
 
 		// Merges the meshes' vertices (moved by each instance's matrix when useMatrices) and triangles.
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)

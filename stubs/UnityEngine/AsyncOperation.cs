@@ -10,18 +10,10 @@ namespace UnityEngine
 
 		internal bool m_IsDone;
 		internal float m_Progress;
-		internal bool m_AllowSceneActivation = true;
 		internal readonly List<Coroutine> m_Waiters = new List<Coroutine>();
 
 		public bool isDone { get { return m_IsDone; } }
 		public float progress { get { return m_IsDone ? 1f : m_Progress; } }
-		public int priority { get; set; }
-
-		public bool allowSceneActivation
-		{
-			get { return m_AllowSceneActivation; }
-			set { m_AllowSceneActivation = value; }
-		}
 
 		// Finishes at the end of the current (or next) frame.
 		internal void CompleteAtEndOfFrame()
@@ -65,6 +57,5 @@ namespace UnityEngine
 		internal Object[] m_AllAssets;
 
 		public Object asset { get { Complete(); return m_Asset; } }
-		public Object[] allAssets { get { Complete(); return m_AllAssets; } }
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		[SerializeField] AudioClip m_audioClip;
-		[SerializeField] float m_Volume = 1f;
 		[SerializeField] float m_Pitch = 1f;
 		[SerializeField] bool m_Loop;
 		[SerializeField] bool m_Mute;
@@ -17,11 +16,8 @@ namespace UnityEngine
 		bool m_Paused;
 		float m_Played;          // seconds of the clip already played when last paused or started
 		float m_ResumedAt;       // unscaled time of the last Play or UnPause
-		float m_OneShotEnd;      // unscaled time the last one-shot ends
 
 		public AudioClip clip { get { return m_audioClip; } set { m_audioClip = value; } }
-		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
 		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 
@@ -35,7 +31,6 @@ namespace UnityEngine
 			get
 			{
 				if (!isActiveAndEnabled) return false;
-				if (Time.unscaledTime < m_OneShotEnd) return true;
 				if (!m_Playing || m_Paused || m_audioClip == null) return false;
 				return m_Loop || Position < m_audioClip.length;
 			}
@@ -59,7 +54,6 @@ namespace UnityEngine
 			m_Playing = false;
 			m_Paused = false;
 			m_Played = 0f;
-			m_OneShotEnd = 0f;
 		}
 
 		public void Pause()
@@ -74,14 +68,6 @@ namespace UnityEngine
 			if (!m_Playing || !m_Paused) return;
 			m_Paused = false;
 			m_ResumedAt = Time.unscaledTime;
-		}
-
-		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			if (clip == null || !isActiveAndEnabled) return;
-			float pitchAbs = Math.Abs(m_Pitch) < 1E-06f ? 1E-06f : Math.Abs(m_Pitch);
-			m_OneShotEnd = Math.Max(m_OneShotEnd, Time.unscaledTime + clip.length / pitchAbs);
 		}
 	}
 }

@@ -32,7 +32,6 @@ namespace UnityEngine
 		}
 
 		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
 		public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
@@ -51,7 +50,6 @@ namespace UnityEngine
 			get { return m_AspectSet ? m_Aspect : (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); }
 			set { m_Aspect = value; m_AspectSet = true; }
 		}
-		public void ResetAspect() { m_AspectSet = false; }
 
 		/// <summary>The stand-in draws nothing.</summary>
 		public void Render() { }
@@ -83,11 +81,6 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			return ViewportToScreenPoint(WorldToViewportPoint(position));
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(ScreenToViewportPoint(position));
 		}
 
 		public Vector3 ScreenToViewportPoint(Vector3 position)

@@ -25,16 +25,12 @@ namespace UnityEngine
 		[SerializeField]
 		private int m_SortingOrder;
 		[SerializeField]
-		private string m_SortingLayerName = "Default";
-		[SerializeField]
 		private float m_PlaneDistance = 100f;
 
 		public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
 		public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; PlaceOnCamera(); } }
-		public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; PlaceOnCamera(); } }
 		public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
 		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value ?? "Default"; } }
 
 		/// <summary>No active and enabled canvas above this one.</summary>
 		public bool isRootCanvas
@@ -103,12 +99,6 @@ namespace UnityEngine
 			transform.rotation = cam.rotation;
 			transform.position = cam.position + cam.forward * m_PlaneDistance;
 			transform.localScale = new Vector3(scale, scale, scale);
-		}
-
-		/// <summary>Rebuilds the meshes of every graphic marked dirty.</summary>
-		public static void ForceUpdateCanvases()
-		{
-			SendWillRenderCanvases();
 		}
 
 		internal static void SendWillRenderCanvases()

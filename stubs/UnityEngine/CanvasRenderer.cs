@@ -12,7 +12,6 @@ namespace UnityEngine
 		private readonly List<UIVertex> m_Vertices = new List<UIVertex>();
 
 		public void SetAlpha(float alpha) { m_Color.a = alpha; }
-		public float GetAlpha() { return m_Color.a; }
 
 		public void SetMaterial(Material material, Texture texture)
 		{

@@ -5,17 +5,12 @@ namespace UnityEngine
 	{
 		internal Vector3 m_Point;
 		internal Vector3 m_Normal;
-		internal Collider m_ThisCollider;
 		internal Collider m_OtherCollider;
-		internal float m_Separation;
 
 		/// <summary>The contact point in world space.</summary>
 		public Vector3 point { get { return m_Point; } }
 		/// <summary>Points from the other collider towards this one.</summary>
 		public Vector3 normal { get { return m_Normal; } }
-		public Collider thisCollider { get { return m_ThisCollider; } }
 		public Collider otherCollider { get { return m_OtherCollider; } }
-		/// <summary>Negative while the colliders overlap.</summary>
-		public float separation { get { return m_Separation; } }
 	}
 }

@@ -139,17 +139,6 @@ namespace UnityEngine
 			s_Waiting.Remove(co);
 		}
 
-		internal static void Stop(MonoBehaviour owner, Coroutine routine)
-		{
-			if (routine != null && routine.m_Owner == owner) Stop(routine);
-		}
-
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine co in s_Waiting.ToArray())
-				if (co.m_Owner == owner && co.m_Routine == routine) Stop(co);
-		}
-
 		internal static void StopAll(MonoBehaviour owner)
 		{
 			foreach (Coroutine co in s_Waiting.ToArray())

@@ -87,8 +87,6 @@ namespace UnityEngine
 
 		public bool CompareTag(string tag) { return m_Tag == tag; }
 
-		public Scene scene { get { return SceneManager.SceneFromHandle(m_SceneHandle); } }
-
 		internal void SetSceneRecursive(int handle)
 		{
 			m_SceneHandle = handle;
@@ -193,11 +191,6 @@ namespace UnityEngine
 				if (!c.m_Destroyed && c is T) results.Add((T)(object)c);
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
-		}
-
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			if (!includeInactive && !IsActiveChain()) return null;
@@ -240,11 +233,6 @@ namespace UnityEngine
 			List<T> list = new List<T>();
 			GetComponentsInChildren(includeInactive, list);
 			return list.ToArray();
-		}
-
-		public void GetComponentsInChildren<T>(List<T> results)
-		{
-			GetComponentsInChildren(false, results);
 		}
 
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
@@ -304,16 +292,6 @@ namespace UnityEngine
 		}
 
 		// ---- messages ----
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
 
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{

@@ -79,7 +79,6 @@ namespace UnityEngine
 		public static Vector3 acceleration { get { return s_Acceleration; } }
 
 		public static int touchCount { get { return s_Touches.Count; } }
-		public static Touch[] touches { get { return s_Touches.ToArray(); } }
 		public static Touch GetTouch(int index) { return s_Touches[index]; }
 	}
 
@@ -94,11 +93,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 

@@ -28,9 +28,5 @@ namespace UnityEngine
 			}
 			return true;
 		}
-
-		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
-		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
-		public void StopAllCoroutines() { Coroutines.StopAll(this); }
 	}
 }

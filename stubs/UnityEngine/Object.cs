@@ -25,7 +25,6 @@ namespace UnityEngine
 		internal virtual string GetNameInternal() { return m_Name; }
 		internal virtual void SetNameInternal(string value) { m_Name = value ?? ""; }
 
-
 		public int GetInstanceID() { return m_InstanceID; }
 
 		public override int GetHashCode() { return m_InstanceID; }
@@ -65,11 +64,6 @@ namespace UnityEngine
 			return Cloner.Clone(original, null, false, null, null);
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Instantiate(original, parent, false);
-		}
-
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
 		{
 			CheckNull(original);
@@ -82,20 +76,9 @@ namespace UnityEngine
 			return Cloner.Clone(original, null, true, position, rotation);
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			CheckNull(original);
-			return Cloner.Clone(original, parent, true, position, rotation);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)Instantiate((Object)original);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent, false);
 		}
 
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
@@ -106,11 +89,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Instantiate((Object)original, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation, parent);
 		}
 
 		static void CheckNull(Object original)
@@ -146,12 +124,6 @@ namespace UnityEngine
 		public static void DestroyObject(Object obj)
 		{
 			Destroy(obj, 0f);
-		}
-
-		[Obsolete("use Object.Destroy instead.")]
-		public static void DestroyObject(Object obj, float t)
-		{
-			Destroy(obj, t);
 		}
 
 		public static void DestroyImmediate(Object obj)
@@ -209,11 +181,6 @@ namespace UnityEngine
 			foreach (Object o in EngineLoop.LiveObjectsOfType(typeof(T)))
 				list.Add((T)o);
 			return list.ToArray();
-		}
-
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(EngineLoop.LiveObjectsOfType(type)).ToArray();
 		}
 	}
 }

@@ -1,5 +1,5 @@
 // Engine stand-in: UnityEngine.ParticleSystem. It draws nothing; it keeps the emission clock in
-// scaled time: emitting from Play (or from its creation when it plays on awake) for its duration,
+// scaled time: emitting from its creation when it plays on awake for its duration,
 // or until stopped when looping, and alive until the last particle's lifetime has passed.
 namespace UnityEngine
 {
@@ -10,7 +10,6 @@ namespace UnityEngine
 		[SerializeField] bool m_Looping = true;
 		[SerializeField] bool m_PlayOnAwake = true;
 
-		bool m_Played;
 		float m_StartTime;
 		bool m_Stopped;
 		float m_StopTime;
@@ -24,7 +23,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!m_PlayOnAwake && !m_Played) return float.NegativeInfinity;
+				if (!m_PlayOnAwake) return float.NegativeInfinity;
 				float end = m_Looping ? float.PositiveInfinity : m_StartTime + m_Duration;
 				if (m_Stopped && m_StopTime < end) end = m_StopTime;
 				return end;
@@ -34,22 +33,7 @@ namespace UnityEngine
 		public MainModule main { get { return new MainModule(this); } }
 
 		public bool isPlaying { get { return Time.time < EmissionEnd; } }
-		public bool isEmitting { get { return isPlaying; } }
-		public bool isStopped { get { return !IsAlive(false); } }
 
-		public void Play() { Play(true); }
-		public void Play(bool withChildren)
-		{
-			foreach (ParticleSystem ps in Systems(withChildren))
-			{
-				if (ps.isPlaying) continue;
-				ps.m_Played = true;
-				ps.m_Stopped = false;
-				ps.m_StartTime = Time.time;
-			}
-		}
-
-		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren)
 		{
 			foreach (ParticleSystem ps in Systems(withChildren))

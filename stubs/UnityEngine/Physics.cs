@@ -11,12 +11,10 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		static readonly Vector3 s_DefaultGravity = new Vector3(0f, -9.81f, 0f);
 		static Vector3 s_Gravity = s_DefaultGravity;
 
-		public static Vector3 gravity { get { return s_Gravity; } set { s_Gravity = value; } }
 		public static bool queriesHitTriggers = true;
 
 		// Bit j of s_IgnoredLayers[i]: layers i and j do not touch (the project's layer collision matrix).
@@ -127,7 +125,6 @@ namespace UnityEngine
 			public Vector3 normal;    // from b towards a
 			public Vector3 point;
 			public float depth;
-			public Vector3 relativeVelocity;
 		}
 
 		static List<Pair> s_Triggers = new List<Pair>();
@@ -192,7 +189,6 @@ namespace UnityEngine
 					}
 					Contact c = Touch(a, b, ContactOffset);
 					if (c == null) continue;
-					c.relativeVelocity = ra.velocity - (rb != null ? rb.velocity : Vector3.zero);
 					Resolve(c, ra, db ? rb : null);
 					collisions[new Pair(a, b)] = c;
 					// The bodies moved: their colliders' boxes follow.
@@ -252,9 +248,6 @@ namespace UnityEngine
 			Transform t = rb.transform;
 			if (rb.isKinematic)
 			{
-				if (rb.m_HasMovePosition) t.position = rb.m_MovePosition;
-				if (rb.m_HasMoveRotation) t.rotation = rb.m_MoveRotation;
-				rb.m_HasMovePosition = rb.m_HasMoveRotation = false;
 				rb.ClearForces();
 				return;
 			}
@@ -267,15 +260,9 @@ namespace UnityEngine
 			rb.angularVelocity = w;
 			rb.ClearForces();
 
-			if (rb.m_HasMovePosition) t.position = rb.m_MovePosition;
-			else t.position = t.position + v * dt;
-			if (rb.m_HasMoveRotation) t.rotation = rb.m_MoveRotation;
-			else
-			{
-				float speed = w.magnitude;
-				if (speed > 1E-07f) t.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, w / speed) * t.rotation;
-			}
-			rb.m_HasMovePosition = rb.m_HasMoveRotation = false;
+			t.position = t.position + v * dt;
+			float speed = w.magnitude;
+			if (speed > 1E-07f) t.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, w / speed) * t.rotation;
 		}
 
 		/// <summary>Pushes a out of b (both bodies half way if b is dynamic) and removes the closing speed.</summary>
@@ -310,21 +297,17 @@ namespace UnityEngine
 
 		static void SendCollision(Contact c, string message)
 		{
-			Deliver(c.a, message, MakeCollision(c, c.a, c.b, c.normal, c.relativeVelocity));
-			Deliver(c.b, message, MakeCollision(c, c.b, c.a, -c.normal, -c.relativeVelocity));
+			Deliver(c.a, message, MakeCollision(c, c.b, c.normal));
+			Deliver(c.b, message, MakeCollision(c, c.a, -c.normal));
 		}
 
-		static Collision MakeCollision(Contact c, Collider self, Collider other, Vector3 normal, Vector3 relativeVelocity)
+		static Collision MakeCollision(Contact c, Collider other, Vector3 normal)
 		{
 			Collision col = new Collision();
-			col.m_Collider = other;
-			col.m_RelativeVelocity = relativeVelocity;
 			ContactPoint cp = new ContactPoint();
 			cp.m_Point = c.point;
 			cp.m_Normal = normal;
-			cp.m_ThisCollider = self;
 			cp.m_OtherCollider = other;
-			cp.m_Separation = -c.depth;
 			col.m_Contacts = new ContactPoint[] { cp };
 			return col;
 		}

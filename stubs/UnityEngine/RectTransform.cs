@@ -68,14 +68,5 @@ namespace UnityEngine
 			m_AnchoredPosition = new Vector2(v.x - a.x, v.y - a.y);
 			m_LocalPosition = v;
 		}
-
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			Rect r = rect;
-			fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
-			fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
-			fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
-			fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
-		}
 	}
 }

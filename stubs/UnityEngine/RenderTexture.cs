@@ -3,26 +3,19 @@ namespace UnityEngine
 {
 	public enum RenderTextureFormat
 	{
-		ARGB32 = 0,
-		Depth = 1,
-		ARGBHalf = 2,
-		Default = 7
+		ARGB32 = 0
 	}
 
 	public enum RenderTextureReadWrite
 	{
 		Default = 0,
-		Linear = 1,
-		sRGB = 2
+		Linear = 1
 	}
 
 	public class RenderTexture : Texture
 	{
 		static RenderTexture s_Active;
 
-		bool m_Created;
-
-		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default, RenderTextureReadWrite.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth, format, RenderTextureReadWrite.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
 		{
@@ -43,9 +36,7 @@ namespace UnityEngine
 		public bool autoGenerateMips { get; set; }
 		public bool generateMips { get { return autoGenerateMips; } set { autoGenerateMips = value; } }
 
-		public bool Create() { m_Created = true; return true; }
-		public void Release() { m_Created = false; }
-		public bool IsCreated() { return m_Created; }
+		public bool Create() { return true; }
 
 		internal static void ResetState() { s_Active = null; }
 	}

@@ -102,11 +102,6 @@ namespace UnityEngine
 			return o;
 		}
 
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
-		}
-
 		public static T Load<T>(string path) where T : Object
 		{
 			return (T)Load(path, typeof(T));
@@ -115,16 +110,6 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			return LoadFile(path, systemTypeInstance, false);
-		}
-
-		public static ResourceRequest LoadAsync(string path)
-		{
-			return LoadAsync(path, typeof(Object));
-		}
-
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object
-		{
-			return LoadAsync(path, typeof(T));
 		}
 
 		public static ResourceRequest LoadAsync(string path, Type type)

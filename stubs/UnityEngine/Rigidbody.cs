@@ -22,10 +22,6 @@ namespace UnityEngine
 		internal Vector3 m_Acceleration;
 		internal Vector3 m_Impulse;
 		internal Vector3 m_VelocityChange;
-		internal bool m_HasMovePosition;
-		internal Vector3 m_MovePosition;
-		internal bool m_HasMoveRotation;
-		internal Quaternion m_MoveRotation;
 
 		public float mass { get { return m_Mass; } set { m_Mass = value < 1E-07f ? 1E-07f : value; } }
 		public float drag { get { return m_Drag; } set { m_Drag = value; } }
@@ -58,12 +54,6 @@ namespace UnityEngine
 				case ForceMode.VelocityChange: m_VelocityChange += force; break;
 			}
 		}
-		public void AddRelativeForce(Vector3 force) { AddForce(transform.rotation * force, ForceMode.Force); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.rotation * force, mode); }
-
-		/// <summary>Moves the body to the position at the next physics step.</summary>
-		public void MovePosition(Vector3 position) { m_MovePosition = position; m_HasMovePosition = true; }
-		public void MoveRotation(Quaternion rot) { m_MoveRotation = rot; m_HasMoveRotation = true; }
 
 		internal bool IsLive { get { return this && gameObject.activeInHierarchy; } }
 

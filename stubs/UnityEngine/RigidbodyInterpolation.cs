@@ -4,7 +4,5 @@ namespace UnityEngine
 	public enum RigidbodyInterpolation
 	{
 		None = 0,
-		Interpolate = 1,
-		Extrapolate = 2
 	}
 }

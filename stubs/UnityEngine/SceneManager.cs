@@ -18,16 +18,11 @@ namespace UnityEngine.SceneManagement
 
 		internal Scene(int handle) { m_Handle = handle; }
 
-
 		SceneManager.SceneData Data { get { return SceneManager.DataOf(m_Handle); } }
 
 		public string name { get { SceneManager.SceneData d = Data; return d == null ? null : d.name; } }
-		public bool isLoaded { get { SceneManager.SceneData d = Data; return d != null && d.loaded; } }
 		public bool IsValid() { return Data != null; }
 
-
-		public static bool operator ==(Scene lhs, Scene rhs) { return lhs.m_Handle == rhs.m_Handle; }
-		public static bool operator !=(Scene lhs, Scene rhs) { return lhs.m_Handle != rhs.m_Handle; }
 		public override bool Equals(object other) { return other is Scene && ((Scene)other).m_Handle == m_Handle; }
 		public override int GetHashCode() { return m_Handle; }
 	}
@@ -81,8 +76,6 @@ namespace UnityEngine.SceneManagement
 			return null;
 		}
 
-		internal static Scene SceneFromHandle(int handle) { return new Scene(handle); }
-
 		// The scene a new GameObject goes to: the one being built, else the active one.
 		internal static int TargetSceneHandle
 		{
@@ -98,13 +91,6 @@ namespace UnityEngine.SceneManagement
 			}
 		}
 
-
-		public static Scene GetActiveScene()
-		{
-			if (s_Active == null) return new Scene(TargetSceneHandle);
-			return new Scene(s_Active.handle);
-		}
-
 		public static bool SetActiveScene(Scene scene)
 		{
 			SceneData d = DataOf(scene.m_Handle);
@@ -113,7 +99,6 @@ namespace UnityEngine.SceneManagement
 			s_Active = d;
 			return true;
 		}
-
 
 		public static Scene GetSceneByName(string name)
 		{
@@ -152,11 +137,6 @@ namespace UnityEngine.SceneManagement
 			for (int i = 0; i < s_Pending.Count; i++)
 			{
 				PendingLoad p = s_Pending[i];
-				if (p.op != null && !p.op.m_AllowSceneActivation)
-				{
-					p.op.m_Progress = 0.9f;
-					continue;
-				}
 				s_Pending.RemoveAt(i);
 				i--;
 				LoadNow(p.name, p.mode);

@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		[SerializeField] Mesh m_Mesh;
 
-		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
-
 		internal override Mesh BoundsMesh { get { return m_Mesh; } }
 	}
 }

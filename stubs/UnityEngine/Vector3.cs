@@ -53,9 +53,6 @@ namespace UnityEngine
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public Vector3 normalized { get { return Normalize(this); } }
 
-		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
-		public void Normalize() { this = Normalize(this); }
-
 		public static Vector3 Normalize(Vector3 value)
 		{
 			float mag = value.magnitude;
@@ -68,8 +65,6 @@ namespace UnityEngine
 			return new Vector3(lhs.y * rhs.z - lhs.z * rhs.y, lhs.z * rhs.x - lhs.x * rhs.z, lhs.x * rhs.y - lhs.y * rhs.x);
 		}
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
-		public static float Magnitude(Vector3 v) { return v.magnitude; }
-		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z)); }
@@ -83,33 +78,6 @@ namespace UnityEngine
 		{
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 d = target - current;
-			float dist = d.magnitude;
-			if (dist <= maxDistanceDelta || dist == 0f) return target;
-			return current + d / dist * maxDistanceDelta;
-		}
-		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-		{
-			float sq = vector.sqrMagnitude;
-			if (sq > maxLength * maxLength) return vector / (float)Math.Sqrt(sq) * maxLength;
-			return vector;
-		}
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float sqr = Dot(onNormal, onNormal);
-			if (sqr < Mathf.Epsilon) return zero;
-			return onNormal * Dot(vector, onNormal) / sqr;
-		}
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-		{
-			return vector - Project(vector, planeNormal);
-		}
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-		{
-			return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
-		}
 		/// <summary>Unsigned angle in degrees between two vectors.</summary>
 		public static float Angle(Vector3 from, Vector3 to)
 		{
@@ -117,13 +85,6 @@ namespace UnityEngine
 			if (denominator < kEpsilonNormalSqrt) return 0f;
 			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
-		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-		{
-			float unsigned = Angle(from, to);
-			Vector3 c = Cross(from, to);
-			float sign = Mathf.Sign(axis.x * c.x + axis.y * c.y + axis.z * c.z);
-			return unsigned * sign;
 		}
 
 		/// <summary>Spherical interpolation: direction rotates, length interpolates linearly.</summary>
@@ -175,12 +136,6 @@ namespace UnityEngine
 		public override string ToString()
 		{
 			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
-		}
-		public string ToString(string format)
-		{
-			return "(" + x.ToString(format, System.Globalization.CultureInfo.InvariantCulture) + ", "
-				+ y.ToString(format, System.Globalization.CultureInfo.InvariantCulture) + ", "
-				+ z.ToString(format, System.Globalization.CultureInfo.InvariantCulture) + ")";
 		}
 	}
 }

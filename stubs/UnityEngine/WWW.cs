@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		static HttpClient s_Http;
 
-		readonly string m_Url;
 		byte[] m_Bytes;
 		string m_Error;
 		bool m_Done;
@@ -21,7 +20,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			m_Url = url;
 			try
 			{
 				if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
@@ -52,23 +50,10 @@ namespace UnityEngine
 			m_Done = true;
 		}
 
-		public string url { get { return m_Url; } }
 		public bool isDone { get { Poll(); return m_Done; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public override bool keepWaiting { get { return !isDone; } }
 
 		public string error { get { Poll(); return m_Error; } }
-
-		public byte[] bytes
-		{
-			get
-			{
-				if (!isDone) throw new UnityException("WWW is not ready downloading yet");
-				return m_Bytes ?? new byte[0];
-			}
-		}
-
-		public string text { get { return isDone && m_Bytes != null ? Encoding.UTF8.GetString(m_Bytes) : ""; } }
 
 		public AssetBundle assetBundle
 		{

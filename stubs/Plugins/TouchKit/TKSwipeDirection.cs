@@ -8,6 +8,5 @@ public enum TKSwipeDirection
 	Right = 1 << 1,
 	Up = 1 << 2,
 	Down = 1 << 3,
-	Horizontal = Left | Right,
 	Vertical = Up | Down
 }

@@ -1,24 +1,10 @@
-// Engine stand-in: UnityEngine.EventSystems.AxisEventData and MoveDirection (navigation moves).
+// Engine stand-in: UnityEngine.EventSystems.AxisEventData (navigation moves).
 namespace UnityEngine.EventSystems
 {
-	public enum MoveDirection
-	{
-		Left,
-		Up,
-		Right,
-		Down,
-		None
-	}
-
 	public class AxisEventData : BaseEventData
 	{
-		public Vector2 moveVector { get; set; }
-		public MoveDirection moveDir { get; set; }
-
 		public AxisEventData(EventSystem eventSystem) : base(eventSystem)
 		{
-			moveVector = Vector2.zero;
-			moveDir = MoveDirection.None;
 		}
 	}
 }

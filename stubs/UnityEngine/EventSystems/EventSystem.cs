@@ -31,7 +31,6 @@ namespace UnityEngine.EventSystems
 		private bool m_SelectionGuard;
 
 		public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-		public bool alreadySelecting { get { return m_SelectionGuard; } }
 
 		/// <summary>Deselects the old object and selects the new one (OnDeselect / OnSelect).</summary>
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)

@@ -22,9 +22,7 @@ namespace UnityEngine.EventSystems
 		IUpdateSelectedHandler,
 		ISelectHandler,
 		IDeselectHandler,
-		IMoveHandler,
-		ISubmitHandler,
-		ICancelHandler
+		IMoveHandler
 	{
 		[Serializable]
 		public class TriggerEvent : UnityEvent<BaseEventData>
@@ -75,7 +73,5 @@ namespace UnityEngine.EventSystems
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData) { Execute(EventTriggerType.InitializePotentialDrag, eventData); }
 		public virtual void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
 		public virtual void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
-		public virtual void OnSubmit(BaseEventData eventData) { Execute(EventTriggerType.Submit, eventData); }
-		public virtual void OnCancel(BaseEventData eventData) { Execute(EventTriggerType.Cancel, eventData); }
 	}
 }

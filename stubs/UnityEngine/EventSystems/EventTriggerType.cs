@@ -18,7 +18,5 @@ namespace UnityEngine.EventSystems
 		InitializePotentialDrag = 12,
 		BeginDrag = 13,
 		EndDrag = 14,
-		Submit = 15,
-		Cancel = 16
 	}
 }

@@ -16,41 +16,17 @@ namespace UnityEngine.EventSystems
 			return data as T;
 		}
 
-		private static readonly EventFunction<IPointerEnterHandler> s_PointerEnterHandler = (h, e) => h.OnPointerEnter(ValidateEventData<PointerEventData>(e));
-		private static readonly EventFunction<IPointerExitHandler> s_PointerExitHandler = (h, e) => h.OnPointerExit(ValidateEventData<PointerEventData>(e));
 		private static readonly EventFunction<IPointerDownHandler> s_PointerDownHandler = (h, e) => h.OnPointerDown(ValidateEventData<PointerEventData>(e));
 		private static readonly EventFunction<IPointerUpHandler> s_PointerUpHandler = (h, e) => h.OnPointerUp(ValidateEventData<PointerEventData>(e));
 		private static readonly EventFunction<IPointerClickHandler> s_PointerClickHandler = (h, e) => h.OnPointerClick(ValidateEventData<PointerEventData>(e));
-		private static readonly EventFunction<IInitializePotentialDragHandler> s_InitializePotentialDragHandler = (h, e) => h.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(e));
-		private static readonly EventFunction<IBeginDragHandler> s_BeginDragHandler = (h, e) => h.OnBeginDrag(ValidateEventData<PointerEventData>(e));
-		private static readonly EventFunction<IDragHandler> s_DragHandler = (h, e) => h.OnDrag(ValidateEventData<PointerEventData>(e));
-		private static readonly EventFunction<IEndDragHandler> s_EndDragHandler = (h, e) => h.OnEndDrag(ValidateEventData<PointerEventData>(e));
-		private static readonly EventFunction<IDropHandler> s_DropHandler = (h, e) => h.OnDrop(ValidateEventData<PointerEventData>(e));
-		private static readonly EventFunction<IScrollHandler> s_ScrollHandler = (h, e) => h.OnScroll(ValidateEventData<PointerEventData>(e));
-		private static readonly EventFunction<IUpdateSelectedHandler> s_UpdateSelectedHandler = (h, e) => h.OnUpdateSelected(e);
 		private static readonly EventFunction<ISelectHandler> s_SelectHandler = (h, e) => h.OnSelect(e);
 		private static readonly EventFunction<IDeselectHandler> s_DeselectHandler = (h, e) => h.OnDeselect(e);
-		private static readonly EventFunction<IMoveHandler> s_MoveHandler = (h, e) => h.OnMove(ValidateEventData<AxisEventData>(e));
-		private static readonly EventFunction<ISubmitHandler> s_SubmitHandler = (h, e) => h.OnSubmit(e);
-		private static readonly EventFunction<ICancelHandler> s_CancelHandler = (h, e) => h.OnCancel(e);
 
-		public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get { return s_PointerEnterHandler; } }
-		public static EventFunction<IPointerExitHandler> pointerExitHandler { get { return s_PointerExitHandler; } }
 		public static EventFunction<IPointerDownHandler> pointerDownHandler { get { return s_PointerDownHandler; } }
 		public static EventFunction<IPointerUpHandler> pointerUpHandler { get { return s_PointerUpHandler; } }
 		public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return s_PointerClickHandler; } }
-		public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get { return s_InitializePotentialDragHandler; } }
-		public static EventFunction<IBeginDragHandler> beginDragHandler { get { return s_BeginDragHandler; } }
-		public static EventFunction<IDragHandler> dragHandler { get { return s_DragHandler; } }
-		public static EventFunction<IEndDragHandler> endDragHandler { get { return s_EndDragHandler; } }
-		public static EventFunction<IDropHandler> dropHandler { get { return s_DropHandler; } }
-		public static EventFunction<IScrollHandler> scrollHandler { get { return s_ScrollHandler; } }
-		public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get { return s_UpdateSelectedHandler; } }
 		public static EventFunction<ISelectHandler> selectHandler { get { return s_SelectHandler; } }
 		public static EventFunction<IDeselectHandler> deselectHandler { get { return s_DeselectHandler; } }
-		public static EventFunction<IMoveHandler> moveHandler { get { return s_MoveHandler; } }
-		public static EventFunction<ISubmitHandler> submitHandler { get { return s_SubmitHandler; } }
-		public static EventFunction<ICancelHandler> cancelHandler { get { return s_CancelHandler; } }
 
 		/// <summary>A Behaviour hears events only while active and enabled; other components always.</summary>
 		private static bool ShouldSendToComponent<T>(Component component) where T : IEventSystemHandler

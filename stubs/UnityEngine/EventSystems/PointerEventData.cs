@@ -6,8 +6,6 @@ namespace UnityEngine.EventSystems
 		public enum InputButton
 		{
 			Left = 0,
-			Right = 1,
-			Middle = 2
 		}
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -25,10 +23,8 @@ namespace UnityEngine.EventSystems
 			button = InputButton.Left;
 		}
 
-		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
 		public GameObject rawPointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
 		public RaycastResult pointerCurrentRaycast { get; set; }
 		public RaycastResult pointerPressRaycast { get; set; }
 		public bool eligibleForClick { get; set; }

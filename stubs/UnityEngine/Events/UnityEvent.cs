@@ -18,18 +18,6 @@ namespace UnityEngine.Events
 			m_Calls.Add(call);
 		}
 
-		protected void RemoveCall(Delegate call)
-		{
-			if (m_Calls == null || call == null) return;
-			// Removes every registration of the same target and method, as Unity does.
-			m_Calls.RemoveAll(d => d.Method == call.Method && Equals(d.Target, call.Target));
-		}
-
-		public void RemoveAllListeners()
-		{
-			if (m_Calls != null) m_Calls.Clear();
-		}
-
 		/// <summary>
 		/// Listeners at the time of the call; ones added or removed meanwhile do not change this round.
 		/// As in Unity, a listener whose target is a destroyed Object is not called.
@@ -50,7 +38,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { AddCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
 		public void Invoke()
 		{
@@ -62,7 +49,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
 		public void Invoke(T0 arg0)
 		{

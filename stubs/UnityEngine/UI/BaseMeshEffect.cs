@@ -30,10 +30,6 @@ namespace UnityEngine.UI
 			base.OnDisable();
 		}
 
-		public virtual void ModifyMesh(Mesh mesh)
-		{
-		}
-
 		public abstract void ModifyMesh(VertexHelper vh);
 	}
 }

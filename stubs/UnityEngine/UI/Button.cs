@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Button : Selectable, IPointerClickHandler
 	{
 		[Serializable]
 		public class ButtonClickedEvent : UnityEvent
@@ -30,11 +30,6 @@ namespace UnityEngine.UI
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left) return;
-			Press();
-		}
-
-		public virtual void OnSubmit(BaseEventData eventData)
-		{
 			Press();
 		}
 	}

@@ -48,12 +48,6 @@ namespace UnityEngine.UI
 			get { return transform as RectTransform; }
 		}
 
-		/// <summary>The nearest active and enabled canvas at or above this object.</summary>
-		public Canvas canvas
-		{
-			get { return Canvas.FindParentCanvas(transform); }
-		}
-
 		public CanvasRenderer canvasRenderer
 		{
 			get

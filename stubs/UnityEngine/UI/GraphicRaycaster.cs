@@ -11,19 +11,7 @@ namespace UnityEngine.UI
 	{
 		public enum BlockingObjects
 		{
-			None = 0,
-			TwoD = 1,
-			ThreeD = 2,
-			All = 3
 		}
-
-		[SerializeField]
-		private bool m_IgnoreReversedGraphics = true;
-		[SerializeField]
-		private BlockingObjects m_BlockingObjects = BlockingObjects.None;
-
-		public bool ignoreReversedGraphics { get { return m_IgnoreReversedGraphics; } set { m_IgnoreReversedGraphics = value; } }
-		public BlockingObjects blockingObjects { get { return m_BlockingObjects; } set { m_BlockingObjects = value; } }
 
 		private Canvas canvas
 		{

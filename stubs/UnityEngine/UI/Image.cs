@@ -7,28 +7,17 @@ namespace UnityEngine.UI
 		public enum Type
 		{
 			Simple,
-			Sliced,
-			Tiled,
 			Filled
 		}
 
 		public enum FillMethod
 		{
-			Horizontal,
-			Vertical,
-			Radial90,
-			Radial180,
-			Radial360
 		}
 
 		[SerializeField]
 		private Sprite m_Sprite;
 		[SerializeField]
 		private Type m_Type = Type.Simple;
-		[SerializeField]
-		private bool m_PreserveAspect;
-		[SerializeField]
-		private FillMethod m_FillMethod = FillMethod.Radial360;
 		[SerializeField]
 		private float m_FillAmount = 1.0f;
 
@@ -52,8 +41,6 @@ namespace UnityEngine.UI
 		}
 
 		public Type type { get { return m_Type; } set { if (m_Type != value) { m_Type = value; SetVerticesDirty(); } } }
-		public bool preserveAspect { get { return m_PreserveAspect; } set { if (m_PreserveAspect != value) { m_PreserveAspect = value; SetVerticesDirty(); } } }
-		public FillMethod fillMethod { get { return m_FillMethod; } set { if (m_FillMethod != value) { m_FillMethod = value; SetVerticesDirty(); } } }
 
 		/// <summary>How much of a Filled image shows, clamped to 0..1.</summary>
 		public float fillAmount

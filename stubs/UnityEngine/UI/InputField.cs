@@ -6,13 +6,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
+	public class InputField : Selectable, IPointerClickHandler
 	{
-		[Serializable]
-		public class SubmitEvent : UnityEvent<string>
-		{
-		}
-
 		[Serializable]
 		public class OnChangeEvent : UnityEvent<string>
 		{
@@ -20,8 +15,6 @@ namespace UnityEngine.UI
 
 		[SerializeField]
 		protected Text m_TextComponent;
-		[SerializeField]
-		private SubmitEvent m_OnEndEdit = new SubmitEvent();
 		[SerializeField]
 		private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 		[SerializeField]
@@ -31,19 +24,11 @@ namespace UnityEngine.UI
 		private bool m_Focused;
 
 		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
-		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public bool isFocused { get { return m_Focused; } }
 
 		public string text
 		{
 			get { return m_Text; }
 			set { SetText(value, true); }
-		}
-
-		public void SetTextWithoutNotify(string input)
-		{
-			SetText(input, false);
 		}
 
 		private void SetText(string value, bool sendCallback)
@@ -76,18 +61,12 @@ namespace UnityEngine.UI
 		{
 			if (!m_Focused) return;
 			m_Focused = false;
-			m_OnEndEdit.Invoke(m_Text);
 		}
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left) return;
 			ActivateInputField();
-		}
-
-		public virtual void OnSubmit(BaseEventData eventData)
-		{
-			DeactivateInputField();
 		}
 
 		public override void OnDeselect(BaseEventData eventData)

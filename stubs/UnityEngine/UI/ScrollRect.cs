@@ -12,7 +12,6 @@ namespace UnityEngine.UI
 	{
 		public enum MovementType
 		{
-			Unrestricted,
 			Elastic,
 			Clamped
 		}
@@ -45,19 +44,11 @@ namespace UnityEngine.UI
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
 		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
 		protected RectTransform viewRect
 		{
 			get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; }
-		}
-
-		public virtual void StopMovement()
-		{
-			m_Velocity = Vector2.zero;
 		}
 
 		public virtual void OnScroll(PointerEventData data)

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
 	[DisallowMultipleComponent]
-	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler, IMoveHandler
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
 	{
 		[SerializeField]
 		private bool m_Interactable = true;
@@ -55,10 +55,7 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public virtual void OnPointerEnter(PointerEventData eventData) { }
-		public virtual void OnPointerExit(PointerEventData eventData) { }
 		public virtual void OnSelect(BaseEventData eventData) { }
 		public virtual void OnDeselect(BaseEventData eventData) { }
-		public virtual void OnMove(AxisEventData eventData) { }
 	}
 }

@@ -30,18 +30,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public int fontSize
-		{
-			get { return m_FontSize; }
-			set
-			{
-				if (m_FontSize == value) return;
-				m_FontSize = value;
-				SetVerticesDirty();
-				SetLayoutDirty();
-			}
-		}
-
 		protected override void OnPopulateMesh(VertexHelper toFill)
 		{
 			toFill.Clear();

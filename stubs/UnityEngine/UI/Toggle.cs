@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Toggle : Selectable, IPointerClickHandler
 	{
 		[Serializable]
 		public class ToggleEvent : UnityEvent<bool>
@@ -85,11 +85,6 @@ namespace UnityEngine.UI
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left) return;
-			InternalToggle();
-		}
-
-		public virtual void OnSubmit(BaseEventData eventData)
-		{
 			InternalToggle();
 		}
 	}
