@@ -19,8 +19,6 @@ namespace Jalledex {
 		private List<PanelTask> tasks = new List<PanelTask>();
 		private PanelTask current;
 		private bool isInputEnabled = true;
-		// Counts Clear calls, so a push still loading when the stack is cleared is dropped.
-		private int generation;
 
 		/// <summary>
 		/// Raised with the path and item once a pushed panel has its script and click handlers
@@ -121,7 +119,6 @@ namespace Jalledex {
 		}
 
 		public IEnumerator DoPushUICoroutine(string path, GameObject prefab, UIPanelItem item, PanelTask task) {
-			int startGeneration = generation;
 			GameObject panel = prefab;
 			if ((object)prefab == null) {
 				LoadOperation op = AssetManager.LoadResourceAsync(path, typeof(GameObject));
@@ -130,10 +127,6 @@ namespace Jalledex {
 				}
 
 				GameObject resource = op != null ? op.Asset as GameObject : null;
-				if (startGeneration != generation) {
-					task.isFinish = true;
-					yield break;
-				}
 
 				if (resource == null) {
 					Debugger.Error("UIPanelStack: can't load panel {0}", path);
@@ -149,15 +142,11 @@ namespace Jalledex {
 				item.isResourcePrefab = true;
 			}
 
-			// A panel object destroyed before its push ran is not pushed. A failing panel script
-			// still finishes the task, so the tasks after it run.
-			try {
-				if (panel != null) {
-					Open(panel, item, task.scriptType);
-				}
-			} finally {
-				task.isFinish = true;
+			// A panel object destroyed before its push ran is not pushed.
+			if (panel != null) {
+				Open(panel, item, task.scriptType);
 			}
+			task.isFinish = true;
 		}
 
 		void Open(GameObject panel, UIPanelItem item, System.Type scriptType) {
@@ -185,31 +174,24 @@ namespace Jalledex {
 			ApplyInput(item);
 			Refresh();
 
-			// OnPushPanel follows the first part of OnOpened, and is raised even if that throws, so
-			// its listeners (such as the one giving input back) always hear of the push.
-			try {
-				IEnumerator opened = item.script.OnOpened();
-				if (opened != null) {
-					Singleton<Engine>.Instance.StartCoroutine(RunOpened(item.script, opened));
-				}
-			} finally {
-				if (OnPushPanel != null) {
-					OnPushPanel(item.path, item);
-				}
+			// OnPushPanel follows the first part of OnOpened.
+			IEnumerator opened = item.script.OnOpened();
+			if (opened != null) {
+				Singleton<Engine>.Instance.StartCoroutine(RunOpened(item.script, opened));
+			}
+			if (OnPushPanel != null) {
+				OnPushPanel(item.path, item);
 			}
 		}
 
 		public IEnumerator DoPopTopUI(UIPanelItem item, PanelTask task) {
-			try {
-				if (items.Contains(item)) {
-					Close(item);
-				}
-			} finally {
-				if (item.panel != null) {
-					Object.Destroy(item.panel);
-				}
-				task.isFinish = true;
+			if (items.Contains(item)) {
+				Close(item);
 			}
+			if (item.panel != null) {
+				Object.Destroy(item.panel);
+			}
+			task.isFinish = true;
 			yield break;
 		}
 
@@ -217,7 +199,6 @@ namespace Jalledex {
 		/// Closes every panel and drops the queued tasks.
 		/// </summary>
 		internal void Clear() {
-			generation++;
 			tasks.Clear();
 			if (current != null) {
 				current.isFinish = true;

@@ -22,14 +22,11 @@ namespace Jalledex {
 				return;
 			}
 
+			// Off a device the package is the running program, which is not a zip.
 			try {
 				archive = ZipFile.OpenRead(zipPath);
 				enable = true;
 			} catch (InvalidDataException) {
-				archive = null;
-			} catch (IOException) {
-				archive = null;
-			} catch (System.UnauthorizedAccessException) {
 				archive = null;
 			}
 		}

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
@@ -12,14 +11,12 @@ namespace Jalledex
 	/// One data table, a sheet loaded from Config/*.asset:
 	/// { "type": "Jalledex.ExcelDatabase",
 	///   "columns": ["templateId", "name", "npcIds"],
-	///   "rows": [ { "cells": ["1", "First", "5000,0,6001,0"] }, ... ] }
-	/// Every cell is text (the asset loader also takes a plain JSON value, e.g. 1, true or
-	/// [5000, 0], and gives its text). A row object is filled by column name into its public
-	/// fields, each cell read by the type of its field: numbers, bools (true/false or 1/0), enums
-	/// (name or number), strings, arrays and lists (items split by ',', or a JSON array), and plain
-	/// classes (a JSON object, filled by name too). An empty cell gives an empty array, "" or 0.
-	/// Columns with no field, and fields with no column, are left alone. The key of a row is its
-	/// "templateId" cell (the first column if there is none).
+	///   "rows": [ { "cells": [1, "First", [5000, 0, 6001, 0]] }, ... ] }
+	/// Every cell is text (the asset loader gives a plain JSON value, e.g. 1, true or [5000, 0],
+	/// as its text). A row object is filled by column name into its public fields, each cell read
+	/// by the type of its field: numbers, bools (true/false or 1/0), strings, and arrays (a JSON
+	/// array) of these or of plain classes (a JSON object, filled by name too). Fields with no
+	/// column are left alone. The key of a row is its "templateId" cell.
 	/// </summary>
 	public class ExcelDatabase : ScriptableObject
 	{
@@ -77,7 +74,7 @@ namespace Jalledex
 				return null;
 
 			T row = new T();
-			FillRow(row, key, rows[index].cells);
+			FillRow(row, rows[index].cells);
 			cache[key] = row;
 			return row;
 		}
@@ -98,47 +95,22 @@ namespace Jalledex
 
 			keys_ = new List<int>();
 			rowIndices_ = new Dictionary<int, int>();
-			int keyColumn = columns == null ? -1 : Array.IndexOf(columns, KeyColumn);
-			if (keyColumn < 0)
-				keyColumn = 0;
-
-			for (int i = 0; rows != null && i < rows.Count; i++)
+			int keyColumn = Array.IndexOf(columns, KeyColumn);
+			for (int i = 0; i < rows.Count; i++)
 			{
-				string[] cells = rows[i] == null ? null : rows[i].cells;
-				if (cells == null || cells.Length <= keyColumn || string.IsNullOrEmpty(cells[keyColumn]))
-					continue;
-
-				int key = int.Parse(cells[keyColumn].Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);
-				if (rowIndices_.ContainsKey(key))
-				{
-					Debugger.Error("{0}: key {1} is repeated", name, key);
-					continue;
-				}
+				int key = int.Parse(rows[i].cells[keyColumn].Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);
 				rowIndices_[key] = i;
 				keys_.Add(key);
 			}
 		}
 
-		void FillRow(object row, int key, string[] cells)
+		void FillRow(object row, string[] cells)
 		{
-			if (columns == null || cells == null)
-				return;
-
 			Dictionary<string, FieldInfo> fields = GetPublicFields(row.GetType());
-			for (int i = 0; i < columns.Length && i < cells.Length; i++)
+			for (int i = 0; i < columns.Length; i++)
 			{
-				FieldInfo field;
-				if (cells[i] == null || !fields.TryGetValue(columns[i], out field))
-					continue;
-
-				try
-				{
-					field.SetValue(row, ParseCell(cells[i], field.FieldType));
-				}
-				catch (Exception e)
-				{
-					throw new FormatException(string.Format("{0}: row {1}, column {2}: cannot read \"{3}\" as {4}", name, key, columns[i], cells[i], field.FieldType.Name), e);
-				}
+				FieldInfo field = fields[columns[i]];
+				field.SetValue(row, ParseCell(cells[i], field.FieldType));
 			}
 		}
 
@@ -161,50 +133,31 @@ namespace Jalledex
 		/// <summary>
 		/// Reads one cell as the given type.
 		/// </summary>
-		public static object ParseCell(string text, Type type)
+		static object ParseCell(string text, Type type)
 		{
-			string trimmed = text.Trim();
 			if (type == typeof(string))
 				return text;
 
-			Type elementType = GetElementType(type);
-			if (elementType != null)
+			if (type.IsArray)
 			{
-				List<object> items = new List<object>();
-				if (trimmed.StartsWith("["))
-				{
-					foreach (JsonNode node in JsonNode.Parse(trimmed).AsArray())
-						items.Add(FromNode(node, elementType));
-				}
-				else if (trimmed.Length > 0)
-				{
-					foreach (string part in trimmed.Split(','))
-						items.Add(ParseCell(part.Trim(), elementType));
-				}
-				return MakeList(items, type, elementType);
+				JsonArray nodes = JsonNode.Parse(text).AsArray();
+				Array array = Array.CreateInstance(type.GetElementType(), nodes.Count);
+				for (int i = 0; i < nodes.Count; i++)
+					array.SetValue(FromNode(nodes[i], type.GetElementType()), i);
+				return array;
 			}
 
-			if (IsPlainClass(type))
-				return trimmed.Length == 0 ? null : FromNode(JsonNode.Parse(trimmed), type);
-
-			if (trimmed.Length == 0)
-				return type.IsValueType ? Activator.CreateInstance(type) : null;
-
-			if (type.IsEnum)
-				return Enum.Parse(type, trimmed, true);
+			string trimmed = text.Trim();
 			if (type == typeof(bool))
 				return trimmed == "1" || string.Equals(trimmed, "true", StringComparison.OrdinalIgnoreCase);
 			return Convert.ChangeType(trimmed, type, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
-		/// A value from a JSON cell: objects fill public fields by name.
+		/// A value from a JSON array: objects fill public fields by name.
 		/// </summary>
 		static object FromNode(JsonNode node, Type type)
 		{
-			if (node == null)
-				return type.IsValueType ? Activator.CreateInstance(type) : null;
-
 			JsonObject map = node as JsonObject;
 			if (map != null)
 			{
@@ -219,46 +172,7 @@ namespace Jalledex
 				return obj;
 			}
 
-			JsonArray array = node as JsonArray;
-			if (array != null)
-			{
-				Type elementType = GetElementType(type) ?? typeof(object);
-				List<object> items = new List<object>();
-				foreach (JsonNode element in array)
-					items.Add(FromNode(element, elementType));
-				return MakeList(items, type, elementType);
-			}
-
 			return ParseCell(node.ToString(), type);
-		}
-
-		static object MakeList(List<object> items, Type type, Type elementType)
-		{
-			if (type.IsArray)
-			{
-				Array array = Array.CreateInstance(elementType, items.Count);
-				for (int i = 0; i < items.Count; i++)
-					array.SetValue(items[i], i);
-				return array;
-			}
-			IList list = (IList)Activator.CreateInstance(type);
-			foreach (object item in items)
-				list.Add(item);
-			return list;
-		}
-
-		static Type GetElementType(Type type)
-		{
-			if (type.IsArray)
-				return type.GetElementType();
-			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-				return type.GetGenericArguments()[0];
-			return null;
-		}
-
-		static bool IsPlainClass(Type type)
-		{
-			return type.IsClass && type != typeof(string) && type != typeof(object) && !typeof(UnityEngine.Object).IsAssignableFrom(type);
 		}
 	}
 }

@@ -26,32 +26,21 @@ namespace Jalledex
 		{
 			tableSwitches.Clear();
 			ExcelDatabase db = Singleton<GameAssetMgr>.Instance.switchDB;
-			if (db == null)
-			{
-				return;
-			}
 			foreach (int id in db.GetKeys())
 			{
 				SwitchTemplate row = db.GetRow<SwitchTemplate>(id);
-				if (!string.IsNullOrEmpty(row.key))
-				{
-					tableSwitches[row.key] = row.value ?? string.Empty;
-				}
+				tableSwitches[row.key] = row.value;
 			}
 		}
 
 		/// <summary>
-		/// Switches sent by the channel; null is ignored.
+		/// Switches sent by the channel.
 		/// </summary>
 		public static void OnRecvSwitch(Dictionary<string, string> kv)
 		{
-			if (kv == null)
-			{
-				return;
-			}
 			foreach (KeyValuePair<string, string> pair in kv)
 			{
-				remoteSwitches[pair.Key] = pair.Value ?? string.Empty;
+				remoteSwitches[pair.Key] = pair.Value;
 			}
 		}
 
@@ -60,10 +49,6 @@ namespace Jalledex
 		/// </summary>
 		static string GetSwitch(string key)
 		{
-			if (key == null)
-			{
-				return null;
-			}
 			string value;
 			if (remoteSwitches.TryGetValue(key, out value) || tableSwitches.TryGetValue(key, out value))
 			{

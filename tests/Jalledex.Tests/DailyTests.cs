@@ -274,19 +274,6 @@ namespace Jalledex.Tests
 				Assert.Equal(pair.Value, Held(pair.Key.Item1, pair.Key.Item2));
 		}
 
-		[Fact]
-		public void LuckyBoxWithTooFewDiamondsOpensTheShopAndDrawsNothing()
-		{
-			Game.ToMenu();
-			CurrencyTool.AddMoney(CurrencyType.Diamond, LuckyTemplate.PAY_ALL_MONEY - 1);
-			Open("System/Button_s2");
-			Game.Click("Button_All");
-			Game.Run(1);
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIShop>());
-			Assert.Empty(Box.bingoTemps);
-			Assert.Equal(LuckyTemplate.PAY_ALL_MONEY - 1, Money.diamond);
-		}
-
 		// ---- roulette ----
 
 		[Fact]

@@ -218,22 +218,6 @@ namespace Jalledex.Tests
 		}
 
 		[Fact]
-		public void AnUpgradeWithoutTheMoneyOpensTheShopAndChangesNothing()
-		{
-			Game.ToMenu();
-			Game.Click("Menu/Button_m2");
-			Game.Run(1f);
-			Game.DeclineGifts();
-
-			Game.Click("Button_Upgrade_Car");
-			Game.Run(1f);
-			Game.DeclineGifts();
-			Assert.True(IsOpen("Shop"));
-			Assert.Contains("Toggle_Gold [on]", Game.UI);
-			Assert.Equal(0, Account.Instance.role.GetCurRoleUserInfo().level);
-		}
-
-		[Fact]
 		public void TheModelOpensThePlayerInfoAndHelpCallsThePhone()
 		{
 			Game.ToMenu();

@@ -213,13 +213,19 @@ namespace Jalledex.Tests
 				Assert.NotNull(UnityEngine.Object.FindObjectOfType<MissileTracking>());
 		}
 
-		[Fact]
-		public void ASkillIsCastWithASkillBookOnceItHasCooledDown()
+		// Into a race with a driver of level 10 and one skill book.
+		static void StartRaceWithASkillBook()
 		{
 			ToLevelMap();
 			Account.Instance.role.GetCurRoleUserInfo().Upgrade(10);
 			Account.Instance.item.AddItem(ItemType.SkillBook, 1);
 			StartRace(1);
+		}
+
+		[Fact]
+		public void ASkillIsCastWithASkillBookOnceItHasCooledDown()
+		{
+			StartRaceWithASkillBook();
 			Tap("SkillItem");
 			Assert.False(Race.player.skill.isExecuting);
 			Game.DeclineGifts();
@@ -238,10 +244,7 @@ namespace Jalledex.Tests
 		[Fact]
 		public void ASkillCastWhileAHitHoldsTheKartComesAliveWithIt()
 		{
-			ToLevelMap();
-			Account.Instance.role.GetCurRoleUserInfo().Upgrade(10);
-			Account.Instance.item.AddItem(ItemType.SkillBook, 1);
-			StartRace(1);
+			StartRaceWithASkillBook();
 			Game.DeclineGifts();
 			RunUntil(() => Race.player.skill.isCooldown, 15);
 			Race.player.carController.Enable = false;
