@@ -76,27 +76,22 @@ namespace Jalledex
 		/// </summary>
 		void InitData()
 		{
-			foreach (int id in AllDailyTemplateMap.Keys)
-			{
-				if (taskDaily_myTasks.Find(data => data.templateId == id) == null)
-				{
-					TaskDaily_userInfo info = new TaskDaily_userInfo();
-					info.templateId = id;
-					taskDaily_myTasks.Add(info);
-				}
-			}
-			taskDaily_myTasks.RemoveAll(data => !AllDailyTemplateMap.ContainsKey(data.templateId));
+			InitData(taskDaily_myTasks, AllDailyTemplateMap.Keys);
+			InitData(taskSuccess_mySuccess, AllSuccessTemplateMap.Keys);
+		}
 
-			foreach (int id in AllSuccessTemplateMap.Keys)
+		static void InitData<T>(List<T> infos, ICollection<int> ids) where T : TaskDaily_userInfo, new()
+		{
+			foreach (int id in ids)
 			{
-				if (taskSuccess_mySuccess.Find(data => data.templateId == id) == null)
+				if (infos.Find(data => data.templateId == id) == null)
 				{
-					TaskSuccess_userInfo info = new TaskSuccess_userInfo();
+					T info = new T();
 					info.templateId = id;
-					taskSuccess_mySuccess.Add(info);
+					infos.Add(info);
 				}
 			}
-			taskSuccess_mySuccess.RemoveAll(data => !AllSuccessTemplateMap.ContainsKey(data.templateId));
+			infos.RemoveAll(data => !ids.Contains(data.templateId));
 		}
 
 		static int Today()
