@@ -75,6 +75,14 @@ namespace Jalledex.Tests
 			}
 		}
 
+		/// <summary>Taps a button that opens a screen, then declines the gift offers the screen opens.</summary>
+		public static void Open(string button)
+		{
+			Click(button);
+			Run(1f);
+			DeclineGifts();
+		}
+
 		/// <summary>Taps the active object with that name or path; fails the test when the tap does not land.</summary>
 		public static void Click(string nameOrPath)
 		{

@@ -119,9 +119,7 @@ namespace Jalledex.Tests
 			CurrencyTool.AddMoney(CurrencyType.Gold, 20000);
 			CurrencyTool.AddMoney(CurrencyType.Diamond, 600);
 			Account.Instance.car.GetCarUserInfo(7000).chipCount = 50;
-			Game.Click("Menu/Button_m1");
-			Game.Run(1f);
-			Game.DeclineGifts();
+			Game.Open("Menu/Button_m1");
 
 			Browse("Comet");
 			Game.Click("Button_Buy_Car");
@@ -173,9 +171,7 @@ namespace Jalledex.Tests
 		public void GarageWithTooLittleMoneyOffersAGiftAndSaysWhy()
 		{
 			Game.ToMenu();
-			Game.Click("Menu/Button_m1");
-			Game.Run(1f);
-			Game.DeclineGifts();
+			Game.Open("Menu/Button_m1");
 			Browse("Comet");
 
 			Game.Click("Button_Buy_Car");
@@ -194,9 +190,7 @@ namespace Jalledex.Tests
 		{
 			Game.ToMenu();
 			CurrencyTool.AddMoney(CurrencyType.Gold, 10000);
-			Game.Click("Menu/Button_m2");
-			Game.Run(1f);
-			Game.DeclineGifts();
+			Game.Open("Menu/Button_m2");
 
 			Browse("Bomber");
 			Game.Click("Button_Buy_Car");

@@ -16,13 +16,6 @@ namespace Jalledex.Tests
 			get { return Account.Instance.currency; }
 		}
 
-		static void OpenShop(string button)
-		{
-			Game.Click(button);
-			Game.Run(1f);
-			Game.DeclineGifts();
-		}
-
 		static AccoutPlugin.Result Paid()
 		{
 			return new AccoutPlugin.Result { success = true, ext = new Dictionary<string, string>() };
@@ -33,7 +26,7 @@ namespace Jalledex.Tests
 		{
 			Game.ToMenu();
 			CurrencyTool.AddMoney(CurrencyType.Gold, 1000);
-			OpenShop("System/Button_s3");
+			Game.Open("System/Button_s3");
 
 			Game.Click("PreviewGroup/Button_Buy");
 			Assert.Equal(950, Money.gold);
@@ -64,8 +57,8 @@ namespace Jalledex.Tests
 		public void AnItemWithoutTheMoneyOpensTheCurrencyShop()
 		{
 			Game.ToMenu();
-			OpenShop("System/Button_s3");
-			OpenShop("PreviewGroup/Button_Buy");
+			Game.Open("System/Button_s3");
+			Game.Open("PreviewGroup/Button_Buy");
 			Assert.True(IsOpen("Shop"));
 			Assert.Contains("Toggle_Gold [on]", Game.UI);
 			Assert.Equal(0, Account.Instance.item.FindUserItem(1).number);
@@ -76,7 +69,7 @@ namespace Jalledex.Tests
 		{
 			Game.ToMenu();
 			CurrencyTool.AddMoney(CurrencyType.Diamond, 10);
-			OpenShop("Button_Shop");
+			Game.Open("Button_Shop");
 
 			Game.Click("Toggle_Gold");
 			Assert.DoesNotContain("Page_Diamond", Game.UI);
@@ -105,7 +98,7 @@ namespace Jalledex.Tests
 		public void RealMoneyGoesToThePluginWhichAnswersUnpaidUnlessTheTestPays()
 		{
 			Game.ToMenu();
-			OpenShop("Button_Shop");
+			Game.Open("Button_Shop");
 
 			Game.Click("Page_Diamond/Scroll View/Viewport/Content/Item(Clone)");
 			Game.Run(0.5f);
