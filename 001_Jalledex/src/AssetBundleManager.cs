@@ -563,8 +563,8 @@ namespace Jalledex
 
             string path = FormatAssetPath(assetBundleName);
             // An operation already pending for the same bundle and asset is reused; only its start
-            // time is refreshed.
-            LoadOperation op = GetLoadOperation(assetBundleName, assetName);
+            // time is refreshed. Bundled operations are kept under the ".ab" path.
+            LoadOperation op = GetLoadOperation(assetBundleName, assetName) ?? GetLoadOperation(path, assetName);
             if (op == null)
             {
                 // Assets not in the manifest come from Resources by their original name. Bundled

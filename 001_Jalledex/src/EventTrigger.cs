@@ -22,8 +22,9 @@ namespace Jalledex {
 			}
 			object data = null;
 			userDatas.TryGetValue(key, out data);
-			// The stored object is cast straight to T, so T must match the type that was added.
-			return (T)data;
+			// The stored object is cast straight to T, so T must match the type that was added. A
+			// missing key gives default(T).
+			return data == null ? default(T) : (T)data;
 		}
 
 		public void RemoveUserData(string key) {

@@ -256,8 +256,6 @@ namespace Jalledex
                 return false;
             }
 
-            // Progress is forced to 1 while the operation is still waiting.
-            progress_ = 1;
             return true;
         }
 

@@ -32,7 +32,7 @@ namespace Jalledex
             if(image == null)
             {
                 scale = transform.lossyScale;
-                screenScale = new Vector3(Screen.width/960f,Screen.width/540f , 1);
+                screenScale = new Vector3(Screen.width/960f,Screen.height/540f , 1);
                 image = GetComponent<Image>();
                 if(image != null)
                 {

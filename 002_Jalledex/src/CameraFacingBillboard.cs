@@ -39,6 +39,11 @@ public class CameraFacingBillboard : MonoBehaviour {
     }
 
     void Update() {
+        // A main camera that comes up after Awake is taken when it is there.
+        if(!referenceCamera) {
+            referenceCamera = Camera.main;
+            if(!referenceCamera) return;
+        }
         Vector3 targetPos = transform.position + referenceCamera.transform.rotation * (reverseFace ? Vector3.forward : Vector3.back);
 
         Vector3 targetOrientation = referenceCamera.transform.rotation * GetAxis(axis);

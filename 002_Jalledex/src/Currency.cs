@@ -356,7 +356,8 @@ namespace Jalledex
                     }
                     else
                     {
-                        leftAddHeartSeconds -= diffSeconds;
+                        // A clock set back gives a negative gap, which leaves the countdown as it was.
+                        leftAddHeartSeconds -= Mathf.Max(0, diffSeconds);
                     }
                 }
 

@@ -47,7 +47,7 @@ namespace Jalledex
                 EliminationCountdown(intervalTime);
                 yield return new WaitForSeconds(intervalTime);
                 if (SettlementManager.Instance.CheckSettlement())
-                    yield return null;
+                    yield break;
                 // The list is kept sorted by ranking, so the last live, unfinished entry is the
                 // kart in last place.
                 var kartRole = GetLastAliveKartRole(Scene.Instance.kartRoleList);

@@ -38,8 +38,8 @@ namespace Jalledex {
 
         void StartLoad()
         {
-                // Set before loading so that OnEnable does not start a second load.
-                isLoaded = true;
+                // A load still running for an earlier path is dropped.
+                StopAllCoroutines();
                 StartCoroutine(LoadSprite(path));
         }
 
@@ -62,6 +62,9 @@ namespace Jalledex {
                 yield break;
             }
             yield return StartCoroutine(op);
+            // Set only once the load is done, so a load cut short by deactivation starts again
+            // in OnEnable.
+            isLoaded = true;
             Sprite sprite = op.Asset as Sprite;
             {
                 if (image != null)

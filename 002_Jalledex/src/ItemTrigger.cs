@@ -38,6 +38,8 @@ namespace Jalledex
             {
                 return;
             }
+            // Disarmed at once, so other colliders touching it in the same step get nothing.
+            active = false;
 
             GameObject go;
 			if(itemType == ItemType.Gold)

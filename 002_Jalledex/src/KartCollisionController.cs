@@ -96,7 +96,7 @@ namespace Jalledex
             forward.y = 0;
             kart.Motor.forward = forward;
             // The kart keeps 60% of its speed along the new heading, e.g. 20 becomes 12.
-            kart.Motor.velocity = kart.Motor.velocity.magnitude *0.6f* forward;
+            kart.Motor.velocity = kart.Motor.velocity.magnitude *0.6f* forward.normalized;
             //send SendMessage to 'OnHitWall' to AI
             isHanding = false;
             kart.SendMessage("OnHitWall", SendMessageOptions.DontRequireReceiver);
@@ -221,6 +221,8 @@ namespace Jalledex
                         isHanding = false;
                     }
                     if (isHitEffect) ApplyEffect(hitContact.point);
+                    // One contact of the collision is handled.
+                    break;
                 }
             }
         }
@@ -251,6 +253,8 @@ namespace Jalledex
                         kartRole.StartCoroutine(ApplyReset(normal));
                     }
                     if (isHitEffect) ApplyEffect(hitContact.point);
+                    // One contact of the collision is handled.
+                    break;
                 }
             }
         }

@@ -255,8 +255,8 @@ namespace Jalledex
                 var wh = this.wheels [i];
                 wh.collider = wh.transform == null ? null : wh.transform.GetComponentInChildren<SphereCollider>();
 
-                wh.originRotateY = wh.transform.localEulerAngles.y;
                 if (wh.transform != null) {
+                    wh.originRotateY = wh.transform.localEulerAngles.y;
                     var ef = wh.transform.GetComponent<WheelEffects>();
                     if (ef != null) {
                         ef.SetKartController(this, wh);
@@ -773,7 +773,7 @@ namespace Jalledex
 
         protected override void OnDestroy()
         {
-            motors[bodyCollider] = null;
+            motors.Remove(bodyCollider);
             base.OnDestroy();
         }
 

@@ -121,10 +121,9 @@ namespace Jalledex
                 var template = chapter.template.levels[i];
                 var level = GetLevelUserInfo(template.templateId);
                 level.isLocked = false;
-                // Without maxStar this caps existing stars at 1 instead of keeping them; winCount
-                // is capped the same way.
-                level.star = maxStar ? 3 : Mathf.Min(1, level.star);
-                level.winCount = Mathf.Min(1, level.winCount);
+                // Without maxStar each level keeps its stars and wins, and has at least 1 of each.
+                level.star = maxStar ? 3 : Mathf.Max(1, level.star);
+                level.winCount = Mathf.Max(1, level.winCount);
             }
         }
 

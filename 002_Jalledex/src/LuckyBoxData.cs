@@ -78,9 +78,6 @@ namespace Jalledex
                 random -= temp.selectWeight;
                 if(random < 0)
                 {
-                    // This lowers the common total by a rare weight, so the common rolls run on a
-                    // smaller range than the commons still hold.
-                    commonAllRate -= temp.selectWeight;
                     temps.Add(temp);
                     finalNum++;
                     break;
@@ -146,10 +143,10 @@ namespace Jalledex
             {
                 throw new System.Exception("稀有选项不能少于　" + LuckyTemplate.RARE_NUM + " 项");
             }
-            // Counts all entries, rare included, against LUCKY_NUM.
-            if (AllTemplateList.Count < LuckyTemplate.LUCKY_NUM)
+            // The box holds one rare entry; commons fill the rest.
+            if (AllCommonTemplateList.Count < LuckyTemplate.LUCKY_NUM - LuckyTemplate.RARE_NUM)
             {
-                throw new System.Exception("备选选项不能少于　" + LuckyTemplate.LUCKY_NUM + " 项");
+                throw new System.Exception("备选选项不能少于　" + (LuckyTemplate.LUCKY_NUM - LuckyTemplate.RARE_NUM) + " 项");
             }
         }
 

@@ -63,6 +63,8 @@ namespace Jalledex
 
         void OnGuidedMissileCallback(KartRole kartRole, Transform transform, bool complete)
 		{
+			// A target destroyed in flight takes no hit.
+			if (transform == null) return;
 			KartRole targetRole = transform.GetComponent<KartRole>();
             // Shield consumption runs first; the hit only applies if no shield is active once the
             // shield check has finished.
@@ -119,6 +121,7 @@ namespace Jalledex
 
         void OnBubbleMissileCallback(KartRole kartRole, Transform transform, bool complete)
 		{
+			if (transform == null) return;
 			KartRole targetRole = transform.GetComponent<KartRole>();
             targetRole.AutoUseShieldItem(() =>
             {

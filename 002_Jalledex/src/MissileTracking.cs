@@ -90,9 +90,8 @@ namespace Jalledex
             {
                 Vector3 direction = targetPosition - transform.position;
                 float delta = direction.magnitude;
-                // Adds the full gap to the target, not the step taken, so the stored track
-                // distance runs ahead while in straight mode.
-                circuitDistance += delta;
+                // Adds the step taken, so the stored track distance keeps up with the missile.
+                circuitDistance += moveDelta;
                 transform.position += direction.normalized * moveDelta;
                 transform.forward = direction;
                 // Hit once the remaining gap is shorter than this frame's step, so the missile

@@ -319,7 +319,7 @@ namespace Jalledex
                     rewards = levelInfo.template.star3Rewards;
                     break;
             }
-            if (rewards != null && rewards.Length > 0)
+            if (rewards != null && rewards.Length > 1)
                 goldCount += rewards[1];
             return goldCount;
         }
@@ -336,7 +336,7 @@ namespace Jalledex
             float[] formation = roleCnt > 4 ? (roleCnt == 5 || roleCnt == 6 ? formation1 : formation3) : formation2;
             int h = posIndex % formation.Length;
             int v = posIndex / formation.Length;
-            return born.position + born.right * (formation[h] + (v % 2 == 1 ? 0.5f : 0) * Mathf.Abs(hFormationSpace)) + born.forward * (float)v * (vFormationSpace + (h % 2 == 1 ? 0.2f : 0) * Mathf.Abs(vFormationSpace));
+            return born.position + born.right * (formation[h] + (v % 2 == 1 ? 0.5f : 0) * Mathf.Abs(hFormationSpace)) + born.forward * (float)v * (vFormationSpace - (h % 2 == 1 ? 0.2f : 0) * Mathf.Abs(vFormationSpace));
         }
 
         public IEnumerator LoadKartRoles(int[] npcIds, RoleUserInfo playRoleInfo, CarUserInfo playCarInfo)
@@ -350,7 +350,7 @@ namespace Jalledex
 
             if (npcIds != null)
             {
-                for (int i = 0; i < npcIds.Length; i += 4)
+                for (int i = 0; i + 3 < npcIds.Length; i += 4)
                 {
                     var info = new CarUserInfo();
                     info.id = npcIds[i];

@@ -174,8 +174,8 @@ namespace Jalledex
             if (x.completed && y.completed)
             {
                 if (x.finishedTime == y.finishedTime)
-                    return (int)Mathf.Sign(x.ranking - y.ranking);
-                return (int)Mathf.Sign(x.finishedTime - y.finishedTime);
+                    return x.ranking.CompareTo(y.ranking);
+                return x.finishedTime.CompareTo(y.finishedTime);
             }
             if (x.completed && !y.completed)
                 return -1;
@@ -186,7 +186,7 @@ namespace Jalledex
             else if (x.deathType != DeathType.None && y.deathType == DeathType.None)
                 return 1;
             else
-                return (int)Mathf.Sign(y.racingDistance - x.racingDistance);
+                return y.racingDistance.CompareTo(x.racingDistance);
         }
 
         public static int SortEliminationRankingList(KartRole x, KartRole y)
@@ -194,9 +194,8 @@ namespace Jalledex
             if (x.completed && y.completed)
             {
                 if (x.finishedTime == y.finishedTime)
-                    return (int)Mathf.Sign(x.ranking - y.ranking);
-                // The difference is multiplied by 100, so small differences still give a sign.
-                return (int)Mathf.Sign((x.finishedTime - y.finishedTime) * 100);
+                    return x.ranking.CompareTo(y.ranking);
+                return x.finishedTime.CompareTo(y.finishedTime);
             }
             if (x.completed && !y.completed)
                 return -1;
@@ -210,10 +209,10 @@ namespace Jalledex
             else
             {
                 if (x.finishedTime == 0 && y.finishedTime == 0)
-                    return (int)Mathf.Sign(y.racingDistance - x.racingDistance);
+                    return y.racingDistance.CompareTo(x.racingDistance);
                 // Karts that are not finished but have a finish time are ordered by the later time
                 // first.
-                return (int)Mathf.Sign((y.finishedTime - x.finishedTime) * 100);
+                return y.finishedTime.CompareTo(x.finishedTime);
             }
         }
     }

@@ -18,9 +18,10 @@ namespace Jalledex
 		{
             if (boostEffect != null)
             {
-                // The flame only updates when the controller's enabled state has changed.
-                if (boostEffect.activeSelf != role.carController.Enable)
-                    boostEffect.SetActive(role.carController.Enable && role.carController.CurrentSpeed > 1);
+                // The flame shows while the controller is on and the kart moves faster than 1.
+                bool show = role.carController.Enable && role.carController.CurrentSpeed > 1;
+                if (boostEffect.activeSelf != show)
+                    boostEffect.SetActive(show);
             }
            
 			return true;

@@ -44,7 +44,7 @@ namespace Jalledex
                     }
                     else
                     {
-                        finishCount = 0;
+                        finishCount = 1;
                         finishFrame = Time.frameCount;
                     }
                     if (kartRole == Scene.Instance.player)

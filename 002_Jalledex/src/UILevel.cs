@@ -122,9 +122,9 @@ namespace Jalledex
                 trigger.onClicked += OnLevelClicked;
                 trigger.AddUserData("level", levelTemplate);
 
-                // The label is built from 1-based numbers. Example: chapter index 0, level i=2
-                // gives "01-03".
-                Util.GetChildRecursion(child, "Text_Name").GetComponent<Text>().text = string.Format("0{0}-0{1}", chapterIndex + 1, i + 1);
+                // The label is built from 1-based numbers, two digits each. Example: chapter index
+                // 0, level i=2 gives "01-03".
+                Util.GetChildRecursion(child, "Text_Name").GetComponent<Text>().text = string.Format("{0:00}-{1:00}", chapterIndex + 1, i + 1);
                 Util.GetChildRecursion(child, "Text_Title").GetComponent<Text>().text = levelTemplate.name;
                 UpdateLevel(child, userInfo);
             }

@@ -31,9 +31,7 @@ namespace Jalledex {
 					item.SetParent(parent, false);
 				}
 				
-				// The ranking shown here is i + 1, while Update passes i. The rankNumbers sprite
-				// index therefore differs between the first frame and later frames.
-				SetItemData(kartRole, item, i + 1, Scene.Instance.startTime);
+				SetItemData(kartRole, item, i, Scene.Instance.startTime);
 			}
 			
 			Button next = transform.Find("Next").GetComponent<Button>();

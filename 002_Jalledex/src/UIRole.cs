@@ -246,10 +246,10 @@ namespace Jalledex {
 		
 		public IEnumerator PlayAudioEffectOnce(string path)
 		{
-			// Stops the previous voice line so quick browsing never overlaps clips.
-			if ( selectedAudio != null ) { selectedAudio.Stop(); }
 			LoadOperation op = AssetManager.LoadResourceAsync(path);
 			yield return StartCoroutine(op);
+			// Stops the previous voice line so quick browsing never overlaps clips.
+			if ( selectedAudio != null ) { selectedAudio.Stop(); }
 			selectedAudio = Singleton<SoundManager>.Instance.PlayEffect(op.Asset as AudioClip, false);
 		}
 		

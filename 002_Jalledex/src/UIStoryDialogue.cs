@@ -63,7 +63,7 @@ namespace Jalledex
                 if(dialogue.renderTexture != null && dialogue.camera != null)
                 {
                     dialogue.camera.targetTexture = null;
-                    GameObject.Destroy(dialogue.camera);
+                    GameObject.Destroy(dialogue.camera.gameObject);
                     GameObject.Destroy(dialogue.renderTexture);
                 }
             }
@@ -150,7 +150,9 @@ namespace Jalledex
             {
                 if(modelDataList[i].roleId == roleId && modelDataList[i].carId == carId)
                 {
-                    ClaculateModelPosition(camera, modelDataList[i].model, modelDataList[i].bounds);
+                    // A model still loading is placed by its own load.
+                    if (modelDataList[i].model != null)
+                        ClaculateModelPosition(camera, modelDataList[i].model, modelDataList[i].bounds);
                     yield break;
                 }
             }
@@ -234,6 +236,7 @@ namespace Jalledex
 
             camera.orthographicSize = 2.5f;
             model.transform.SetParent(camera.transform, false);
+            model.SetActive(true);
             model.transform.localPosition = new Vector3(0, -1.5f, 10);
         }
     }

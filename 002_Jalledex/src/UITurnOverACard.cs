@@ -190,10 +190,10 @@ namespace Jalledex
                 sumWeight += levelTemplate.rewards[i + 2];
             }
 
-            int weight = Random.Range(0 , sumWeight + 1);
+            int weight = Random.Range(0 , sumWeight);
             for(int i = 0; i < levelTemplate.rewards.Length; i+= 3) {
                 weight -= levelTemplate.rewards[i + 2];
-                if(weight <= 0) {
+                if(weight < 0) {
                     return i;
                 }
             }

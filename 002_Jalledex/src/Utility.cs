@@ -65,9 +65,8 @@ namespace Jalledex
 
         public static int RoundToInt(this float f)
         {
-            // The int cast truncates toward zero, so 2.5 gives 3 and 2.49 gives 2. For negatives
-            // the fraction is never >= 0.5, so -2.7 gives -2.
-            var num = (int)f;
+            // Rounds half up from the floor: 2.5 gives 3, 2.49 gives 2 and -2.7 gives -3.
+            var num = Mathf.FloorToInt(f);
             var a = f - num;
             return ((a >= 0.5f) ? (num + 1) : num);
         }
@@ -171,6 +170,7 @@ namespace Jalledex
             // If the car model is missing, nothing is shown.
             if (obj3 == null)
             {
+                Singleton<UIPanelManager>.Instance.panelStack.EnableInput(true);
                 yield break;
             }
             // getParent runs only after both loads finish, so the wrapper below clears old
@@ -308,9 +308,9 @@ namespace Jalledex
             int index = 0;
             for (int i = 0; i < list.Count; i++)
             {
-                // Each position is swapped with an index drawn from the whole range [0, Count).
-                // The list is changed in place and returned for chaining.
-                index = random.Next(0, list.Count);
+                // Each position is swapped with an index drawn from [i, Count), so every order is
+                // equally likely. The list is changed in place and returned for chaining.
+                index = random.Next(i, list.Count);
                 if (index != i)
                 {
                     SwapListElement<T>(list, i, index);

@@ -44,6 +44,11 @@ namespace Jalledex
                 //驾驶音效
                 driftSource = Singleton<SoundManager>.Instance.PlayEffect(waterClip, true);
             }
+            else if (kartRole.IsPlayer)
+            {
+                // Paused on the way out, so it resumes on the way back in.
+                Singleton<SoundManager>.Instance.ResumeEffect(driftSource);
+            }
         }
 
         void OnTriggerExit(Collider collider)

@@ -19,6 +19,11 @@ namespace UnityEngine
 			return Coroutines.Start(this, routine, null);
 		}
 
+		public void StopAllCoroutines()
+		{
+			Coroutines.StopAll(this);
+		}
+
 		bool CanStartCoroutine()
 		{
 			if (m_Destroyed || m_GameObject == null || !m_GameObject.activeInHierarchy)

@@ -207,7 +207,7 @@ namespace Jalledex.NewbieGuide
             GraphicRaycaster raycaster = Util.GetOrAddComponent<GraphicRaycaster>(assetObject);
             // overrideSorting set on an inactive object does not take effect, so it is set later,
             // when the object starts.
-            if (assetObject.activeSelf)
+            if (assetObject.activeInHierarchy)
             {
                 canvas.overrideSorting = true;
             }
@@ -280,7 +280,7 @@ namespace Jalledex.NewbieGuide
                 && centerTransfrom.anchoredPosition.y - halfEffectHeight + halfCanvasHeight > halfDirHeight)
             {
                 //right
-                guidePos = new Vector2(centerTransfrom.anchoredPosition.x - halfDirWidth, centerTransfrom.anchoredPosition.y - halfEffectHeight);
+                guidePos = new Vector2(centerTransfrom.anchoredPosition.x - halfEffectWidth, centerTransfrom.anchoredPosition.y - halfEffectHeight);
                 if (directionalTransform != null)
                 {
                     // Flipped around Y so the arrow points the other way.

@@ -84,9 +84,10 @@ namespace Jalledex.NewbieGuide
         {
             if (raycastEvent != null)
             {
-                raycastEvent();
+                Action clicked = raycastEvent;
                 raycastEvent = null;
                 updateEvent = null;
+                clicked();
             }
             // Runs even when no listener was attached, so the component removes itself on any hit.
             DestroyImmediate(this);

@@ -56,8 +56,7 @@ namespace Jalledex.Skills
                     // 这里没有判断谁在前瞻点之前,之后; 目前前瞻点在玩家前面500左右
                     var xDis = MissileEffect.CircuitDistance(x.racingDistance, this.kartRole.racingDistance);
                     var yDis = MissileEffect.CircuitDistance(y.racingDistance, this.kartRole.racingDistance);
-                    // Casting to int truncates, so racers less than 1 apart compare as equal.
-                    return (int)(xDis - yDis);
+                    return xDis.CompareTo(yDis);
                 });
             }
 

@@ -120,7 +120,7 @@ namespace Jalledex.Skills
                 // 这里没有判断谁在前瞻点之前,之后; 目前前瞻点在玩家前面500左右
                 var xDis = MissileEffect.CircuitDistance(kart1.position, missilePos);
                 var yDis = MissileEffect.CircuitDistance(kart2.position, missilePos);
-                return (int)(xDis - yDis);
+                return xDis.CompareTo(yDis);
             });
 
             // No target when every other kart has finished or is shielded.

@@ -62,7 +62,9 @@ namespace Jalledex.Skills
 		{
 			yield return new WaitForSeconds (seconds);
 
-			Finish ();
+			// Finaltion may have ended the skill already.
+			if (isExecuting)
+				Finish ();
 		}
 
 		public void StartCooldown()

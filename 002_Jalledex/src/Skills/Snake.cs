@@ -55,7 +55,7 @@ namespace Jalledex.Skills
                 // 这里没有判断谁在前瞻点之前,之后; 目前前瞻点在玩家前面500左右
                 var xDis = MissileEffect.CircuitDistance(x.racingDistance, this.kartRole.racingDistance);
                 var yDis = MissileEffect.CircuitDistance(y.racingDistance, this.kartRole.racingDistance);
-                return (int)(xDis - yDis);
+                return xDis.CompareTo(yDis);
             });
 
             // 2. 发射炮弹
@@ -103,13 +103,14 @@ namespace Jalledex.Skills
 
         private void OnMissileCallback(KartRole kartRole)
         {
-            var lastMissile = false;
+            var lastMissile = true;
             foreach (var kart in this.kartRoleList)
             {
-                // Any racer within triggerDistance ahead of the one just hit stops the chain.
-                if (kartRole.racingDistance + skillUserInfo.missileAddiction.triggerDistance >= kart.racingDistance)
+                // Another racer level with or ahead of the one just hit, within triggerDistance,
+                // keeps the chain going.
+                if (kart != kartRole && kart.racingDistance >= kartRole.racingDistance && kartRole.racingDistance + skillUserInfo.missileAddiction.triggerDistance >= kart.racingDistance)
                 {
-                    lastMissile = true;
+                    lastMissile = false;
                     break;
                 }
             }
