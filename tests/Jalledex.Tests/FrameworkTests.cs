@@ -43,6 +43,8 @@ namespace Jalledex.Tests
 			// Two assets of one bundle, each by its explicit asset name.
 			LoadOperation kart = AssetManager.LoadResourceAsync("Test/Pack", typeof(GameObject), "Kart");
 			LoadOperation note = AssetManager.LoadResourceAsync("Test/Pack", typeof(TextAsset), "Note");
+			// Asked for again while it loads, the same asset shares the pending load.
+			Assert.Same(kart, AssetManager.LoadResourceAsync("Test/Pack", typeof(GameObject), "Kart"));
 
 			Assert.Equal("Start", ((GameObject)Await(fromResources)).name);
 			Assert.NotNull(((GameObject)Await(kart)).transform.Find("Wheel"));

@@ -255,15 +255,39 @@ namespace Jalledex.Tests
 			RunUntil(() => !Race.player.skill.isExecuting, 10);
 		}
 
-		[Fact]
-		public void AnEliminationLevelPutsOutTheLastKartUntilOneIsLeft()
+		// Into the knockout level 01-03, its first kart put out at 3 s and one more every 2 s.
+		static void StartEliminationRace(float steer)
 		{
 			ToLevelMap();
 			Row(3).eliminationStartTime = 3;
 			Row(3).eliminationIntervalTime = 2;
 			Account.Instance.level.GetLevelUserInfo(3).isLocked = false;
 			ReopenMap();
-			StartRace(3);
+			StartRace(3, steer);
+		}
+
+		[Fact]
+		public void TheSnakesMissileJumpsOnToTheNextRacerWithinItsRange()
+		{
+			ToLevelMap();
+			Account.Instance.role.AddRole(6104);
+			Account.Instance.role.CurRoleId = 6104;
+			Account.Instance.item.AddItem(ItemType.SkillBook, 1);
+			ReopenMap();
+			StartRace(1);
+			// At the start the others stand a few metres apart on the grid ahead, well within 30.
+			KartRole[] others = Race.kartRoleList.Where(k => k != Race.player).ToArray();
+			int[] health = others.Select(k => k.health).ToArray();
+			Race.player.skill.ClearCooldown();
+			Game.Click("SkillItem");
+			RunUntil(() => !Race.player.skill.isExecuting, 10);
+			Assert.True(others.Where((k, i) => k.health < health[i]).Count() > 1);
+		}
+
+		[Fact]
+		public void AnEliminationLevelPutsOutTheLastKartUntilOneIsLeft()
+		{
+			StartEliminationRace(0.5f);
 			Assert.False(PlayerHost.Find("Finish") != null, "no finish line in an elimination race");
 			var order = new System.Collections.Generic.List<KartRole>();
 			RunUntil(() =>
@@ -277,6 +301,17 @@ namespace Jalledex.Tests
 			Assert.Equal(1, Race.player.ranking);
 			// The ranking puts the ones put out later before the earlier ones.
 			Assert.Equal(order.AsEnumerable().Reverse().ToArray(), Race.kartRoleList.Where(k => k != Race.player).OrderBy(k => k.ranking).ToArray());
+		}
+
+		[Fact]
+		public void AnEliminationLevelEndsWithThePlayerPutOutAndPutsOutNoMore()
+		{
+			// Straight on off the round track: the player is last when the first kart goes.
+			StartEliminationRace(0f);
+			RunUntil(() => Settlement.isFinish, 20);
+			Assert.Equal(DeathType.Elimination, Race.player.deathType);
+			Game.Run(5);
+			Assert.Single(Race.kartRoleList, k => k.deathType == DeathType.Elimination);
 		}
 
 		[Fact]
