@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Jalledex.Tests
 {
-	/// <summary>The framework of 001_Jalledex on its own: loading, panels, binding, timers, pooling.</summary>
+	/// <summary>The asset and UI-panel framework on its own: loading, panels, binding, timers, pooling.</summary>
 	public class FrameworkTests : IDisposable
 	{
 		readonly string m_Folder;
