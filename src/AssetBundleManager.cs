@@ -48,12 +48,12 @@ namespace Jalledex
 
         public List<string> RemoveBundleNames { get { return removeBundleNames; } }
 
-        private static UnityEngine.AssetBundleManifest mainfest = null;
+        private static UnityEngine.AssetBundleManifest manifest = null;
 
         public static UnityEngine.AssetBundleManifest Mainfest
         {
-            get { return mainfest; }
-            internal set { mainfest = value; }
+            get { return manifest; }
+            internal set { manifest = value; }
         }
 
         public static bool LoadAssetBundleInEditor { get { return IsLoadAssetBundleInEditor; } }
@@ -342,16 +342,16 @@ namespace Jalledex
         {
             // Mainfest must be set here; this is only reached from bundle scene loads, which need
             // a manifest to start.
-            string[] components = Mainfest.GetAllDependencies(assetBundleName);
-            if (components == null || components.Length == 0)
+            string[] dependencies = Mainfest.GetAllDependencies(assetBundleName);
+            if (dependencies == null || dependencies.Length == 0)
             {
                 return;
             }
 
-            foreach (string component in components)
+            foreach (string dependency in dependencies)
             {
                 LoadedAssetBundle bundle = null;
-                if (Bundles.TryGetValue(component, out bundle))
+                if (Bundles.TryGetValue(dependency, out bundle))
                 {
                     bundle.UnRef(false);
                 }
@@ -488,7 +488,7 @@ namespace Jalledex
         /// Adds the asset to the weak list for its bundle name, drops dead entries, and skips an
         /// asset that is already listed.
         /// </summary>
-        private void OnAssetLoadCompelete(LoadOperation operation)
+        private void OnAssetLoadComplete(LoadOperation operation)
         {
             object asset = operation.Asset;
             if (asset == null)
@@ -552,7 +552,7 @@ namespace Jalledex
                     if (editorOp == null)
                     {
                         editorOp = new EditorLoadAssetOperation(assetBundleName, assetName, type);
-                        editorOp.OnCompelete += OnAssetLoadCompelete;
+                        editorOp.OnCompelete += OnAssetLoadComplete;
                         loadingOperations.Add(editorOp);
                     }
 
@@ -579,7 +579,7 @@ namespace Jalledex
                     op = new RuntimeLoadAssetOperation(path, assetName, type);                   
                 }
 
-                op.OnCompelete += OnAssetLoadCompelete;
+                op.OnCompelete += OnAssetLoadComplete;
                 loadingOperations.Add(op);
             }
 
@@ -742,14 +742,14 @@ namespace Jalledex
                 request = null;
                 if (asset == null && Application.isEditor)
                 {
-                    System.Text.StringBuilder buider = new System.Text.StringBuilder();
-                    buider.Append("Load " + assetName + "failed! AssetBundle contains: ");
+                    System.Text.StringBuilder builder = new System.Text.StringBuilder();
+                    builder.Append("Load " + assetName + "failed! AssetBundle contains: ");
                     foreach (var t in bundle.AssetBundle.GetAllAssetNames())
                     {
-                        buider.Append(t).Append(", ");
+                        builder.Append(t).Append(", ");
                     }
 
-                    Debugger.Warning(buider.ToString());
+                    Debugger.Warning(builder.ToString());
                 }
 
                 return true;
