@@ -55,13 +55,13 @@ namespace Jalledex
         void LateUpdate() {
             if(fixScale)
             {
-                Vector3 d = transform.localScale;
-                Vector3 s = transform.lossyScale;
+                Vector3 localScale = transform.localScale;
+                Vector3 lossyScale = transform.lossyScale;
 
-                d.x = d.x * (scale.x / s.x) * screenScale.x * 1.20f;
-                d.y = d.y * (scale.y / s.y) * screenScale.y * 1.20f;
-                d.z = d.z * (scale.z / s.z);
-                transform.localScale = d;
+                localScale.x = localScale.x * (scale.x / lossyScale.x) * screenScale.x * 1.20f;
+                localScale.y = localScale.y * (scale.y / lossyScale.y) * screenScale.y * 1.20f;
+                localScale.z = localScale.z * (scale.z / lossyScale.z);
+                transform.localScale = localScale;
             }
         }
 
@@ -108,15 +108,15 @@ namespace Jalledex
 
             RenderTexture.active = temp;
 
-            Texture2D texure2D = new Texture2D(width, height, TextureFormat.RGB24, false);
-            texure2D.ReadPixels(new Rect(0, 0, width, height), 0, 0, false);
-            texure2D.wrapMode = TextureWrapMode.Clamp;
-            texure2D.Apply();
+            Texture2D texture2D = new Texture2D(width, height, TextureFormat.RGB24, false);
+            texture2D.ReadPixels(new Rect(0, 0, width, height), 0, 0, false);
+            texture2D.wrapMode = TextureWrapMode.Clamp;
+            texture2D.Apply();
 
             RenderTexture.active = curRT ;
             
             GameObject.DestroyImmediate(temp);
-            return Sprite.Create(texure2D, new Rect(0, 0, width, height), Vector2.zero);
+            return Sprite.Create(texture2D, new Rect(0, 0, width, height), Vector2.zero);
         }
     }
 }
