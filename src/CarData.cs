@@ -57,7 +57,7 @@ namespace Jalledex
         public bool IsMaxUpgradeLevel
         {
             // Level 10 is the cap, the same limit Updatable checks.
-            get { return level >= 10; }
+            get { return level >= CarTemplate.TotalUpgradeLevel; }
         }
         /// <summary>
         /// Upgrade rows are keyed by car id times 100 plus level, e.g. car 7 at level 3 gives 703;
@@ -82,7 +82,7 @@ namespace Jalledex
         /// </summary>
         public bool Updatable()
         {
-            if (this.level + 1 > 10)
+            if (this.level + 1 > CarTemplate.TotalUpgradeLevel)
             {
                 return false;
             }
@@ -108,10 +108,10 @@ namespace Jalledex
         }
         public float GetRealHp(RoleUserInfo roleInfo)
         {
-            CarStrengthUserInfo equipedStrengthInfo = Account.Instance.car.GetEquipedStrengthUserInfo();
+            CarStrengthUserInfo equippedStrengthInfo = Account.Instance.car.GetEquipedStrengthUserInfo();
             // The equipped boost and the role both give whole percentages, e.g. hp 200 with boost
             // 10 and role 5 gives 200 * 1.15 = 230.
-            return hp* (1+ ((equipedStrengthInfo==null?0:equipedStrengthInfo.template.hp)+ roleInfo.hpRate)/100.0f);
+            return hp* (1+ ((equippedStrengthInfo==null?0:equippedStrengthInfo.template.hp)+ roleInfo.hpRate)/100.0f);
         }
         public float GetRealMaxSteerAngle(RoleUserInfo roleInfo)
         {
