@@ -8,8 +8,8 @@ public class CombineMeshes : MonoBehaviour {
 	/// </summary>
 	void Awake () {
 	    MeshFilter[] meshFilters = gameObject.GetComponentsInChildren<MeshFilter>();
-        Dictionary<string, Material> meshDic = new Dictionary<string, Material>();
-        Dictionary<string, List<CombineInstance>> combinInstanceDic = new Dictionary<string, List<CombineInstance>>();
+        Dictionary<string, Material> materialDic = new Dictionary<string, Material>();
+        Dictionary<string, List<CombineInstance>> combineInstanceDic = new Dictionary<string, List<CombineInstance>>();
 	    for (int i = 0; i < meshFilters.Length; i++)
 	    {
 	        CombineInstance combine = new CombineInstance();
@@ -20,19 +20,19 @@ public class CombineMeshes : MonoBehaviour {
             Material meshMaterial = meshRenderer.sharedMaterial;
             // Groups are keyed by material name, so different materials with the same name share
             // one group and use the first material seen.
-            if (!meshDic.ContainsKey(meshMaterial.name))
+            if (!materialDic.ContainsKey(meshMaterial.name))
             {
-                meshDic.Add(meshMaterial.name,meshMaterial);
+                materialDic.Add(meshMaterial.name,meshMaterial);
             }
-            if (combinInstanceDic.ContainsKey(meshMaterial.name))
+            if (combineInstanceDic.ContainsKey(meshMaterial.name))
             {
-                combinInstanceDic[meshMaterial.name].Add(combine);
+                combineInstanceDic[meshMaterial.name].Add(combine);
             }
             else
             {
                 List<CombineInstance> combinelist = new List<CombineInstance>();
                 combinelist.Add(combine);
-                combinInstanceDic[meshMaterial.name] = combinelist;
+                combineInstanceDic[meshMaterial.name] = combinelist;
             }
 	        // Destroy takes effect at the end of the frame, so the meshes gathered above can still
 	        // be combined below.
@@ -41,14 +41,14 @@ public class CombineMeshes : MonoBehaviour {
 
 	    GameObject combineGo = new GameObject("Combine");
         combineGo.transform.parent = transform;
-        foreach (var item in meshDic)
+        foreach (var item in materialDic)
         {
             GameObject tempGo = new GameObject(item.Key);
             tempGo.transform.parent = combineGo.transform;
             MeshFilter filter = tempGo.AddComponent<MeshFilter>();
             filter.mesh = new Mesh();
             // true, true: merge into a single submesh and apply each instance's matrix.
-            filter.mesh.CombineMeshes(combinInstanceDic[item.Key].ToArray(), true, true);
+            filter.mesh.CombineMeshes(combineInstanceDic[item.Key].ToArray(), true, true);
             MeshRenderer renderer = tempGo.AddComponent<MeshRenderer>();
             renderer.sharedMaterial = item.Value;
             renderer.receiveShadows = false;
