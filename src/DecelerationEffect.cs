@@ -8,9 +8,9 @@ namespace Jalledex
 		GameObject effectPrefab;
 		GameObject effect;
 
-		public void Execute (float speed, float accelSpeed, float time, GameObject effect)
+		public void Execute (float speed, float accelSpeed, float time, GameObject effectPrefab)
 		{
-			this.effectPrefab = effect;
+			this.effectPrefab = effectPrefab;
 			base.Execute (speed, accelSpeed, 0, time);
 		}
 
