@@ -7,7 +7,7 @@ namespace Jalledex
 	{
 		float totalTime;
 		float intervalTime;
-		float startTime;
+		float elapsedSinceTick;
 
 		int hpModify;
 		GameObject effect;
@@ -19,8 +19,8 @@ namespace Jalledex
 			this.totalTime = totalTime;
 			this.intervalTime = intervalTime;
 			this.hpModify = hpModify;
-			// startTime is time accumulated since the last damage tick, not a timestamp.
-			this.startTime = 0;
+			// elapsedSinceTick is time accumulated since the last damage tick, not a timestamp.
+			this.elapsedSinceTick = 0;
 
 			if (effect == null)
 			{
@@ -39,15 +39,15 @@ namespace Jalledex
 
 		protected bool OnTimerUpdate(float deltaTime)
 		{
-			startTime += deltaTime;
+			elapsedSinceTick += deltaTime;
 			// Damage lands at the end of each interval, e.g. total 3, interval 1 gives ticks at 1,
 			// 2 and 3 s. Subtracting keeps leftover time so ticks do not drift.
-			if (startTime >= intervalTime)
+			if (elapsedSinceTick >= intervalTime)
 			{
 				kartRole.ModifyHealth(null, hpModify);
 
 				totalTime -= intervalTime;
-				startTime -= intervalTime;
+				elapsedSinceTick -= intervalTime;
 
 				if (totalTime <= 0)
 				{
