@@ -13,7 +13,7 @@ namespace Jalledex
         void Awake()
         {
             //实例化一个临时对象，并让该对象挂载在指定父对象上
-            GameObject go = Instantiate(child.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject go = Instantiate(child.gameObject, Vector3.zero, Quaternion.identity);
             Transform goTransform = go.transform;
             goTransform.SetParent(transform, false);
 
