@@ -22,12 +22,12 @@ namespace Jalledex
 
         private KartLimitController limit;
 
-        private WaypointAIController wayPntContrlller;
+        private WaypointAIController waypointController;
 
         /// <summary>
         /// Blocks new hit handling while a hit is being processed or a reset is running.
         /// </summary>
-        private bool isHanding = false;
+        private bool isHandling = false;
 
         private bool isHitEffect = false;
 
@@ -39,7 +39,7 @@ namespace Jalledex
             this.kartRole = Utility.GetKartComponent<KartRole>(collider);
             this.kart = Utility.GetKartComponent<KartController>(collider);
             this.limit = Utility.GetKartComponent<KartLimitController>(collider);
-            this.wayPntContrlller = Utility.GetKartComponent<WaypointAIController>(collider);
+            this.waypointController = Utility.GetKartComponent<WaypointAIController>(collider);
             this.kartCamera = Camera.main.GetComponent<KartCamera>();
         }
 
@@ -92,24 +92,24 @@ namespace Jalledex
         {
             // Moves the heading collideRotate (30%) of the way toward the waypoint direction and
             // keeps it flat.
-            Vector3 forward = Vector3.Lerp(kart.Motor.forward, wayPntContrlller.targetDirection, collideRotate);
+            Vector3 forward = Vector3.Lerp(kart.Motor.forward, waypointController.targetDirection, collideRotate);
             forward.y = 0;
             kart.Motor.forward = forward;
             // The kart keeps 60% of its speed along the new heading, e.g. 20 becomes 12.
             kart.Motor.velocity = kart.Motor.velocity.magnitude *0.6f* forward.normalized;
             //send SendMessage to 'OnHitWall' to AI
-            isHanding = false;
+            isHandling = false;
             kart.SendMessage("OnHitWall", SendMessageOptions.DontRequireReceiver);
         }
 
         private void ApplyEffect(Vector3 position)
         {
-            bool isVisable = kart.BodyRenderer!=null && kart.BodyRenderer.isVisible;
+            bool isVisible = kart.BodyRenderer!=null && kart.BodyRenderer.isVisible;
             // Effects are skipped for karts off screen.
-            if (!isHitEffect || !isVisable) return;
+            if (!isHitEffect || !isVisible) return;
 
-            GameObject go = Singleton<GameAssetMgr>.Instance.gameConfig.collideEffect;
-            GameObject effect = BasePool<GameObjectPool, GameObject>.Instantiate(go, position, Quaternion.identity);
+            GameObject effectPrefab = Singleton<GameAssetMgr>.Instance.gameConfig.collideEffect;
+            GameObject effect = BasePool<GameObjectPool, GameObject>.Instantiate(effectPrefab, position, Quaternion.identity);
             effect.transform.forward = -kart.transform.forward;
             if (effect != null)
             {
@@ -124,7 +124,7 @@ namespace Jalledex
             if(!kart.IsGrounded)
             {
                 isHitEffect = false;
-                isHanding = false;
+                isHandling = false;
                 yield break;
             }
             // The limit controller is off during the reset so its own stuck or backwards reset
@@ -183,7 +183,7 @@ namespace Jalledex
             
             kart.Enable = true;
             limit.enabled = true;
-            isHanding = false;
+            isHandling = false;
 
             if (isPlayer)
             {
@@ -194,14 +194,14 @@ namespace Jalledex
         private void OnCollisionEnter(Collision collision)
         {
             if (!this.enabled) return;
-            if (isHanding) return;
+            if (isHandling) return;
             if (kart == null) return;
 
             foreach (ContactPoint hitContact in collision.contacts)
             { 
                 if (IsValidHit(hitContact))
                 {
-                    isHanding = true;
+                    isHandling = true;
                     isHitEffect = true;
 
                     // A normal within startResetAngle of the kart's backward direction means a
@@ -218,7 +218,7 @@ namespace Jalledex
                     {
                         // On first contact a glancing hit does nothing but the effect; steering
                         // waits for OnCollisionStay.
-                        isHanding = false;
+                        isHandling = false;
                     }
                     if (isHitEffect) ApplyEffect(hitContact.point);
                     // One contact of the collision is handled.
@@ -230,14 +230,14 @@ namespace Jalledex
         private void OnCollisionStay(Collision collision)
         {
             if (!this.enabled) return;
-            if (isHanding) return;
+            if (isHandling) return;
             if (kart == null) return;
             
             foreach (ContactPoint hitContact in collision.contacts)
             {
                 if (IsValidHit(hitContact))
                 {
-                    isHanding = true;
+                    isHandling = true;
                     isHitEffect = true;
 
                     bool isStartReset = Mathf.Abs(Vector3.Angle(hitContact.normal, -transform.forward)) <= startResetAngle;
