@@ -57,7 +57,7 @@ namespace Jalledex
                 if (dist - dis >= -2f)
                 {
                     goldList.RemoveAt(i);
-                    gold.itemTriggerGroup.Refrese (gold.transform.parent);
+                    gold.itemTriggerGroup.Refresh (gold.transform.parent);
 					BasePool<GameObjectPool, GameObject>.DestroyObject (gold.transform.gameObject);
                     kartRole.gotGoldCount++;
                 }

@@ -68,7 +68,7 @@ namespace Jalledex
 
             // Hierarchy assumed: spawn point > item object > this trigger. The grandparent is the
             // spawn point that gets refilled.
-            itemTriggerGroup.Refrese(transform.parent.parent);
+            itemTriggerGroup.Refresh(transform.parent.parent);
             BasePool<GameObjectPool, GameObject>.DestroyObject(transform.parent.gameObject);
         }
 	}

@@ -20,7 +20,7 @@ namespace Jalledex
             Scene.Instance.sceneNodeList.Add(this);
         }
 
-        public void Refrese(Transform point)
+        public void Refresh(Transform point)
         {     
             // A random group picks a new type on every refill and keeps it in itemType.
             if(randomItemType)
@@ -28,10 +28,10 @@ namespace Jalledex
                 itemType = ItemTypeTool.GenerateRandomItemType() ;
             }
             // Runs on Scene, so the wait still finishes if this group is disabled.
-            Scene.Instance.StartCoroutine(WaitAndRefrese(itemType, point, refreshTime));
+            Scene.Instance.StartCoroutine(WaitAndRefresh(itemType, point, refreshTime));
         }
 
-        private IEnumerator WaitAndRefrese(ItemType itemType, Transform point, float waitTime)
+        private IEnumerator WaitAndRefresh(ItemType itemType, Transform point, float waitTime)
         {
            yield return new WaitForSeconds(waitTime);
             // The items prefab array is indexed by the enum value; a None or RandomItem type needs
