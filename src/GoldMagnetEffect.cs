@@ -43,18 +43,18 @@ namespace Jalledex
         
                 // Speed starts at 40 and grows 80 per second, e.g. 60 after 0.5 s.
                 gold.speed += accelSpeed * deltaTime;
-                float dist = gold.speed * deltaTime;
+                float step = gold.speed * deltaTime;
 
 
                 Vector3 posOffset = transform.position - gold.transform.position;
-                float dis = posOffset.magnitude;
+                float distance = posOffset.magnitude;
                 // Caps the step at the remaining distance so a coin never overshoots the kart.
-                dist = Mathf.Min(dist, dis);
-                posOffset = posOffset / dis * dist;
+                step = Mathf.Min(step, distance);
+                posOffset = posOffset / distance * step;
 
                 // Collected once at most 2 units would remain after the step, e.g. 5 away with a
                 // 3.5 step leaves 1.5.
-                if (dist - dis >= -2f)
+                if (step - distance >= -2f)
                 {
                     goldList.RemoveAt(i);
                     gold.itemTriggerGroup.Refresh (gold.transform.parent);
