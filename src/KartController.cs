@@ -435,10 +435,10 @@ namespace Jalledex
             float tractionForward = groundedTraction + (1 - Mathf.Abs(this.thrust)) * idleTraction;
 
 
-            var forwardVel = this.transform.InverseTransformDirection(this.motor.velocity);
+            var localVelocity = this.transform.InverseTransformDirection(this.motor.velocity);
             Vector3 tractionVel = Vector3.zero;
-            tractionVel.z = forwardVel.z * tractionForward;
-            tractionVel.x = forwardVel.x * driftTraction;
+            tractionVel.z = localVelocity.z * tractionForward;
+            tractionVel.x = localVelocity.x * driftTraction;
 
             tractionVel = this.transform.TransformDirection(tractionVel);
 
@@ -516,11 +516,11 @@ namespace Jalledex
         }
 
         /// <summary>
-        /// Steer input that would turn by wanttedAngle this step; the inverse of GetSteerRotate.
+        /// Steer input that would turn by wantedAngle this step; the inverse of GetSteerRotate.
         /// </summary>
-        public float GetSteer(float wanttedAngle, float deltaTime)
+        public float GetSteer(float wantedAngle, float deltaTime)
         {
-            return wanttedAngle / this.GetSteerRotate(deltaTime);
+            return wantedAngle / this.GetSteerRotate(deltaTime);
         }
 
         /// <summary>
@@ -576,14 +576,14 @@ namespace Jalledex
         private void ApplySteering(float deltaTime)
         {
             float steerAngle = this.steer * this.maxSteerAngle;
-            float driftLerp = 20;
+            float driftLeanAngle = 20;
             var bodyRot = this.bodyTransform.localEulerAngles;
             // The slip angle between the kart's facing and its actual travel direction; it decides
             // whether the kart is drifting.
-            float kartAng = GetMinAngle(System.Math.Abs(Vector3.Angle(this.transform.forward, this.motor.velocity)));
+            float slipAngle = GetMinAngle(System.Math.Abs(Vector3.Angle(this.transform.forward, this.motor.velocity)));
 
 
-            bool outDrift = false;
+            bool inDrift = false;
             // Yaw is applied to the physics body, and only while grounded and moving faster than
             // 1.
             if (Mathf.Abs(steerAngle) > 0 && this.CurrentSpeed > 1 && this.IsGrounded) {
@@ -592,19 +592,19 @@ namespace Jalledex
                 this.motor.rotation = this.motor.rotation * qua;
             }
 
-            this.isDrift = this.CurrentSpeed >= startDriftSpeed && kartAng >= startDriftAngle && this.IsGrounded;
+            this.isDrift = this.CurrentSpeed >= startDriftSpeed && slipAngle >= startDriftAngle && this.IsGrounded;
             if (isDrift) {
                 // The body leans up to 20 degrees toward the steer side and straightens back twice
                 // as fast. Mathf.Sign of 0 is 1, so drifting with no steer leans toward positive
                 // yaw.
-                bodyRot.y = Mathf.LerpAngle(bodyRot.y, Mathf.Sign(this.steer) * driftLerp, driftSlope * deltaTime);
-                outDrift = true;
+                bodyRot.y = Mathf.LerpAngle(bodyRot.y, Mathf.Sign(this.steer) * driftLeanAngle, driftSlope * deltaTime);
+                inDrift = true;
                 driftTime += deltaTime;
             } else {
                 driftTime = 0;
             }
 
-            if (!outDrift) {
+            if (!inDrift) {
                 bodyRot.y = Mathf.LerpAngle(bodyRot.y, 0, 2 * driftSlope * deltaTime);
             }
             // Front wheels add the body's drift yaw to the steer angle; rear wheels stay straight.
@@ -793,8 +793,7 @@ namespace Jalledex
             set
             {
                 if (this.body != null) {
-                    var vec = value.normalized;
-                    this.body.transform.forward = vec;
+                    this.body.transform.forward = value.normalized;
                 }
             }
         }
