@@ -51,10 +51,10 @@ namespace Jalledex
         {
             for (int i = 0; i < AllTemplateList.Count; i++)
             {
-                ItemTemplate tempObj = AllTemplateList[i];
-                if(tempObj.itemTypeEnum == type)
+                ItemTemplate template = AllTemplateList[i];
+                if(template.itemTypeEnum == type)
                 {
-                    return tempObj;
+                    return template;
                 }
             }
             return null;
@@ -63,13 +63,13 @@ namespace Jalledex
         void InitData()
         {
             // Gives every known template a zero-count entry so later lookups by id find one.
-            foreach(ItemTemplate temp in AllTemplateList)
+            foreach(ItemTemplate template in AllTemplateList)
             {
-                Item_userInfo itemInfo = items.Find(data => data.templateId == temp.templateId);
+                Item_userInfo itemInfo = items.Find(data => data.templateId == template.templateId);
                 if (itemInfo == null)
                 {
                     itemInfo = new Item_userInfo();
-                    itemInfo.templateId = temp.templateId;
+                    itemInfo.templateId = template.templateId;
                     items.Add(itemInfo);
                 }
             }
@@ -99,15 +99,15 @@ namespace Jalledex
         {
             foreach (int id in Singleton<GameAssetMgr>.Instance.itemDB.GetKeys())
             {
-                ItemTemplate tempData = Singleton<GameAssetMgr>.Instance.itemDB.GetRow<ItemTemplate>(id);
+                ItemTemplate template = Singleton<GameAssetMgr>.Instance.itemDB.GetRow<ItemTemplate>(id);
                 // Each row is checked before it is stored, so a bad row stops the load.
-                tempData.CheckForLoaded();
-                AllTemplateList.Add(tempData);
-                AllTemplateMap.Add(tempData.itemTypeEnum, tempData);
+                template.CheckForLoaded();
+                AllTemplateList.Add(template);
+                AllTemplateMap.Add(template.itemTypeEnum, template);
 
-                if(ItemTypeTool.warBuyTypeEnums.Contains(tempData.itemTypeEnum))
+                if(ItemTypeTool.warBuyTypeEnums.Contains(template.itemTypeEnum))
                 {
-                    WarBuyTemplateList.Add(tempData);
+                    WarBuyTemplateList.Add(template);
                 }
             }
 
@@ -154,8 +154,7 @@ namespace Jalledex
 
         public Item_userInfo FindUserItem(int templateId)
         {
-            Item_userInfo itemInfo = items.Find(data => data.templateId == templateId);
-            return itemInfo;
+            return items.Find(data => data.templateId == templateId);
         }
     }
 }
