@@ -134,7 +134,7 @@ namespace Jalledex
                 }
 
                 // Assumes the table has at least 7 rows.
-                for (int i = 0; i < 7; i++)
+                for (int i = 0; i < TotalDays; i++)
                 {
                     var data = Get(i + 1);
                     data.Reset();
@@ -148,9 +148,9 @@ namespace Jalledex
         public void OnMatchResult(int levelId ,int cupId,bool isSuccess, int star, int gold, int gotGoldCount)
         {
             if (!isSuccess) return;
-            EveryDayChallengeUserData cData = CurrentChallengeUserData;
+            EveryDayChallengeUserData challengeData = CurrentChallengeUserData;
             // Keeps the best star result for the day; gold is added on every win.
-            cData.star = System.Math.Max(cData.star, star);
+            challengeData.star = System.Math.Max(challengeData.star, star);
             Account.Instance.currency.AddMoney(CurrencyType.Gold, gold);
             var levelData = Account.Instance.level.GetLevelUserInfo(levelId);
             Singleton<EventDispatcher>.Instance.Dispatch(EventDefine.dailyChallengeWin, levelData, cupId, gold, 0, gotGoldCount);
