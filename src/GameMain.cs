@@ -11,7 +11,7 @@ namespace Jalledex
 		public float time = 2f;
 		public float fadeTime = 1f;
 		public string sceneName = "GameStart";
-		IEnumerator Main1()
+		IEnumerator FadeOutAndLoadScene()
 		{
 			yield return new WaitForSeconds (time);
 			float t = 0f;
@@ -27,7 +27,7 @@ namespace Jalledex
 		{
 			Account.plugin.OnCreate += (r) => {
 				SwitchDefine.OnRecvSwitch(r.ext);
-				StartCoroutine(Main1());
+				StartCoroutine(FadeOutAndLoadScene());
 			};
 			Account.plugin.OnMethod += (string m,AccoutPlugin.Result r) => {
 				if("ShowExitMenu".Equals(m))

@@ -54,11 +54,11 @@ namespace Jalledex
 		{
 			if(Input.GetKeyUp(KeyCode.Escape)&&MonoSingleton<Scene>.Instance==null)
 			{
-				UIPanelItem mTopItem = Singleton<UIPanelManager>.Instance.panelStack.GetTop();
-				int mCount = Singleton<UIPanelManager>.Instance.panelStack.GetCount();
-				if (mCount <= 1)
+				UIPanelItem topItem = Singleton<UIPanelManager>.Instance.panelStack.GetTop();
+				int panelCount = Singleton<UIPanelManager>.Instance.panelStack.GetCount();
+				if (panelCount <= 1)
 				{
-					if(mTopItem.panel.GetComponent<UIMain>()==null)
+					if(topItem.panel.GetComponent<UIMain>()==null)
 					{
 						if(Account.plugin!=null&&!Account.plugin.HasExitAction())
 						{
@@ -71,9 +71,9 @@ namespace Jalledex
 						UIStart.Open();
 					}
 				}
-				else if(mTopItem.panel.GetComponent<UIBuyGift>()==null)
+				else if(topItem.panel.GetComponent<UIBuyGift>()==null)
 				{
-					Singleton<UIPanelManager>.Instance.PopUI(mTopItem.panel);
+					Singleton<UIPanelManager>.Instance.PopUI(topItem.panel);
 				}
 			}
 		}
