@@ -28,11 +28,11 @@ namespace Jalledex
 			originPos = kart.transform.localPosition;
 			kart.bodyTransform.localPosition += new Vector3(0,2f,0);
 
-			bool isRole = ( hitter != null ) && kartCamera.carObj == hitter.gameObject;
+			bool hitByPlayer = ( hitter != null ) && kartCamera.carObj == hitter.gameObject;
 			bool isPlayer = this.gameObject == kartCamera.carObj;
 			if(enableTimeScale)
 			{
-				if(isRole)
+				if(hitByPlayer)
 				{
 					float scale = 3.0f;
 					Time.timeScale = 1.0f / scale;
@@ -45,7 +45,7 @@ namespace Jalledex
 			}
 
 			// playAudioEffect 
-			if(isRole || isPlayer)
+			if(hitByPlayer || isPlayer)
 				Utility.PlayAudioEffect(this, "Audio/zhuangche.mp3");
 		}
 

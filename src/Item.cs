@@ -104,8 +104,8 @@ namespace Jalledex
                 case ItemType.TuoLuo:
                     // Dropped 4 units behind the kart. The source is recorded so the top can tell
                     // who placed it.
-                    Vector3 v3 = kartRole.transform.position + kartRole.transform.forward * -4;
-                    GameObject go = BasePool<GameObjectPool, GameObject>.Instantiate(Singleton<GameAssetMgr>.Instance.gameConfig.spinningTopPrefab, v3, Quaternion.identity);
+                    Vector3 dropPosition = kartRole.transform.position + kartRole.transform.forward * -4;
+                    GameObject go = BasePool<GameObjectPool, GameObject>.Instantiate(Singleton<GameAssetMgr>.Instance.gameConfig.spinningTopPrefab, dropPosition, Quaternion.identity);
                     go.GetComponentInChildren<SpinningTopTrigger>().source = kartRole;
                     if (kartRole == Scene.Instance.player)
                     {
