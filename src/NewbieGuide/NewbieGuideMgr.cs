@@ -22,7 +22,7 @@ namespace Jalledex.NewbieGuide
         Text guideCenterTextObject;
         Image maskImage;
         Canvas canvas, overMaskCanvas, guideCanvas;
-        List<RectTransform> canvaTransformList = new List<RectTransform>();
+        List<RectTransform> canvasTransformList = new List<RectTransform>();
 
         public const float textSpacing = 15.0f;
 
@@ -61,7 +61,7 @@ namespace Jalledex.NewbieGuide
         /// Removes the Canvas and raycaster added to raise an element, but only while it is active;
         /// an inactive element just has both turned off.
         /// </summary>
-        static void DestoryCanvas(RectTransform rectTransform)
+        static void DestroyCanvas(RectTransform rectTransform)
         {
             if (rectTransform == null)
                 return;
@@ -87,11 +87,11 @@ namespace Jalledex.NewbieGuide
         /// </summary>
         public void Release()
         {
-            foreach (var rectTransform in canvaTransformList)
+            foreach (var rectTransform in canvasTransformList)
             {
-                DestoryCanvas(rectTransform);
+                DestroyCanvas(rectTransform);
             }
-            canvaTransformList.Clear();
+            canvasTransformList.Clear();
             directional.gameObject.SetActive(false);
             centerEffect.gameObject.SetActive(false);
             guideText.gameObject.SetActive(false);
@@ -198,23 +198,23 @@ namespace Jalledex.NewbieGuide
         }
         void SetCanvasParameter(RectTransform rectTransform, bool enableRaycaster)
         {
-            GameObject assetObject = rectTransform.gameObject;
+            GameObject elementObject = rectTransform.gameObject;
             // Starts the search at the parent so the Canvas about to be added to the element
             // itself is not found.
-            Canvas parent = assetObject.transform.parent != null ? assetObject.transform.parent.GetComponentInParent<Canvas>() : null;
+            Canvas parent = elementObject.transform.parent != null ? elementObject.transform.parent.GetComponentInParent<Canvas>() : null;
             overMaskCanvas.sortingOrder = parent != null ? parent.sortingOrder + 2 : 2;
-            Canvas canvas = Util.GetOrAddComponent<Canvas>(assetObject);
-            GraphicRaycaster raycaster = Util.GetOrAddComponent<GraphicRaycaster>(assetObject);
+            Canvas canvas = Util.GetOrAddComponent<Canvas>(elementObject);
+            GraphicRaycaster raycaster = Util.GetOrAddComponent<GraphicRaycaster>(elementObject);
             // overrideSorting set on an inactive object does not take effect, so it is set later,
             // when the object starts.
-            if (assetObject.activeInHierarchy)
+            if (elementObject.activeInHierarchy)
             {
                 canvas.overrideSorting = true;
             }
             else
             {
-                var comp1 = Util.GetOrAddComponent<ActiveOverrideSortting>(assetObject);
-                comp1.canvas = canvas;
+                var overrideSorting = Util.GetOrAddComponent<ActiveOverrideSortting>(elementObject);
+                overrideSorting.canvas = canvas;
             }
             // Stacking from the bottom: mask, then element at +1, then arrow and text at +2.
             canvas.sortingOrder = overMaskCanvas.sortingOrder + 1;
@@ -222,7 +222,7 @@ namespace Jalledex.NewbieGuide
             canvas.enabled = true;
             raycaster.enabled = enableRaycaster;
             // Kept so that Release can remove what was added here.
-            canvaTransformList.Add(rectTransform);
+            canvasTransformList.Add(rectTransform);
         }
 
         static ISelectedEvent CreateSelectedEvent(GameObject gameObject, SelectedType selectedType)
@@ -248,7 +248,7 @@ namespace Jalledex.NewbieGuide
         /// Places arrow and text to the left of the highlight when they fit there, else right, then
         /// top, and bottom if nothing else fits.
         /// </summary>
-        public static void CalculateTextPosition(RectTransform centerTransfrom, RectTransform guideText, RectTransform directionalTransform, Rect canvasRect, Vector2 canvasPoint, Rect elementRect)
+        public static void CalculateTextPosition(RectTransform centerTransform, RectTransform guideText, RectTransform directionalTransform, Rect canvasRect, Vector2 canvasPoint, Rect elementRect)
         {
             float halfCanvasWidth = canvasRect.width * 0.5f;
             float halfCanvasHeight = canvasRect.height * 0.5f;
@@ -256,17 +256,17 @@ namespace Jalledex.NewbieGuide
             float halfDirWidth = directionalTransform != null ? directionalTransform.rect.width * 0.5f : 0;
             float halfDirHeight = directionalTransform != null ? directionalTransform.rect.height * 0.5f : 0;
             
-            float halfEffectWidth = centerTransfrom.rect.width * 0.5f;
-            float halfEffectHeight = centerTransfrom.rect.height * 0.5f;
+            float halfEffectWidth = centerTransform.rect.width * 0.5f;
+            float halfEffectHeight = centerTransform.rect.height * 0.5f;
 
             Vector2 guidePos;
             // Checks that arrow plus text fit before the canvas's right edge, and that the arrow
             // fits above the bottom edge.
-            if (centerTransfrom.anchoredPosition.x + halfEffectWidth + halfDirWidth + textSpacing + guideText.rect.width < halfCanvasWidth
-                && centerTransfrom.anchoredPosition.y - halfEffectHeight + halfCanvasHeight > halfDirHeight)
+            if (centerTransform.anchoredPosition.x + halfEffectWidth + halfDirWidth + textSpacing + guideText.rect.width < halfCanvasWidth
+                && centerTransform.anchoredPosition.y - halfEffectHeight + halfCanvasHeight > halfDirHeight)
             {
                 //左边
-                guidePos = new Vector2(centerTransfrom.anchoredPosition.x + halfEffectWidth, centerTransfrom.anchoredPosition.y - halfEffectHeight);
+                guidePos = new Vector2(centerTransform.anchoredPosition.x + halfEffectWidth, centerTransform.anchoredPosition.y - halfEffectHeight);
 
                 if (directionalTransform != null)
                 {
@@ -276,11 +276,11 @@ namespace Jalledex.NewbieGuide
 
                 guideText.anchoredPosition = new Vector2(guidePos.x + halfDirWidth + textSpacing, guidePos.y - halfDirHeight);
             }
-            else if (centerTransfrom.anchoredPosition.x + halfCanvasWidth > halfEffectWidth + halfDirWidth + textSpacing + guideText.rect.width
-                && centerTransfrom.anchoredPosition.y - halfEffectHeight + halfCanvasHeight > halfDirHeight)
+            else if (centerTransform.anchoredPosition.x + halfCanvasWidth > halfEffectWidth + halfDirWidth + textSpacing + guideText.rect.width
+                && centerTransform.anchoredPosition.y - halfEffectHeight + halfCanvasHeight > halfDirHeight)
             {
                 //right
-                guidePos = new Vector2(centerTransfrom.anchoredPosition.x - halfEffectWidth, centerTransfrom.anchoredPosition.y - halfEffectHeight);
+                guidePos = new Vector2(centerTransform.anchoredPosition.x - halfEffectWidth, centerTransform.anchoredPosition.y - halfEffectHeight);
                 if (directionalTransform != null)
                 {
                     // Flipped around Y so the arrow points the other way.
@@ -290,11 +290,11 @@ namespace Jalledex.NewbieGuide
 
                 guideText.anchoredPosition = new Vector2(guidePos.x - guideText.rect.width - halfDirWidth - textSpacing, guidePos.y - halfDirHeight);
             }
-            else if (centerTransfrom.anchoredPosition.x + halfCanvasWidth > halfEffectWidth + halfDirWidth + textSpacing + guideText.rect.width
-                && centerTransfrom.anchoredPosition.y + halfEffectHeight + Mathf.Max(halfDirHeight, guideText.rect.height) <= halfCanvasHeight)
+            else if (centerTransform.anchoredPosition.x + halfCanvasWidth > halfEffectWidth + halfDirWidth + textSpacing + guideText.rect.width
+                && centerTransform.anchoredPosition.y + halfEffectHeight + Mathf.Max(halfDirHeight, guideText.rect.height) <= halfCanvasHeight)
             {
                 //top
-                guidePos = new Vector2(centerTransfrom.anchoredPosition.x - halfEffectWidth, centerTransfrom.anchoredPosition.y + halfEffectHeight);
+                guidePos = new Vector2(centerTransform.anchoredPosition.x - halfEffectWidth, centerTransform.anchoredPosition.y + halfEffectHeight);
                 if (directionalTransform != null)
                 {
                     directionalTransform.rotation = Quaternion.Euler(0, 0, 180);
@@ -306,7 +306,7 @@ namespace Jalledex.NewbieGuide
             else
             {
                 //down
-                guidePos = new Vector2(centerTransfrom.anchoredPosition.x + halfEffectWidth, centerTransfrom.anchoredPosition.y + halfEffectHeight);
+                guidePos = new Vector2(centerTransform.anchoredPosition.x + halfEffectWidth, centerTransform.anchoredPosition.y + halfEffectHeight);
                 if (directionalTransform != null)
                 {
                     directionalTransform.rotation = Quaternion.Euler(0, 0, 90);
