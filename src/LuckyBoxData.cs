@@ -60,7 +60,7 @@ namespace Jalledex
         List<LuckyTemplate> GetRandomTemps()
         {
             System.Random ra = new System.Random();
-            List<LuckyTemplate> commonLukyTemps = new List<LuckyTemplate>(AllCommonTemplateList);
+            List<LuckyTemplate> commonLuckyTemps = new List<LuckyTemplate>(AllCommonTemplateList);
             int commonAllRate = AllCommonSelectRate;
 
             List<LuckyTemplate> temps = new List<LuckyTemplate>();
@@ -91,13 +91,13 @@ namespace Jalledex
                 // Commons are drawn without replacement; each pick takes its weight out of the
                 // total.
                 random =  ra.Next(0, commonAllRate);
-                for (int j = commonLukyTemps.Count - 1; j >= 0; j--)
+                for (int j = commonLuckyTemps.Count - 1; j >= 0; j--)
                 {
-                    LuckyTemplate temp = commonLukyTemps[j];
+                    LuckyTemplate temp = commonLuckyTemps[j];
                     random -= temp.selectWeight;
                     if (random < 0)
                     {
-                        commonLukyTemps.RemoveAt(j);
+                        commonLuckyTemps.RemoveAt(j);
                         commonAllRate -= temp.selectWeight;
                         temps.Add(temp);
                         bingoTemp = temp;
@@ -214,7 +214,7 @@ namespace Jalledex
         {
             if (temp.itemData != null)
             {
-                Account.Instance.item.AddItem((ItemType)temp.itemData.typeEnum, temp.itemData.count);
+                Account.Instance.item.AddItem(temp.itemData.typeEnum, temp.itemData.count);
             }
             if (temp.currencyData != null)
             {
