@@ -47,7 +47,7 @@ namespace Jalledex
             }
         }
 
-        void CheckDirection(float deltaTtime)
+        void CheckDirection(float deltaTime)
         {
             // Checked every third frame only.
             if (Time.frameCount % 3 != 0) return;

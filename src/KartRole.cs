@@ -583,7 +583,7 @@ namespace Jalledex
 			focusEnergy = 0.0f;
 		}
 
-		private void OnMoveChanged(float steer, float thust)
+		private void OnMoveChanged(float steer, float thrust)
 		{
 			if (riderAnimator != null)
 			{
