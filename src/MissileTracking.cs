@@ -103,10 +103,10 @@ namespace Jalledex
             }
             else
             {
-                float temp = WaypointPathFinding.Instance.CalculatePointOffsetDistance(circuitDistance, transform.position);//同步赛道距离
+                float offset = WaypointPathFinding.Instance.CalculatePointOffsetDistance(circuitDistance, transform.position);//同步赛道距离
                 // Only forward corrections are taken, so the track distance never goes backward.
-                if (temp > 0)
-                    circuitDistance += temp;
+                if (offset > 0)
+                    circuitDistance += offset;
                 // Aims at a point StraightDistance ahead on the track so turns come out smooth;
                 // e.g. 500 + 8 + 20 = 528.
                 float smoothDistance = circuitDistance + moveDelta + StraightDistance;//超前赛道距离
