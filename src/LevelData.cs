@@ -122,7 +122,7 @@ namespace Jalledex
                 var level = GetLevelUserInfo(template.templateId);
                 level.isLocked = false;
                 // Without maxStar each level keeps its stars and wins, and has at least 1 of each.
-                level.star = maxStar ? 3 : Mathf.Max(1, level.star);
+                level.star = maxStar ? LevelTemplate.StarNumPerLevel : Mathf.Max(1, level.star);
                 level.winCount = Mathf.Max(1, level.winCount);
             }
         }
