@@ -374,14 +374,14 @@ namespace Jalledex
                 // 编辑器下用 AssetDatabase 得到
 
                 string path = "Assets/" + AssetManager.ResFolderName + '/' + AssetBundleName;
-                var t = Util.GetType("UnityEditor.AssetDatabase", "UnityEditor");
+                var assetDatabaseType = Util.GetType("UnityEditor.AssetDatabase", "UnityEditor");
                 if (assetType.IsArray)
                 {
-                    return t.GetMethod("LoadAllAssetsAtPath", new System.Type[] { typeof(string) }).Invoke(null, new object[] { path });
+                    return assetDatabaseType.GetMethod("LoadAllAssetsAtPath", new System.Type[] { typeof(string) }).Invoke(null, new object[] { path });
                 }
                 else
                 {
-                    return t.GetMethod("LoadAssetAtPath", new System.Type[] { typeof(string), typeof(System.Type) }).Invoke(null, new object[] { path, assetType });
+                    return assetDatabaseType.GetMethod("LoadAssetAtPath", new System.Type[] { typeof(string), typeof(System.Type) }).Invoke(null, new object[] { path, assetType });
                 }
             }
         }
