@@ -109,55 +109,55 @@ namespace Jalledex
             // Each pushed panel is matched against the saved stage at push time, not at Start. So
             // a stage written during a session takes effect for the next panel that opens. A panel
             // type that fits no stage is ignored.
-            Singleton<UIPanelManager>.Instance.panelStack.OnPushPanel += delegate (string x, UIPanelItem y)
+            Singleton<UIPanelManager>.Instance.panelStack.OnPushPanel += delegate (string path, UIPanelItem panelItem)
             {
                 int guideIndex = PlayerPrefs.GetInt("NewbieGuide");
 
-                if (y.script is UIStart && guideIndex == 0)
+                if (panelItem.script is UIStart && guideIndex == 0)
                 {
-                    this.ResetGameEnterButton(y.script as UIStart);
+                    this.ResetGameEnterButton(panelItem.script as UIStart);
                 }
-                else if (y.script is UIMatch && guideIndex == 0)
+                else if (panelItem.script is UIMatch && guideIndex == 0)
                 {
-                    StartGuided(y.script as UIMatch);
+                    StartGuided(panelItem.script as UIMatch);
                 }
-                else if (y.script is UISetting && guideIndex == 0 && MonoSingleton<Scene>.Instance != null)
+                else if (panelItem.script is UISetting && guideIndex == 0 && MonoSingleton<Scene>.Instance != null)
                 {
                 }
-                else if (y.script is UITurnOverACard && guideIndex == 1)
+                else if (panelItem.script is UITurnOverACard && guideIndex == 1)
                 {
-                    TakeReward(y.script as UITurnOverACard);
+                    TakeReward(panelItem.script as UITurnOverACard);
                 }
-                else if (y.script is UIMain && guideIndex == 1)
+                else if (panelItem.script is UIMain && guideIndex == 1)
                 {
                     if (Singleton<GameAssetMgr>.Instance.gameConfig.enableGift)
                     {
-                        RemainBuyGift(y.script as UIMain);
+                        RemainBuyGift(panelItem.script as UIMain);
                     }
                     else
                     {
-                        RemainUpgrade(y.script as UIMain);
+                        RemainUpgrade(panelItem.script as UIMain);
                     }
                 }
-                else if (y.script is UICar && guideIndex == 1)
+                else if (panelItem.script is UICar && guideIndex == 1)
                 {
-                    UpgradeCar(y.script as UICar);
+                    UpgradeCar(panelItem.script as UICar);
                 }
-                else if (y.script is UILevel && guideIndex == 1)
+                else if (panelItem.script is UILevel && guideIndex == 1)
                 {
-                    ChapterLevel(y.script as UILevel);
+                    ChapterLevel(panelItem.script as UILevel);
                 }
-                else if (y.script is UILevelConfirm && guideIndex == 1)
+                else if (panelItem.script is UILevelConfirm && guideIndex == 1)
                 {
-                    StartCoroutine(LevelConfirm(y.script as UILevelConfirm));
+                    StartCoroutine(LevelConfirm(panelItem.script as UILevelConfirm));
                 }
-                else if (y.script is UIMain && guideIndex == 2)
+                else if (panelItem.script is UIMain && guideIndex == 2)
                 {
-                    UpgradeRole(y.script as UIMain);
+                    UpgradeRole(panelItem.script as UIMain);
                 }
-                else if (y.script is UIRole && guideIndex == 2)
+                else if (panelItem.script is UIRole && guideIndex == 2)
                 {
-                    UpgradeRole2(y.script as UIRole);
+                    UpgradeRole2(panelItem.script as UIRole);
                 }
             };
         }
@@ -307,15 +307,15 @@ namespace Jalledex
             // by child index, so only the item being taught can be pressed.
             for (int i = 0; i < itemParent.childCount; i++)
             {
-                var temp = itemParent.GetChild(i).GetComponent<Button>();
-                temp.interactable = false;
+                var button = itemParent.GetChild(i).GetComponent<Button>();
+                button.interactable = false;
             }
 
             // Every equipped item is set to 2, so each item taught below is in stock.
             for (int i = 0; i < Account.Instance.item.useItems.Count; i++)
             {
-                int itemTemplate = Account.Instance.item.useItems[i];
-                Item_userInfo itemInfo = Account.Instance.item.FindUserItem(itemTemplate);
+                int itemTemplateId = Account.Instance.item.useItems[i];
+                Item_userInfo itemInfo = Account.Instance.item.FindUserItem(itemTemplateId);
                 if (itemInfo != null)
                 {
                     itemInfo.number = 2;
@@ -448,15 +448,15 @@ namespace Jalledex
         {
             Singleton<NewbieGuideMgr>.Instance.EnableOverMask();
             Singleton<NewbieGuideMgr>.Instance.GuideSelectable(uiObject.transform as RectTransform);
-            // An empty callback, not null, is passed. The next step is driven by RewarToNext
+            // An empty callback, not null, is passed. The next step is driven by RewardToNext
             // watching the Next button, not by closing this window.
             Singleton<NewbieGuideMgr>.Instance.GuideStory(takeRewardText, delegate { });
             Singleton<NewbieGuideMgr>.Instance.ShowWindow();
 
-            StartCoroutine(RewarToNext(uiObject));
+            StartCoroutine(RewardToNext(uiObject));
         }
 
-        public IEnumerator RewarToNext(UITurnOverACard uiObject)
+        public IEnumerator RewardToNext(UITurnOverACard uiObject)
         {
             RectTransform next = uiObject.transform.Find("Next") as RectTransform;
 
@@ -530,9 +530,9 @@ namespace Jalledex
 
         public void UpgradeCar2(UICar uiObject)
         {
-            var goTogglePorp = Util.GetChildRecursion(uiObject.transform, "Toggle_Prop") as RectTransform;
+            var goToggleProp = Util.GetChildRecursion(uiObject.transform, "Toggle_Prop") as RectTransform;
             Singleton<NewbieGuideMgr>.Instance.EnableOverMask();
-            Singleton<NewbieGuideMgr>.Instance.GuideSelectable(goTogglePorp, () => this.UpgradeCar3(uiObject));
+            Singleton<NewbieGuideMgr>.Instance.GuideSelectable(goToggleProp, () => this.UpgradeCar3(uiObject));
             Singleton<NewbieGuideMgr>.Instance.ShowWindow();
         }
 
@@ -589,8 +589,8 @@ namespace Jalledex
         {
             Singleton<NewbieGuideMgr>.Instance.EnableOverMask();
             // The role panel uses the same button name as the car panel.
-            var goBtnUpgrades = Util.GetChildRecursion(uiObject.transform, "Button_Upgrade_Car") as RectTransform;
-            Singleton<NewbieGuideMgr>.Instance.GuideSelectable(goBtnUpgrades, () => this.UpgradeRole3(uiObject));
+            var goBtnUpgrade = Util.GetChildRecursion(uiObject.transform, "Button_Upgrade_Car") as RectTransform;
+            Singleton<NewbieGuideMgr>.Instance.GuideSelectable(goBtnUpgrade, () => this.UpgradeRole3(uiObject));
             Singleton<NewbieGuideMgr>.Instance.ShowWindow();
         }
 
@@ -634,14 +634,14 @@ namespace Jalledex.NewbieGuide
         /// </summary>
         void OnDisable()
         {
-            this.Seelected(true);
+            this.Selected(true);
         }
 
         #region IPointerDownHandler 成员
 
         public void OnPointerDown(UnityEngine.EventSystems.PointerEventData eventData)
         {
-            this.Seelected(false);
+            this.Selected(false);
             DestroyImmediate(this);
         }
 
@@ -652,7 +652,7 @@ namespace Jalledex.NewbieGuide
         /// OnDisable also runs during destruction. It also means a callback can subscribe new
         /// handlers safely.
         /// </summary>
-        private void Seelected(bool disable)
+        private void Selected(bool disable)
         {
             if (this.selectedEvent != null)
             {
@@ -739,7 +739,7 @@ namespace Jalledex.NewbieGuide
 
         #endregion
 
-        private void Selected(bool disbale)
+        private void Selected(bool disable)
         {
             if (this.selectedEvent != null)
             {
@@ -748,7 +748,7 @@ namespace Jalledex.NewbieGuide
                 this.selectedEvent = null;
                 this.onUpdateEvent = null;
 
-                temp(disbale);
+                temp(disable);
             }
         }
     }
