@@ -85,14 +85,14 @@ namespace Jalledex
 
         public static bool IsBattleGuide
         {
-            get { return (0 == PlayerPrefs.GetInt("NewbieGuide")); }
+            get { return (NewbieGuideData.BattleGuideStep == PlayerPrefs.GetInt("NewbieGuide")); }
         }
 
         public static bool IsFinished
         {
             // Stages are compared by value, so any stage at or above 999 counts as finished, not
             // only 999 itself.
-            get { return PlayerPrefs.GetInt("NewbieGuide") >= 999; }
+            get { return PlayerPrefs.GetInt("NewbieGuide") >= NewbieGuideData.StepEnd; }
         }
 
         public static bool IsGuideOpenSetting { get; set; }
@@ -601,7 +601,7 @@ namespace Jalledex
             {
                 // Selecting Back writes 999, the value IsFinished checks, which ends the tutorial
                 // for later sessions.
-                PlayerPrefs.SetInt("NewbieGuide", 999);
+                PlayerPrefs.SetInt("NewbieGuide", NewbieGuideData.StepEnd);
                 PlayerPrefs.Save();
             });
             Singleton<NewbieGuideMgr>.Instance.ShowWindow();
