@@ -9,7 +9,7 @@ namespace Jalledex.Skills
     public class Carving : Skill
     {
         // 雷电蓄气,雷电预警,雷电命中,金翅雕护盾
-        private static GameObject preparePrefab, warnningPrefab, hitPrefab, roundPrefab;
+        private static GameObject preparePrefab, warningPrefab, hitPrefab, roundPrefab;
 
         public override System.Collections.IEnumerator LoadResource()
         {
@@ -25,12 +25,12 @@ namespace Jalledex.Skills
             yield return Scene.Instance.StartCoroutine(loadHandler4);
 
             hitPrefab = loadHandler.Asset as GameObject;
-            warnningPrefab = loadHandler2.Asset as GameObject;
+            warningPrefab = loadHandler2.Asset as GameObject;
             preparePrefab = loadHandler3.Asset as GameObject;
             roundPrefab = loadHandler4.Asset as GameObject;
         }
 
-        private GameObject prefareEffect;
+        private GameObject prepareEffect;
         private Transform bindPoint;
 
         public override void Begin()
@@ -41,10 +41,10 @@ namespace Jalledex.Skills
             {
                 bindPoint = Util.GetChildRecursion(kartRole.rider.transform, "FirePoint");
             }
-            prefareEffect = GameObjectPool.Instantiate(preparePrefab, Vector3.zero, Quaternion.identity);
-            prefareEffect.transform.SetParent(bindPoint, false);
+            prepareEffect = GameObjectPool.Instantiate(preparePrefab, Vector3.zero, Quaternion.identity);
+            prepareEffect.transform.SetParent(bindPoint, false);
             // Forces the charge effect upright whatever the fire point's rotation is.
-            prefareEffect.transform.up = Vector3.up;
+            prepareEffect.transform.up = Vector3.up;
 
             var go = new GameObject("ThunderArea");
             go.transform.SetParent(kartRole.transform, false);
@@ -63,7 +63,7 @@ namespace Jalledex.Skills
         public override void End()
         {
             base.End();
-            GameObjectPool.DestroyObject(prefareEffect);
+            GameObjectPool.DestroyObject(prepareEffect);
             // Destroying the area object also ends any Attack coroutines it started, so strikes
             // still waiting out their one-second warning are dropped.
             Object.DestroyObject(thunderArea.gameObject);
@@ -104,9 +104,9 @@ namespace Jalledex.Skills
 
             private System.Collections.IEnumerator Attack(KartRole kartRole)
             {
-                var warnningEffect = GameObjectPool.Instantiate(warnningPrefab, Vector3.zero, Quaternion.identity);
-                warnningEffect.AddComponent<AutoDestroyEffect>();
-                warnningEffect.transform.SetParent(kartRole.transform, false);
+                var warningEffect = GameObjectPool.Instantiate(warningPrefab, Vector3.zero, Quaternion.identity);
+                warningEffect.AddComponent<AutoDestroyEffect>();
+                warningEffect.transform.SetParent(kartRole.transform, false);
 
                 // The one-second warning gives the target time before the hit lands.
                 yield return new WaitForSeconds(1f);

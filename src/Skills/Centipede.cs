@@ -12,7 +12,7 @@ namespace Jalledex.Skills
         // 子弹
         private GameObject effectPrefab;
         // 准备动画
-        private GameObject prefarePrefab;
+        private GameObject preparePrefab;
         // 五毒护盾
         private GameObject roundPrefab;
 
@@ -28,7 +28,7 @@ namespace Jalledex.Skills
             yield return Scene.Instance.StartCoroutine(loadHandler4);
 
             effectPrefab = loadHandler.Asset as GameObject;
-            prefarePrefab = loadHandler2.Asset as GameObject;
+            preparePrefab = loadHandler2.Asset as GameObject;
             effectHitPrefab = loadHandler3.Asset as GameObject;
             roundPrefab = loadHandler4.Asset as GameObject;
         }
@@ -41,7 +41,7 @@ namespace Jalledex.Skills
             {
                 bindPoint = Util.GetChildRecursion(kartRole.rider.transform, "FirePoint");
             }
-            var obj = GameObjectPool.Instantiate(prefarePrefab, Vector3.zero, Quaternion.identity);
+            var obj = GameObjectPool.Instantiate(preparePrefab, Vector3.zero, Quaternion.identity);
             obj.AddComponent<AutoDestroyEffect>();
             obj.transform.SetParent(bindPoint, false);
 

@@ -11,7 +11,7 @@ namespace Jalledex.Skills
     public class Scorpion : Skill
     {
         internal static GameObject firePrefab;
-        private static GameObject hitPrefab, waringPrefab;
+        private static GameObject hitPrefab, warningPrefab;
         private GameObject roundPrefab;
 
         public override System.Collections.IEnumerator LoadResource()
@@ -28,7 +28,7 @@ namespace Jalledex.Skills
 
             firePrefab = loadHandler.Asset as GameObject;
             hitPrefab = loadHandler22.Asset as GameObject;
-            waringPrefab = loadHandler2.Asset as GameObject;
+            warningPrefab = loadHandler2.Asset as GameObject;
 
             roundPrefab = loadHandler3.Asset as GameObject;
         }
@@ -74,15 +74,15 @@ namespace Jalledex.Skills
             }
 
             // 3. 双手护盾
-            var finders = new Transform[] {
+            var fingers = new Transform[] {
                 Util.GetChildRecursion( kartRole.rider.transform, "Bip01 L Finger1"),
                 Util.GetChildRecursion( kartRole.rider.transform, "Bip01 R Finger1"),
             };
-            for (int i = 0; i < finders.Length; i++)
+            for (int i = 0; i < fingers.Length; i++)
             {
-                GameObject warnningEffect = GameObject.Instantiate(waringPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-                warnningEffect.transform.SetParent(finders[i], false);
-                warnningEffect.AddComponent<AutoDestroyEffect>();
+                GameObject warningEffect = GameObject.Instantiate(warningPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                warningEffect.transform.SetParent(fingers[i], false);
+                warningEffect.AddComponent<AutoDestroyEffect>();
             }
 
             CreateVertigoTrigger(roundPrefab);
@@ -105,10 +105,10 @@ namespace Jalledex.Skills
             }
 
             var fireObject = GameObjectPool.Instantiate(firePrefab, Vector3.zero, Quaternion.identity);
-            var missileTrakcing = Util.GetOrAddComponent<MissileTracking>(fireObject);
+            var missileTracking = Util.GetOrAddComponent<MissileTracking>(fireObject);
 
             // Launched 2.5 units above the caster.
-            missileTrakcing.Execute(null, kartRole, kartRole.gameObject.transform.position + new Vector3(0, 2.5f, 0), kartRole.racingDistance, 60, 20, target, OnMissileCallback);
+            missileTracking.Execute(null, kartRole, kartRole.gameObject.transform.position + new Vector3(0, 2.5f, 0), kartRole.racingDistance, 60, 20, target, OnMissileCallback);
         }
 
         private void OnMissileCallback(KartRole kartRole, Transform transform, bool complete)
