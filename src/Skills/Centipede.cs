@@ -41,9 +41,9 @@ namespace Jalledex.Skills
             {
                 bindPoint = Util.GetChildRecursion(kartRole.rider.transform, "FirePoint");
             }
-            var obj = GameObjectPool.Instantiate(preparePrefab, Vector3.zero, Quaternion.identity);
-            obj.AddComponent<AutoDestroyEffect>();
-            obj.transform.SetParent(bindPoint, false);
+            var prepareEffect = GameObjectPool.Instantiate(preparePrefab, Vector3.zero, Quaternion.identity);
+            prepareEffect.AddComponent<AutoDestroyEffect>();
+            prepareEffect.transform.SetParent(bindPoint, false);
 
 
             // The cloud appears 0.6 seconds after the cast, after the spray animation has begun.
@@ -112,7 +112,7 @@ namespace Jalledex.Skills
 
             public KartRole kartRole { get; set; }
 
-            private DecelerationEffect effectObject;
+            private DecelerationEffect decelerationEffect;
             private float startTime;
             private float delayTime;
 
@@ -120,17 +120,17 @@ namespace Jalledex.Skills
             {
                 delayTime = 0;
                 startTime = Time.time;
-                effectObject = kartRole.gameObject.AddComponent<DecelerationEffect>();
+                decelerationEffect = kartRole.gameObject.AddComponent<DecelerationEffect>();
                 // Slowdown lasts indefinitely here; it ends only when this component is destroyed,
                 // which OnDestroy handles.
-                effectObject.Execute(skillInfo.slowDown, 0, float.MaxValue, effectHitPrefab);
+                decelerationEffect.Execute(skillInfo.slowDown, 0, float.MaxValue, effectHitPrefab);
             }
 
             private void OnDestroy()
             {
-                if (effectObject != null)
+                if (decelerationEffect != null)
                 {
-                    DestroyObject(effectObject);
+                    DestroyObject(decelerationEffect);
                 }
 
             }

@@ -47,9 +47,9 @@ namespace Jalledex.Skills
             base.Begin();
 
             bodyEffect = GameObjectPool.Instantiate(bodyEffectPrefab, Vector3.zero, Quaternion.identity);
-            var obj = GameObjectPool.Instantiate(smogPrefab, Vector3.zero, Quaternion.identity);
-            obj.AddComponent<AutoDestroyEffect>();
-            obj.transform.SetParent(bodyEffect.transform, false);
+            var smogEffect = GameObjectPool.Instantiate(smogPrefab, Vector3.zero, Quaternion.identity);
+            smogEffect.AddComponent<AutoDestroyEffect>();
+            smogEffect.transform.SetParent(bodyEffect.transform, false);
 
             skillEffect = GameObjectPool.Instantiate(skillPrefab, Vector3.zero, Quaternion.identity);
             skillEffect.transform.SetParent(bodyEffect.transform, false);
@@ -108,9 +108,9 @@ namespace Jalledex.Skills
 
 
 
-            var obj = GameObjectPool.Instantiate(smogPrefab, Vector3.zero, Quaternion.identity);
-            obj.AddComponent<AutoDestroyEffect>();
-            obj.transform.SetParent(kartRole.carController.bodyTransform, false);
+            var smogEffect = GameObjectPool.Instantiate(smogPrefab, Vector3.zero, Quaternion.identity);
+            smogEffect.AddComponent<AutoDestroyEffect>();
+            smogEffect.transform.SetParent(kartRole.carController.bodyTransform, false);
 
         }
 

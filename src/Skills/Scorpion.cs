@@ -16,21 +16,21 @@ namespace Jalledex.Skills
 
         public override System.Collections.IEnumerator LoadResource()
         {
-            var loadHandler = AssetManager.LoadResourceAsync("Skill/xiezijing/Xiezijing_gongjihuoqiu.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler);
-            var loadHandler22 = AssetManager.LoadResourceAsync("Skill/xiezijing/xiezijing_baozha.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler22);
-            var loadHandler2 = AssetManager.LoadResourceAsync("Skill/xiezijing/Xiezijing_shenshangjuhuo.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler2);
+            var fireLoadHandler = AssetManager.LoadResourceAsync("Skill/xiezijing/Xiezijing_gongjihuoqiu.preab");
+            yield return Scene.Instance.StartCoroutine(fireLoadHandler);
+            var hitLoadHandler = AssetManager.LoadResourceAsync("Skill/xiezijing/xiezijing_baozha.preab");
+            yield return Scene.Instance.StartCoroutine(hitLoadHandler);
+            var warningLoadHandler = AssetManager.LoadResourceAsync("Skill/xiezijing/Xiezijing_shenshangjuhuo.preab");
+            yield return Scene.Instance.StartCoroutine(warningLoadHandler);
 
-            var loadHandler3 = AssetManager.LoadResourceAsync("Skill/xiezijing/xiezijinghudun.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler3);
+            var roundLoadHandler = AssetManager.LoadResourceAsync("Skill/xiezijing/xiezijinghudun.preab");
+            yield return Scene.Instance.StartCoroutine(roundLoadHandler);
 
-            firePrefab = loadHandler.Asset as GameObject;
-            hitPrefab = loadHandler22.Asset as GameObject;
-            warningPrefab = loadHandler2.Asset as GameObject;
+            firePrefab = fireLoadHandler.Asset as GameObject;
+            hitPrefab = hitLoadHandler.Asset as GameObject;
+            warningPrefab = warningLoadHandler.Asset as GameObject;
 
-            roundPrefab = loadHandler3.Asset as GameObject;
+            roundPrefab = roundLoadHandler.Asset as GameObject;
         }
 
         List<KartRole> kartRoleList = new List<KartRole>();
@@ -115,16 +115,16 @@ namespace Jalledex.Skills
         {
             // Damage only applies when the missile reached its target.
             if (complete == false || transform == null) { return; }
-            var obj = transform.GetComponent<KartRole>();
+            var target = transform.GetComponent<KartRole>();
             // Shielded targets take no damage and get no hit effect.
-            if (transform != null && obj.shieldStatus <= 0)
+            if (transform != null && target.shieldStatus <= 0)
             {
-                if (obj == Scene.Instance.player)
+                if (target == Scene.Instance.player)
                 {
-                    Utility.PlayAudioEffect(obj, "Audio/explode.ogg");
+                    Utility.PlayAudioEffect(target, "Audio/explode.ogg");
                 }
 
-                obj.ModifyHealth(kartRole, this.skillUserInfo.hpModify);
+                target.ModifyHealth(kartRole, this.skillUserInfo.hpModify);
 
                 var effect = GameObjectPool.Instantiate(hitPrefab, Vector3.zero, Quaternion.identity);
                 effect.AddComponent<AutoDestroyEffect>();
