@@ -29,7 +29,7 @@ namespace Jalledex
             {
                 var gameObj = meshR[i].gameObject;
                 // Only renderers on layers 8 and 9 fade out.
-                if (gameObj.layer!=8&&gameObj.layer!=9)
+                if (gameObj.layer!=Layer.CarVisual&&gameObj.layer!=Layer.Car)
                     continue;
                 
                 renderList.Add(meshR[i]);
@@ -37,7 +37,7 @@ namespace Jalledex
 			for (int i = 0; i < skinnedR.Length; i++)
 			{
                 var gameObj = skinnedR[i].gameObject;
-                if (gameObj.layer != 8 && gameObj.layer != 9)
+                if (gameObj.layer != Layer.CarVisual && gameObj.layer != Layer.Car)
                     continue;
 
                 renderList.Add(skinnedR[i]);

@@ -50,7 +50,7 @@ namespace Jalledex.Skills
             go.transform.SetParent(kartRole.transform, false);
             // The trigger's layer decides which colliders can enter it, so changing 11 changes
             // what the area reacts to.
-            go.layer = 11;
+            go.layer = Layer.Weapon;
             thunderArea = go.AddComponent<ThunderArea>();
             thunderArea.sourceRole = kartRole;
             thunderArea.skillInfo = skillUserInfo;
