@@ -10,14 +10,14 @@ public class PageArrowControl : MonoBehaviour
     /// <summary>
     /// Sets alpha on the arrow and on every CanvasRenderer under it.
     /// </summary>
-    void SetAlpha(GameObject go,float a)
+    void SetAlpha(GameObject go,float alpha)
     {
         var cv = go.GetComponent<CanvasRenderer>();
-        cv.SetAlpha(a);
+        cv.SetAlpha(alpha);
         var all = go.GetComponentsInChildren<CanvasRenderer>();
         foreach (var v in all)
         {
-            v.SetAlpha(a);
+            v.SetAlpha(alpha);
         }
     }
 

@@ -10,7 +10,7 @@ namespace Jalledex
 		float passedTime;
 		float step;
 		List<Renderer> renderList = new List<Renderer>();
-		List<Material> shaderList = new List<Material>();
+		List<Material> materialList = new List<Material>();
 
 		void Start()
 		{
@@ -19,7 +19,7 @@ namespace Jalledex
 			// respawn.
 			kartRole.shieldStatus++;
 
-			shaderList.Clear();
+			materialList.Clear();
 			renderList.Clear();
 
 			MeshRenderer[] meshR = kartRole.GetComponentsInChildren<MeshRenderer>();
@@ -49,11 +49,11 @@ namespace Jalledex
 			{
 				// The shared materials are stored in the same order as renderList so OnDestroy can
 				// put each one back on its own renderer.
-				shaderList.Add(renderList[i].sharedMaterial);
+				materialList.Add(renderList[i].sharedMaterial);
 				renderList[i].material = mat;
 				// The alpha material receives each renderer's own texture so the kart keeps its
 				// look while fading.
-				renderList[i].material.mainTexture = shaderList[i].mainTexture;
+				renderList[i].material.mainTexture = materialList[i].mainTexture;
 			}
 
 			Vector3 pos = Singleton<WaypointPathFinding>.Instance.GetSmoothPoint(kartRole.racingDistance);
@@ -104,7 +104,7 @@ namespace Jalledex
 
 			for (int i = 0; i < renderList.Count; i++)
 			{
-				renderList[i].sharedMaterial = shaderList[i];
+				renderList[i].sharedMaterial = materialList[i];
 			}
 		}
 	}
