@@ -352,23 +352,23 @@ namespace Jalledex
             {
                 for (int i = 0; i + 3 < npcIds.Length; i += 4)
                 {
-                    var info = new CarUserInfo();
-                    info.id = npcIds[i];
-                    info.Upgrade(npcIds[i + 1]);
+                    var carInfo = new CarUserInfo();
+                    carInfo.id = npcIds[i];
+                    carInfo.Upgrade(npcIds[i + 1]);
 
                     var roleInfo = new RoleUserInfo();
                     roleInfo.id = npcIds[i + 2];
                     roleInfo.Upgrade(npcIds[i + 3]);
 
-                    yield return StartCoroutine(LoadKartRole(roleInfo, info, false, totalKartCnt, posIndex++));
+                    yield return StartCoroutine(LoadKartRole(roleInfo, carInfo, false, totalKartCnt, posIndex++));
                 }
             }
 
             {
-                var info = playCarInfo;
+                var carInfo = playCarInfo;
                 var roleInfo = playRoleInfo;
                 // The player always loads last, so it takes the last grid slot.
-                yield return StartCoroutine(LoadKartRole(roleInfo, info, true, totalKartCnt, posIndex++));
+                yield return StartCoroutine(LoadKartRole(roleInfo, carInfo, true, totalKartCnt, posIndex++));
             }
         }
 

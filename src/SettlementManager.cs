@@ -121,17 +121,17 @@ namespace Jalledex
             UpdateRankingList();
 
             Camera.main.GetComponent<KartCamera>().Enable = false;
-            foreach (var item in Scene.Instance.kartRoleList)
+            foreach (var kartRole in Scene.Instance.kartRoleList)
             {
-                if (item == Scene.Instance.player)
+                if (kartRole == Scene.Instance.player)
                 {
-                    var playerController = item.gameObject.GetComponent<PlayerController>();
+                    var playerController = kartRole.gameObject.GetComponent<PlayerController>();
                     // After the finish, AI drives the player's kart and NPCs stop using items.
                     playerController.forceAIControl = true;
                 }
                 else
                 {
-                    var npcController = item.gameObject.GetComponent<NpcController>();
+                    var npcController = kartRole.gameObject.GetComponent<NpcController>();
                     npcController.autoUseItem = false;
                 }
             }
