@@ -10,35 +10,35 @@ namespace Jalledex.Skills
     /// </summary>
     public class SeventhBrother : Skill
     {
-        private GameObject skillPrefab, missilePrefab, missleHitPrefab, jinchanchanEffectPrefab;
+        private GameObject skillPrefab, missilePrefab, missileHitPrefab, jinchanchanEffectPrefab;
         private GameObject roundPrefab, cloudHuntingPrefab;
         private GameObject skillObject, missileObject;
 
         public override System.Collections.IEnumerator LoadResource()
         {
-            var loadHandler4 = AssetManager.LoadResourceAsync("Skill/jinchanchan/sevenBrotherEffect.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler4);
-            var loadHandle5 = AssetManager.LoadResourceAsync("Skill/jinchanchan/Jinchanchan_ziyuan.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandle5);
-            var loadHandler = AssetManager.LoadResourceAsync("Skill/jinchanchan/Jinchanchan_daodan.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler);
-            var loadHandler1 = AssetManager.LoadResourceAsync("Skill/jinchanchan/Jinchanchan_zhadan.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler1);
-            var loadHandler2 = AssetManager.LoadResourceAsync("Skill/jinchanchan/jinchanchanhudun.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler2);
+            var skillHandler = AssetManager.LoadResourceAsync("Skill/jinchanchan/sevenBrotherEffect.preab");
+            yield return Scene.Instance.StartCoroutine(skillHandler);
+            var effectHandler = AssetManager.LoadResourceAsync("Skill/jinchanchan/Jinchanchan_ziyuan.preab");
+            yield return Scene.Instance.StartCoroutine(effectHandler);
+            var missileHandler = AssetManager.LoadResourceAsync("Skill/jinchanchan/Jinchanchan_daodan.preab");
+            yield return Scene.Instance.StartCoroutine(missileHandler);
+            var missileHitHandler = AssetManager.LoadResourceAsync("Skill/jinchanchan/Jinchanchan_zhadan.preab");
+            yield return Scene.Instance.StartCoroutine(missileHitHandler);
+            var roundHandler = AssetManager.LoadResourceAsync("Skill/jinchanchan/jinchanchanhudun.preab");
+            yield return Scene.Instance.StartCoroutine(roundHandler);
 
-            var loadHandler3 = AssetManager.LoadResourceAsync("Skill/jinchanchan/jingchanchanyun.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler3);
+            var cloudHuntingHandler = AssetManager.LoadResourceAsync("Skill/jinchanchan/jingchanchanyun.preab");
+            yield return Scene.Instance.StartCoroutine(cloudHuntingHandler);
 
 
-            skillPrefab = loadHandler4.Asset as GameObject;
-            jinchanchanEffectPrefab = loadHandle5.Asset as GameObject;
-            missilePrefab = loadHandler.Asset as GameObject;
-            missleHitPrefab = loadHandler1.Asset as GameObject;
+            skillPrefab = skillHandler.Asset as GameObject;
+            jinchanchanEffectPrefab = effectHandler.Asset as GameObject;
+            missilePrefab = missileHandler.Asset as GameObject;
+            missileHitPrefab = missileHitHandler.Asset as GameObject;
 
-            roundPrefab = loadHandler2.Asset as GameObject;
+            roundPrefab = roundHandler.Asset as GameObject;
 
-            cloudHuntingPrefab = loadHandler3.Asset as GameObject;
+            cloudHuntingPrefab = cloudHuntingHandler.Asset as GameObject;
         }
 
         public override void Begin()
@@ -63,7 +63,7 @@ namespace Jalledex.Skills
             var missileTracking = Util.GetOrAddComponent<MissileTrailingWithTarget>(missileObject);
             missileTracking.Execute(kartRole, skillUserInfo.missileAddiction.triggerDistance, missileTracking.gameObject.transform.position, GetTargetEnemy(kartRole), () =>
             {
-                var hitEffect = GameObjectPool.Instantiate(missleHitPrefab, Vector3.zero, Quaternion.identity);
+                var hitEffect = GameObjectPool.Instantiate(missileHitPrefab, Vector3.zero, Quaternion.identity);
                 hitEffect.AddComponent<AutoDestroyEffect>();
                 hitEffect.transform.SetParent(this.missileObject.transform, false);
 
