@@ -11,26 +11,26 @@ namespace Jalledex.Skills
     /// </summary>
     public class Snake : Skill
     {
-        private static GameObject firePrefab, hitPrefab, waringPrefab;
+        private static GameObject firePrefab, hitPrefab, warningPrefab;
         private GameObject roundPrefab;
 
         public override System.Collections.IEnumerator LoadResource()
         {
-            var loadHandler = AssetManager.LoadResourceAsync("Skill/dashejing/Dashejing_duanbei.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler);
-            var loadHandler22 = AssetManager.LoadResourceAsync("Skill/dashejing/Dashejing_zhadan.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler22);
-            var loadHandler2 = AssetManager.LoadResourceAsync("Skill/dashejing/Dashejing_shangdan.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler2);
+            var fireHandler = AssetManager.LoadResourceAsync("Skill/dashejing/Dashejing_duanbei.preab");
+            yield return Scene.Instance.StartCoroutine(fireHandler);
+            var hitHandler = AssetManager.LoadResourceAsync("Skill/dashejing/Dashejing_zhadan.preab");
+            yield return Scene.Instance.StartCoroutine(hitHandler);
+            var warningHandler = AssetManager.LoadResourceAsync("Skill/dashejing/Dashejing_shangdan.preab");
+            yield return Scene.Instance.StartCoroutine(warningHandler);
 
-            var loadHandler3 = AssetManager.LoadResourceAsync("Skill/dashejing/dashejinghudun.preab");
-            yield return Scene.Instance.StartCoroutine(loadHandler3);
+            var roundHandler = AssetManager.LoadResourceAsync("Skill/dashejing/dashejinghudun.preab");
+            yield return Scene.Instance.StartCoroutine(roundHandler);
 
-            firePrefab = loadHandler.Asset as GameObject;
-            hitPrefab = loadHandler22.Asset as GameObject;
-            waringPrefab = loadHandler2.Asset as GameObject;
+            firePrefab = fireHandler.Asset as GameObject;
+            hitPrefab = hitHandler.Asset as GameObject;
+            warningPrefab = warningHandler.Asset as GameObject;
 
-            roundPrefab = loadHandler3.Asset as GameObject;
+            roundPrefab = roundHandler.Asset as GameObject;
         }
 
         List<KartRole> kartRoleList = new List<KartRole>();
@@ -63,15 +63,15 @@ namespace Jalledex.Skills
                 Scene.Instance.StartCoroutine(PrepareEmission(kartRoleList[0], 1f));
 
             // 3. 双手护盾
-            var finders = new Transform[] {
+            var fingers = new Transform[] {
                 Util.GetChildRecursion( kartRole.rider.transform, "Bip01 L Finger1"),
                 Util.GetChildRecursion( kartRole.rider.transform, "Bip01 R Finger1"),
             };
-            for (int i = 0; i < finders.Length; i++)
+            for (int i = 0; i < fingers.Length; i++)
             {
-                GameObject warnningEffect = GameObject.Instantiate(waringPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-                warnningEffect.transform.SetParent(finders[i], false);
-                warnningEffect.AddComponent<AutoDestroyEffect>();
+                GameObject warningEffect = GameObject.Instantiate(warningPrefab, Vector3.zero, Quaternion.identity);
+                warningEffect.transform.SetParent(fingers[i], false);
+                warningEffect.AddComponent<AutoDestroyEffect>();
             }
 
             CreateVertigoTrigger(roundPrefab);
@@ -85,10 +85,10 @@ namespace Jalledex.Skills
 
         private void EmissionMissile(KartRole target)
         {
-            var obj = GameObject.Instantiate(firePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            var obj = GameObject.Instantiate(firePrefab, Vector3.zero, Quaternion.identity);
             obj.transform.position = kartRole.gameObject.transform.position + new Vector3(0, 2, 0);
-            var trail = Util.GetOrAddComponent<SnakeMissile>(obj);
-            trail.sourceRole = kartRole;
+            var missile = Util.GetOrAddComponent<SnakeMissile>(obj);
+            missile.sourceRole = kartRole;
 
             Vector3 dir;
             // 朝向目标
@@ -98,7 +98,7 @@ namespace Jalledex.Skills
             dir = dir.normalized;
             dir *= 200;
 
-            trail.Execute(target, dir, OnMissileCallback);
+            missile.Execute(target, dir, OnMissileCallback);
         }
 
         private void OnMissileCallback(KartRole kartRole)
