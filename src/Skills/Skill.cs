@@ -134,13 +134,13 @@ namespace Jalledex.Skills
 		public void CreateVertigoTrigger(GameObject prefab)
 		{
 			// create a shield object
-			GameObject roundObject = GameObject.Instantiate (prefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject roundObject = GameObject.Instantiate (prefab, Vector3.zero, Quaternion.identity);
 			roundObject.transform.SetParent (kartRole.carController.Motor.PhysicsGameObject.transform, false);
 
-			VertigoTrigger bombTrigger = roundObject.GetComponentInChildren<VertigoTrigger> (true);
-			bombTrigger.triggerNotify = VertigoTrigger.HitFlyTrigger;
-			bombTrigger.hpModify = skillUserInfo.hpModify;
-			bombTrigger.sourceRole = this.kartRole;
+			VertigoTrigger vertigoTrigger = roundObject.GetComponentInChildren<VertigoTrigger> (true);
+			vertigoTrigger.triggerNotify = VertigoTrigger.HitFlyTrigger;
+			vertigoTrigger.hpModify = skillUserInfo.hpModify;
+			vertigoTrigger.sourceRole = this.kartRole;
 
 			DelayDestroyEffect destroyComponent = Util.GetOrAddComponent<DelayDestroyEffect> (roundObject);
 			destroyComponent.time = skillUserInfo.duration;
