@@ -14,14 +14,13 @@ namespace Jalledex
         {
             var kart = collider.GetKartComponent<KartRole>();
             if (kart == null) return;
-            var kartRole = kart;
             // Damage and hit effect apply only when the kart has no active shield.
             kart.AutoUseShieldItem(() =>
             {
-                if (kartRole.shieldStatus <= 0)
+                if (kart.shieldStatus <= 0)
                 {
-                    var template = GameAssetMgr.Instance.itemDB.GetRow<ItemTemplate>(5);
-                    kartRole.ModifyHealth(source, template.hpModify);
+                    var template = GameAssetMgr.Instance.itemDB.GetRow<ItemTemplate>((int)ItemType.TuoLuo);
+                    kart.ModifyHealth(source, template.hpModify);
                     GameObject go = GameAssetMgr.Instance.gameConfig.guidedMissileHitPrefab;
                     if (go != null)
                     {
