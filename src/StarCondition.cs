@@ -26,7 +26,7 @@ namespace Jalledex
         }
         public Type type;
         public int number;
-        int startNumber;
+        int eventCount;
 
         public StarCondition(Type type, int number)
         {
@@ -63,22 +63,22 @@ namespace Jalledex
                     break;
 
             }
-            startNumber = 0;
+            eventCount = 0;
         }
 
         void OnDestroyCar()
         {
-            startNumber++;
+            eventCount++;
         }
 
         void OnExecuteSkill()
         {
-            startNumber++;
+            eventCount++;
         }
 
         void OnUseItem()
         {
-            startNumber++;
+            eventCount++;
         }
 
         public bool IsComplete()
@@ -96,7 +96,7 @@ namespace Jalledex
                 case Type.DestroyCar:
                 case Type.ExecuteSkill:
                 case Type.UseItem:
-                    return startNumber >= number;
+                    return eventCount >= number;
                 default:
                     return false;
             }
@@ -115,7 +115,7 @@ namespace Jalledex
                 case Type.DestroyCar:
                 case Type.ExecuteSkill:
                 case Type.UseItem:
-                    return startNumber;
+                    return eventCount;
                 default:
                     return 0;
             }
