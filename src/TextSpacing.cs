@@ -14,8 +14,8 @@ public class TextSpacing : BaseMeshEffect
             return;
 
        
-        List<UIVertex> vetexList = new List<UIVertex>();
-        vh.GetUIVertexStream(vetexList);
+        List<UIVertex> vertexList = new List<UIVertex>();
+        vh.GetUIVertexStream(vertexList);
          
        
         // The stream has one vertex per index, so each character quad takes six entries.
@@ -25,9 +25,9 @@ public class TextSpacing : BaseMeshEffect
        //一个矩形，2个三角面，6个顶点
         for (int index = 6; index < currentVertCount; index++)
         {
-            uiVertex = vetexList[index];
+            uiVertex = vertexList[index];
             uiVertex.position += new Vector3(_textSpacing * (index / 6), 0, 0);
-            vetexList[index] = uiVertex;//设置顶点
+            vertexList[index] = uiVertex;//设置顶点
             if (index % 6 <= 2)
             {
                 // Stream slots 0 to 2 map to quad vertices 0 to 2, and slot 4 maps to vertex 3.
