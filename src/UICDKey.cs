@@ -91,9 +91,9 @@ namespace Jalledex
 			}
 
 			//提交信息到服务器
-			Dictionary<string, string> parames = new Dictionary<string, string>();
-			parames["cdkey"] = input;
-			Account.plugin.CallMethod("CDKey", parames);
+			Dictionary<string, string> parameters = new Dictionary<string, string>();
+			parameters["cdkey"] = input;
+			Account.plugin.CallMethod("CDKey", parameters);
 		}
 	}
 }
