@@ -15,20 +15,20 @@ namespace Jalledex
 
         public static void Open()
         {
-            UIPanelItem uIPanelItem = new UIPanelItem();
-            uIPanelItem.isModal = false;
-            uIPanelItem.hideBelowUI = true;
-            Utility.PushUI<UIDailySigned>("UI/DailySigned.prefab", uIPanelItem);
+            UIPanelItem item = new UIPanelItem();
+            item.isModal = false;
+            item.hideBelowUI = true;
+            Utility.PushUI<UIDailySigned>("UI/DailySigned.prefab", item);
         }
 
         public override System.Collections.IEnumerator OnOpened()
         {
-            Button component = transform.Find("ButtonBack").GetComponent<Button>();
-            Button component2 = transform.Find("ControllPanel/Leave").GetComponent<Button>();
+            Button backButton = transform.Find("ButtonBack").GetComponent<Button>();
+            Button leaveButton = transform.Find("ControllPanel/Leave").GetComponent<Button>();
             signInButton = transform.Find("ControllPanel/SignIn").GetComponent<Button>();
             signInButtonImage = signInButton.GetComponent<Image>();
-            component.onClick.AddListener(Leave);
-            component2.onClick.AddListener(Leave);
+            backButton.onClick.AddListener(Leave);
+            leaveButton.onClick.AddListener(Leave);
             signInButton.onClick.AddListener(SignIn);
             UpdateUI();
             return null;
@@ -37,12 +37,12 @@ namespace Jalledex
         public void UpdateUI()
         {
             DailySignedData dailySigned = Account.Instance.dailySigned;
-            Transform transform = base.transform.Find("Content");
-            for (int i = 0; i < transform.childCount; i++)
+            Transform content = base.transform.Find("Content");
+            for (int i = 0; i < content.childCount; i++)
             {
                 // Child i uses row i + 1, and days below signedAmount are drawn as already signed.
                 DailySignedTemplate row = Singleton<GameAssetMgr>.Instance.dailySignedDB.GetRow<DailySignedTemplate>(i + 1);
-                SetDailyData(transform.GetChild(i), row, dailySigned.signedAmount > i);
+                SetDailyData(content.GetChild(i), row, dailySigned.signedAmount > i);
             }
             signInButton.interactable = dailySigned.CheckSignIn();
             // The button gets the gray material whenever signing in is not currently allowed.
@@ -83,13 +83,13 @@ namespace Jalledex
 
         public void SetDailyData(Transform dailyUi, DailySignedTemplate template, bool signed)
         {
-            Image component = dailyUi.Find("Icon").GetComponent<Image>();
-            Text component2 = dailyUi.Find("Number").GetComponent<Text>();
-            Transform transform = dailyUi.Find("Signed");
-            component2.text = template.number.ToString();
-            transform.gameObject.SetActive(signed);
-            component.material = ((!signed) ? null : Singleton<GameAssetMgr>.Instance.gameConfig.uiGray);
-            ItemAdapterManager.SetItemAdapterIcon(component, template.itemAdapterType);
+            Image icon = dailyUi.Find("Icon").GetComponent<Image>();
+            Text number = dailyUi.Find("Number").GetComponent<Text>();
+            Transform signedMark = dailyUi.Find("Signed");
+            number.text = template.number.ToString();
+            signedMark.gameObject.SetActive(signed);
+            icon.material = ((!signed) ? null : Singleton<GameAssetMgr>.Instance.gameConfig.uiGray);
+            ItemAdapterManager.SetItemAdapterIcon(icon, template.itemAdapterType);
         }
     }
 }

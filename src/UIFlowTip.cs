@@ -23,10 +23,10 @@ namespace Jalledex
                 instance = null;
             }
             UIFlowTip.tips = tips;
-            UIPanelItem uIPanelItem = new UIPanelItem();
-            uIPanelItem.isModal = false;
-            uIPanelItem.hideBelowUI = false;
-            Utility.PushUI<UIFlowTip>("UI/FlowTip.prefab", uIPanelItem);
+            UIPanelItem item = new UIPanelItem();
+            item.isModal = false;
+            item.hideBelowUI = false;
+            Utility.PushUI<UIFlowTip>("UI/FlowTip.prefab", item);
         }
 
         public override IEnumerator OnOpened()
