@@ -28,10 +28,10 @@ namespace Jalledex
         {
             LoadOperation loadOperation = AssetManager.LoadResourceAsync("UI/CountDown321.prefab");
             yield return MonoSingleton<Scene>.Instance.StartCoroutine(loadOperation);
-            GameObject gameObject = (GameObject)Instantiate(loadOperation.Asset as GameObject);
-            UIPanelItem uIPanelItem = new UIPanelItem();
-            uIPanelItem.hideBelowUI = false;
-            Singleton<UIPanelManager>.Instance.PushUI<UICountDown321>(gameObject, uIPanelItem);
+            GameObject panel = Instantiate(loadOperation.Asset as GameObject);
+            UIPanelItem item = new UIPanelItem();
+            item.hideBelowUI = false;
+            Singleton<UIPanelManager>.Instance.PushUI<UICountDown321>(panel, item);
             yield return null;
         }
 
@@ -42,10 +42,10 @@ namespace Jalledex
             text = transform.Find("Text").GetComponent<Text>();
             // Cleared so no number shows before the first tick is reached.
             text.text = null;
-            GameObject gameObject = GameObject.FindWithTag("CameraPoints");
-            if (gameObject != null)
+            GameObject cameraPointsObject = GameObject.FindWithTag("CameraPoints");
+            if (cameraPointsObject != null)
             {
-                cameraPoints = gameObject.transform;
+                cameraPoints = cameraPointsObject.transform;
                 kartCamera = Camera.main.GetComponent<KartCamera>();
                 // KartCamera is switched off so it does not override the manual camera moves
                 // below. It is switched back on at "Go".
@@ -73,10 +73,10 @@ namespace Jalledex
             }
             // Rounded up. For example, 2.3 s left gives 3, 0.4 s gives 1, -0.2 s gives 0, and -1
             // appears once more than a second has passed since the start.
-            int num = Mathf.CeilToInt(MonoSingleton<Scene>.Instance.startTime - Time.time);
+            int secondsLeft = Mathf.CeilToInt(MonoSingleton<Scene>.Instance.startTime - Time.time);
             // The body runs once per change of the whole-second value. Values above 3 wait
             // silently.
-            if (lastTime == num || num > 3)
+            if (lastTime == secondsLeft || secondsLeft > 3)
             {
                 return;
             }
@@ -85,7 +85,7 @@ namespace Jalledex
             if (cameraPoints != null)
             {
                 animator.SetTrigger("Trigger");
-                switch (num)
+                switch (secondsLeft)
                 {
                     case 3:
                         if (cameraPoints.childCount > 0)
@@ -118,13 +118,13 @@ namespace Jalledex
                         break;
                 }
             }
-            text.text = ((num > 0) ? num.ToString() : "Go");
+            text.text = ((secondsLeft > 0) ? secondsLeft.ToString() : "Go");
             // The panel pops itself one second after "Go" is shown.
-            if (num <= -1)
+            if (secondsLeft <= -1)
             {
                 Singleton<UIPanelManager>.Instance.PopUI(base.gameObject);
             }
-            lastTime = num;
+            lastTime = secondsLeft;
         }
     }
 }
