@@ -16,10 +16,10 @@ namespace Jalledex
 
         public static void Open()
         {
-            UIPanelItem uIPanelItem = new UIPanelItem();
-            uIPanelItem.hideBelowUI = true;
-            uIPanelItem.isModal = false;
-            Utility.PushUI<UIEveryDayChallenge>("UI/EveryDayChallenge.prefab", uIPanelItem);
+            UIPanelItem item = new UIPanelItem();
+            item.hideBelowUI = true;
+            item.isModal = false;
+            Utility.PushUI<UIEveryDayChallenge>("UI/EveryDayChallenge.prefab", item);
         }
 
         public override IEnumerator OnOpened()
@@ -30,39 +30,39 @@ namespace Jalledex
             int currentDayIndex = everyDayChallenge.CurrentDayIndex;
             // The first child of "Top" is a template. It is cloned once per key and destroyed
             // afterwards so it never shows as a tab.
-            GameObject gameObject = Util.GetChildRecursion(item.panel, "Top");
-            GameObject gameObject2 = gameObject.transform.GetChild(0).gameObject;
+            GameObject top = Util.GetChildRecursion(item.panel, "Top");
+            GameObject tabTemplate = top.transform.GetChild(0).gameObject;
             List<int> keys = Singleton<GameAssetMgr>.Instance.everyDayChallengeDB.GetKeys();
             for (int i = 0; i < keys.Count; i++)
             {
                 EveryDayChallengeUserData everyDayChallengeUserData = everyDayChallenge.Get(keys[i]);
-                GameObject gameObject3 = (GameObject)Object.Instantiate(gameObject2);
-                gameObject3.SetActive(true);
-                gameObject3.transform.SetParent(gameObject.transform, false);
+                GameObject tab = Object.Instantiate(tabTemplate);
+                tab.SetActive(true);
+                tab.transform.SetParent(top.transform, false);
                 // The tab whose position in the key list equals CurrentDayIndex is selected, so
                 // that index must follow the key order.
-                gameObject3.GetComponent<Toggle>().isOn = (currentDayIndex == i);
+                tab.GetComponent<Toggle>().isOn = (currentDayIndex == i);
                 // Day labels are 1-based.
-                Util.GetChildRecursion(gameObject3, "Text_Day").GetComponent<Text>().text = string.Format(Utility.GetTxt("ui/key24"), i + 1);
-                Util.GetChildRecursion(gameObject3, "Text_Star").GetComponent<Text>().text = everyDayChallengeUserData.template.gold.ToString();
-                UILevel.SetStar(Util.GetChildRecursion(gameObject3, "Stars"), everyDayChallengeUserData.star);
+                Util.GetChildRecursion(tab, "Text_Day").GetComponent<Text>().text = string.Format(Utility.GetTxt("ui/key24"), i + 1);
+                Util.GetChildRecursion(tab, "Text_Star").GetComponent<Text>().text = everyDayChallengeUserData.template.gold.ToString();
+                UILevel.SetStar(Util.GetChildRecursion(tab, "Stars"), everyDayChallengeUserData.star);
             }
-            Object.Destroy(gameObject2);
+            Object.Destroy(tabTemplate);
             EveryDayChallengeUserData curDay = Account.Instance.everyDayChallenge.CurrentChallengeUserData;
-            Transform transform = Util.GetChildRecursion(base.transform, "Items");
-            for (int num = 0; num < transform.childCount; num++)
+            Transform items = Util.GetChildRecursion(base.transform, "Items");
+            for (int i = 0; i < items.childCount; i++)
             {
-                Transform child = transform.GetChild(num);
-                Util.GetChildRecursion(child, "Gold").GetComponent<Text>().text = curDay.template.GetGold(num + 1).ToString();
+                Transform child = items.GetChild(i);
+                Util.GetChildRecursion(child, "Gold").GetComponent<Text>().text = curDay.template.GetGold(i + 1).ToString();
                 Button btn = Util.GetChildRecursion(child, "Button_Get").GetComponent<Button>();
                 // Copied per pass so each listener keeps its own star index; btn and curDay are
                 // captured the same way.
-                int star = num;
-                bool flag = curDay.starGots[star];
+                int star = i;
+                bool taken = curDay.starGots[star];
                 // Star slot s can be claimed once more than s stars are earned and it has not been
                 // taken. For example, 2 stars unlock slots 0 and 1.
-                btn.interactable = (curDay.star > star && !flag);
-                if (flag)
+                btn.interactable = (curDay.star > star && !taken);
+                if (taken)
                 {
                     Util.GetChildRecursion(btn.gameObject, "Text").GetComponent<Text>().text = Utility.GetTxt("ui/key16");
                 }
@@ -78,7 +78,7 @@ namespace Jalledex
                     // AddMoney above.
                     UIGetReward.Open(new int[2]
                     {
-                    3,
+                    (int)CurrencyType.Gold,
                     gold
                     });
                     Utility.PlayAudioEffect(this, "Audio/UI/Magical.wav");
@@ -103,10 +103,10 @@ namespace Jalledex
 
         public override Dictionary<string, EventTrigger.PointerHandler> GetClickedHandlers()
         {
-            Dictionary<string, EventTrigger.PointerHandler> dictionary = new Dictionary<string, EventTrigger.PointerHandler>();
-            dictionary.Add("Button_Back", OnBackClicked);
-            dictionary.Add("Button_Challenge", OnChallengeClicked);
-            return dictionary;
+            Dictionary<string, EventTrigger.PointerHandler> handlers = new Dictionary<string, EventTrigger.PointerHandler>();
+            handlers.Add("Button_Back", OnBackClicked);
+            handlers.Add("Button_Challenge", OnChallengeClicked);
+            return handlers;
         }
 
         private void OnBackClicked(EventTrigger go, PointerEventData data)
