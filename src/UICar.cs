@@ -62,7 +62,7 @@ namespace Jalledex
 			totalIndex = templateKeys.Count;
 			
 			var keysCount = templateKeys.Count;
-            var loadCarId = Account.Instance.car.GetCurCarUserInfo();
+            var loadCar = Account.Instance.car.GetCurCarUserInfo();
 			if (NewbieGuideStart.IsFinished && Singleton<GameAssetMgr>.Instance.gameConfig.enableGift && SwitchDefine.IsSwitchUnlockCar) {
 				var randomValue = UnityEngine.Random.Range(0, 100);
 				// About 29 of 100 rolls (31 to 59) jump to the unlocked car, plus every visit
@@ -70,10 +70,10 @@ namespace Jalledex
 				if ((randomValue > 30 && randomValue < 60) || !lastGoToUnlockCar) 
 				{
                     lastGoToUnlockCar = true;
-					var lastUocked = Account.Instance.car.GetUnlockCar(8000);
-					if (lastUocked != null) 
+					var unlockedCar = Account.Instance.car.GetUnlockCar(8000);
+					if (unlockedCar != null) 
 					{
-						loadCarId = lastUocked;
+						loadCar = unlockedCar;
 					}
 				}
 				else 
@@ -86,8 +86,8 @@ namespace Jalledex
 			for (var i = 0; i < keysCount; ++i) 
 			{
 				var template = Singleton<GameAssetMgr>.Instance.carDB.GetRow<CarTemplate>(templateKeys[i]);
-				// If loadCarId matches no row, curIndex keeps its previous value.
-				if (template.templateId == loadCarId.id) {
+				// If loadCar matches no row, curIndex keeps its previous value.
+				if (template.templateId == loadCar.id) {
 					curIndex = i;
 				}
 				
@@ -99,7 +99,7 @@ namespace Jalledex
 			
 			// 属性
             UpdateStrength();
-            SelectCar(loadCarId, loadCarId.template, true);
+            SelectCar(loadCar, loadCar.template, true);
 			ShowGift();
 			return null;
 		}
@@ -190,7 +190,7 @@ namespace Jalledex
 
 			for (var i = 0; i < keys.Count; ++i) {
 				var template = Singleton<GameAssetMgr>.Instance.carStrengthDB.GetRow<CarStrengthTemplate>(keys[i]);
-				var child = GameObject.Instantiate(strengthTemplate) as GameObject;
+				var child = GameObject.Instantiate(strengthTemplate);
 				child.name = template.templateId.ToString();
 				child.SetActive(true);
 				child.transform.SetParent(strengthContainer.transform, false);
@@ -235,9 +235,9 @@ namespace Jalledex
 				// Equipping is not saved here and does not clear other equipped add-ons.
 				equipToggle.onValueChanged.AddListener(delegate(bool isOn) {
 					userInfo.isEquip = isOn;
-					CarStrengthTemplate temp = isOn ? template : null;
+					CarStrengthTemplate equippedTemplate = isOn ? template : null;
 					UpdateStrengthItem(child, userInfo, template);
-					StartCoroutine(UIMain.Instance.UpdateStrengthEffect(false, carInfo.template, Account.Instance.role.GetCurRoleUserInfo().template, temp));
+					StartCoroutine(UIMain.Instance.UpdateStrengthEffect(false, carInfo.template, Account.Instance.role.GetCurRoleUserInfo().template, equippedTemplate));
 				});
 			}
 		}
@@ -291,31 +291,31 @@ namespace Jalledex
 			buyBtn.GetOrAddComponent<EventTrigger>().AddUserData("car", carTemplate);
 		}
 
-		protected virtual void UpdateClips(CarUserInfo carInfo, CarTemplate carTemplate)
+		protected virtual void UpdateChips(CarUserInfo carInfo, CarTemplate carTemplate)
 		{
-			var clipBtn = Util.GetChildRecursion(item.panel, "Button_Chip");
-			var clipInfo = Util.GetChildRecursion(item.panel, "Info_Chip");
+			var chipBtn = Util.GetChildRecursion(item.panel, "Button_Chip");
+			var chipInfo = Util.GetChildRecursion(item.panel, "Info_Chip");
 
 			// Cars with chip 0 or less cannot be traded for, so both chip widgets are hidden.
 			if (carTemplate.chip <= 0) {
-				clipBtn.SetActive(false);
-				clipInfo.SetActive(false);
+				chipBtn.SetActive(false);
+				chipInfo.SetActive(false);
 				return;
 			}
 
-			clipBtn.GetOrAddComponent<EventTrigger>().AddUserData("car", carTemplate);
+			chipBtn.GetOrAddComponent<EventTrigger>().AddUserData("car", carTemplate);
 
-			clipBtn.SetActive(!carInfo.isGot);
-			clipInfo.SetActive(carInfo.isGot && carInfo.chipCount > 0);
+			chipBtn.SetActive(!carInfo.isGot);
+			chipInfo.SetActive(carInfo.isGot && carInfo.chipCount > 0);
 
 			if (!carInfo.isGot) {
-				Util.GetChildRecursion(clipBtn, "Slider_Text").GetComponent<Text>().text = string.Format("{0}/{1}", carInfo.chipCount, carTemplate.chip);
+				Util.GetChildRecursion(chipBtn, "Slider_Text").GetComponent<Text>().text = string.Format("{0}/{1}", carInfo.chipCount, carTemplate.chip);
 				// Fill is chipCount / chip, for example 3 of 10 gives 0.3; cast to float so it is
 				// not truncated to 0.
-				Util.GetChildRecursion(clipBtn, "Slider").GetComponent<Slider>().value = (float)carInfo.chipCount / (float)carTemplate.chip;
+				Util.GetChildRecursion(chipBtn, "Slider").GetComponent<Slider>().value = (float)carInfo.chipCount / (float)carTemplate.chip;
 			}
 			else {
-				Util.GetChildRecursion(clipInfo, "Slider_Text").GetComponent<Text>().text = carInfo.chipCount.ToString();
+				Util.GetChildRecursion(chipInfo, "Slider_Text").GetComponent<Text>().text = carInfo.chipCount.ToString();
 			}
 		}
 
@@ -385,7 +385,7 @@ namespace Jalledex
 				false);
 			
 			UpdateButtons(carInfo, carTemplate);
-			UpdateClips(carInfo, carTemplate);
+			UpdateChips(carInfo, carTemplate);
 
 			if (refreshModel) {
 				StartCoroutine(UIMain.Instance.UpdateStrengthEffect(modelDirty, carInfo.template, Account.Instance.role.GetCurRoleUserInfo().template, UIMain.strengthTemplate));
@@ -407,7 +407,7 @@ namespace Jalledex
 			handlers.Add("Button_Right", OnRightClicked);
 			handlers.Add("Button_Buy_Car", OnBuyCarClicked);
 			handlers.Add("Button_Upgrade_Car", OnUpgradeCarClicked);
-			handlers.Add("Button_Chip", OnClipExchangeCarClicked);
+			handlers.Add("Button_Chip", OnChipExchangeCarClicked);
 			return handlers;
 		}
 
@@ -492,7 +492,7 @@ namespace Jalledex
 			}
 		}
 
-		protected void OnClipExchangeCarClicked(EventTrigger trigger, PointerEventData data)
+		protected void OnChipExchangeCarClicked(EventTrigger trigger, PointerEventData data)
 		{
 			var car = trigger.GetUserData<CarTemplate>("car");
             var userInfo = Account.Instance.car.GetCarUserInfo(car.templateId);
