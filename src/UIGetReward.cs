@@ -57,12 +57,12 @@ namespace Jalledex
         {
             // Each reward part present in the template becomes one pair; any absent part stays
             // null and is skipped.
-            int[] array = null;
-            int[] array2 = null;
-            int[] array3 = null;
+            int[] itemRewards = null;
+            int[] currencyRewards = null;
+            int[] chipRewards = null;
             if (temp.itemData != null)
             {
-                array = new int[2]
+                itemRewards = new int[2]
                 {
                 (int)temp.itemData.typeEnum,
                 temp.itemData.count
@@ -70,7 +70,7 @@ namespace Jalledex
             }
             if (temp.currencyData != null)
             {
-                array2 = new int[2]
+                currencyRewards = new int[2]
                 {
                 (int)temp.currencyData.typeEnum,
                 temp.currencyData.count
@@ -78,23 +78,23 @@ namespace Jalledex
             }
             if (temp.chipsData != null)
             {
-                array3 = new int[2]
+                chipRewards = new int[2]
                 {
                 temp.chipsData.templateId,
                 temp.chipsData.number
                 };
             }
-            Open(array, array2, null, array3, null);
+            Open(itemRewards, currencyRewards, null, chipRewards, null);
         }
 
         public static void Open(LunpanTemplate temp)
         {
-            int[] array = null;
-            int[] array2 = null;
-            int[] array3 = null;
+            int[] itemRewards = null;
+            int[] currencyRewards = null;
+            int[] chipRewards = null;
             if (temp.itemData != null)
             {
-                array = new int[2]
+                itemRewards = new int[2]
                 {
                 (int)temp.itemData.typeEnum,
                 temp.itemData.count
@@ -102,7 +102,7 @@ namespace Jalledex
             }
             if (temp.currencyData != null)
             {
-                array2 = new int[2]
+                currencyRewards = new int[2]
                 {
                 (int)temp.currencyData.typeEnum,
                 temp.currencyData.count
@@ -110,40 +110,40 @@ namespace Jalledex
             }
             if (temp.chipsData != null)
             {
-                array3 = new int[2]
+                chipRewards = new int[2]
                 {
                 temp.chipsData.templateId,
                 temp.chipsData.number
                 };
             }
-            Open(array, array2, null, array3, null);
+            Open(itemRewards, currencyRewards, null, chipRewards, null);
         }
 
         public static void Open(List<LuckyTemplate> temps)
         {
-            List<int> list = new List<int>();
-            List<int> list2 = new List<int>();
-            List<int> list3 = new List<int>();
+            List<int> itemRewards = new List<int>();
+            List<int> currencyRewards = new List<int>();
+            List<int> chipRewards = new List<int>();
             foreach (LuckyTemplate temp in temps)
             {
                 if (temp.itemData != null)
                 {
-                    list.Add((int)temp.itemData.typeEnum);
-                    list.Add(temp.itemData.count);
+                    itemRewards.Add((int)temp.itemData.typeEnum);
+                    itemRewards.Add(temp.itemData.count);
                 }
                 if (temp.currencyData != null)
                 {
-                    list2.Add((int)temp.currencyData.typeEnum);
-                    list2.Add(temp.currencyData.count);
+                    currencyRewards.Add((int)temp.currencyData.typeEnum);
+                    currencyRewards.Add(temp.currencyData.count);
                 }
                 if (temp.chipsData != null)
                 {
-                    list3.Add(temp.chipsData.templateId);
-                    list3.Add(temp.chipsData.number);
+                    chipRewards.Add(temp.chipsData.templateId);
+                    chipRewards.Add(temp.chipsData.number);
                 }
             }
             // Empty lists turn into empty arrays, so those loops simply do nothing.
-            Open(list.ToArray(), list2.ToArray(), null, list3.ToArray(), null);
+            Open(itemRewards.ToArray(), currencyRewards.ToArray(), null, chipRewards.ToArray(), null);
         }
 
         public static void Open(int[] items, int[] currencys, int[] roles, int[] carChips, int[] cars)
@@ -190,72 +190,72 @@ namespace Jalledex
 
         protected void InitItems()
         {
-            GameObject gameObject = Util.GetChildRecursion(item.panel, "Content");
+            GameObject content = Util.GetChildRecursion(item.panel, "Content");
             // The first child is a template that is cloned for each entry and destroyed at the
             // end.
-            GameObject gameObject2 = gameObject.transform.GetChild(0).gameObject;
-            GameObject gameObject3 = null;
+            GameObject entryTemplate = content.transform.GetChild(0).gameObject;
+            GameObject entry = null;
             if (currencys != null)
             {
                 // Arrays are read in pairs, so an odd length would index past the end.
                 for (int i = 0; i < currencys.Length; i += 2)
                 {
-                    int num = currencys[i];
-                    int num2 = currencys[i + 1];
-                    gameObject3 = (GameObject)Instantiate(gameObject2);
-                    gameObject3.transform.SetParent(gameObject.transform, false);
-                    Util.GetChildRecursion(gameObject3, "Image_Icon").GetComponent<Image>().sprite = CurrencyTool.getMoneyIconSprite((CurrencyType)num);
-                    InitTextNumber(Util.GetChildRecursion(gameObject3, "Text_Number").GetComponent<Text>(), CurrencyTool.getMoneyTypeNameCN((CurrencyType)num), num2);
+                    int currencyType = currencys[i];
+                    int count = currencys[i + 1];
+                    entry = Instantiate(entryTemplate);
+                    entry.transform.SetParent(content.transform, false);
+                    Util.GetChildRecursion(entry, "Image_Icon").GetComponent<Image>().sprite = CurrencyTool.getMoneyIconSprite((CurrencyType)currencyType);
+                    InitTextNumber(Util.GetChildRecursion(entry, "Text_Number").GetComponent<Text>(), CurrencyTool.getMoneyTypeNameCN((CurrencyType)currencyType), count);
                 }
             }
             if (items != null)
             {
                 for (int j = 0; j < items.Length; j += 2)
                 {
-                    int num3 = items[j];
-                    int num4 = items[j + 1];
-                    ItemTemplate row = Singleton<GameAssetMgr>.Instance.itemDB.GetRow<ItemTemplate>(num3);
-                    gameObject3 = (GameObject)Instantiate(gameObject2);
-                    gameObject3.transform.SetParent(gameObject.transform, false);
-                    Util.GetChildRecursion(gameObject3, "Image_Icon").GetComponent<Image>().sprite = row.iconSprite;
-                    InitTextNumber(Util.GetChildRecursion(gameObject3, "Text_Number").GetComponent<Text>(), row.name, num4);
+                    int itemId = items[j];
+                    int count = items[j + 1];
+                    ItemTemplate itemTemplate = Singleton<GameAssetMgr>.Instance.itemDB.GetRow<ItemTemplate>(itemId);
+                    entry = Instantiate(entryTemplate);
+                    entry.transform.SetParent(content.transform, false);
+                    Util.GetChildRecursion(entry, "Image_Icon").GetComponent<Image>().sprite = itemTemplate.iconSprite;
+                    InitTextNumber(Util.GetChildRecursion(entry, "Text_Number").GetComponent<Text>(), itemTemplate.name, count);
                 }
             }
             if (roles != null)
             {
                 for (int k = 0; k < roles.Length; k += 2)
                 {
-                    gameObject3 = (GameObject)Instantiate(gameObject2);
-                    gameObject3.transform.SetParent(gameObject.transform, false);
-                    RoleTemplate row2 = Singleton<GameAssetMgr>.Instance.roleDB.GetRow<RoleTemplate>(roles[k]);
-                    Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(gameObject3, "Image_Icon")).SetPath(row2.headIconPath);
-                    InitTextNumber(Util.GetChildRecursion(gameObject3, "Text_Number").GetComponent<Text>(), row2.name, 1);
+                    entry = Instantiate(entryTemplate);
+                    entry.transform.SetParent(content.transform, false);
+                    RoleTemplate roleTemplate = Singleton<GameAssetMgr>.Instance.roleDB.GetRow<RoleTemplate>(roles[k]);
+                    Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(entry, "Image_Icon")).SetPath(roleTemplate.headIconPath);
+                    InitTextNumber(Util.GetChildRecursion(entry, "Text_Number").GetComponent<Text>(), roleTemplate.name, 1);
                 }
             }
             if (carChips != null)
             {
                 for (int l = 0; l < carChips.Length; l += 2)
                 {
-                    gameObject3 = (GameObject)Instantiate(gameObject2);
-                    gameObject3.transform.SetParent(gameObject.transform, false);
-                    CarTemplate row3 = Singleton<GameAssetMgr>.Instance.carDB.GetRow<CarTemplate>(carChips[l]);
-                    int num5 = carChips[l + 1];
-                    Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(gameObject3, "Image_Icon")).SetPath(row3.chipsIconPath);
-                    InitTextNumber(Util.GetChildRecursion(gameObject3, "Text_Number").GetComponent<Text>(), row3.name, num5);
+                    entry = Instantiate(entryTemplate);
+                    entry.transform.SetParent(content.transform, false);
+                    CarTemplate carTemplate = Singleton<GameAssetMgr>.Instance.carDB.GetRow<CarTemplate>(carChips[l]);
+                    int count = carChips[l + 1];
+                    Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(entry, "Image_Icon")).SetPath(carTemplate.chipsIconPath);
+                    InitTextNumber(Util.GetChildRecursion(entry, "Text_Number").GetComponent<Text>(), carTemplate.name, count);
                 }
             }
             if (cars != null)
             {
                 for (int m = 0; m < cars.Length; m += 2)
                 {
-                    gameObject3 = (GameObject)Instantiate(gameObject2);
-                    gameObject3.transform.SetParent(gameObject.transform, false);
-                    CarTemplate row4 = Singleton<GameAssetMgr>.Instance.carDB.GetRow<CarTemplate>(cars[m]);
-                    Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(gameObject3, "Image_Icon")).SetPath(row4.chipsIconPath);
-                    InitTextNumber(Util.GetChildRecursion(gameObject3, "Text_Number").GetComponent<Text>(), row4.name, 1);
+                    entry = Instantiate(entryTemplate);
+                    entry.transform.SetParent(content.transform, false);
+                    CarTemplate carTemplate = Singleton<GameAssetMgr>.Instance.carDB.GetRow<CarTemplate>(cars[m]);
+                    Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(entry, "Image_Icon")).SetPath(carTemplate.chipsIconPath);
+                    InitTextNumber(Util.GetChildRecursion(entry, "Text_Number").GetComponent<Text>(), carTemplate.name, 1);
                 }
             }
-            Destroy(gameObject2);
+            Destroy(entryTemplate);
         }
 
         /// <summary>
@@ -277,9 +277,9 @@ namespace Jalledex
             {
                 for (int j = 0; j < items.Length; j += 2)
                 {
-                    int type2 = items[j];
-                    int count2 = items[j + 1];
-                    Account.Instance.item.AddItem((ItemType)type2, count2);
+                    int itemType = items[j];
+                    int itemCount = items[j + 1];
+                    Account.Instance.item.AddItem((ItemType)itemType, itemCount);
                 }
             }
             if (roles != null)
@@ -294,9 +294,9 @@ namespace Jalledex
                 for (int l = 0; l < carChips.Length; l += 2)
                 {
                     CarUserInfo carUserInfo = Account.Instance.car.GetCarUserInfo(carChips[l]);
-                    int num = carChips[l + 1];
+                    int chipCount = carChips[l + 1];
                     // Chips are added to the count the player already has for that car.
-                    carUserInfo.chipCount += num;
+                    carUserInfo.chipCount += chipCount;
                 }
             }
             if (cars != null)
