@@ -50,7 +50,7 @@ namespace Jalledex
         {
             // Splits one reward list into items, currencies, roles and car chips by the id bases
             // passed in. itemLenPerReward is the stride between entries.
-            Open(ItemAdapterManager.GetItemArray(rewards, 200000, itemLenPerReward), ItemAdapterManager.GetItemArray(rewards, 100000, itemLenPerReward), ItemAdapterManager.GetItemArray(rewards, 400000, itemLenPerReward), ItemAdapterManager.GetItemArray(rewards, 300000, itemLenPerReward), null);
+            Open(ItemAdapterManager.GetItemArray(rewards, ItemAdapterManager.ItemAdapter, itemLenPerReward), ItemAdapterManager.GetItemArray(rewards, ItemAdapterManager.CurrencyAdapter, itemLenPerReward), ItemAdapterManager.GetItemArray(rewards, ItemAdapterManager.RoleAdapter, itemLenPerReward), ItemAdapterManager.GetItemArray(rewards, ItemAdapterManager.CarChipsAdapter, itemLenPerReward), null);
         }
 
         public static void Open(LuckyTemplate temp)
