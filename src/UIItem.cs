@@ -142,7 +142,7 @@ namespace Jalledex
 
             RefreshItemDetail();
 
-            RefreshEquiPositions();
+            RefreshEquipPositions();
         }
 
         GameObject SearchItemObject(int templateId)
@@ -190,7 +190,7 @@ namespace Jalledex
             EventTrigger equipTrigger = Util.GetOrAddComponent<EventTrigger>(equipButton);
             equipTrigger.AddUserData("id", itemTemplate.templateId);
         }
-        void RefreshEquiPositions()
+        void RefreshEquipPositions()
         {
             // The slots are rebuilt from useItems in list order, so index 0 is the leftmost slot.
             Util.DestroyChildrenImmediate(equipPanel.gameObject);
@@ -201,15 +201,15 @@ namespace Jalledex
                 ItemTemplate itemTemplate = itemData.AllTemplateMap[(ItemType)itemId];
                 Item_userInfo userItem = itemData.FindUserItem(itemTemplate.templateId);
 
-                RefreshItem(positionTemplate, equipPanel, itemTemplate, userItem, OnQuaClicked);
+                RefreshItem(positionTemplate, equipPanel, itemTemplate, userItem, OnEquipPositionClicked);
             }
 
             // 额外装备技能书
             ItemTemplate skillBook = itemData.AllTemplateMap[ItemType.SkillBook];
-            Item_userInfo userItem2 = itemData.FindUserItem(skillBook.templateId);
+            Item_userInfo skillBookUserItem = itemData.FindUserItem(skillBook.templateId);
             // The skill book is always added after the equipped items as one extra slot, whatever
             // useItems holds.
-            RefreshItem(positionTemplate, equipPanel, skillBook, userItem2, OnQuaClicked);
+            RefreshItem(positionTemplate, equipPanel, skillBook, skillBookUserItem, OnEquipPositionClicked);
         }
 
         GameObject RefreshItem(GameObject template, Transform content, ItemTemplate itemTemplate, Item_userInfo userItem, EventTrigger.PointerHandler action)
@@ -218,8 +218,8 @@ namespace Jalledex
             child.SetActive(true);
             child.transform.SetParent(content, false);
 
-            GameObject n = Util.GetChildRecursion(child, "Text_Name");
-            if (n != null) n.GetComponent<Text>().text = itemTemplate.name;
+            GameObject nameText = Util.GetChildRecursion(child, "Text_Name");
+            if (nameText != null) nameText.GetComponent<Text>().text = itemTemplate.name;
             GameObject number = Util.GetChildRecursion(child, "Text_Number");
             TextBind bind = Util.GetOrAddComponent<TextBind>(number);
             // The count label is bound to the user's number field rather than set once, so it can
@@ -297,7 +297,7 @@ namespace Jalledex
             // right. Example: [A,B,C] plus D gives [D,A,B]. useItems must not be empty.
             itemData.useItems.Insert(0, id);
 
-            RefreshEquiPositions();
+            RefreshEquipPositions();
         }
 
         void OnItemClicked(EventTrigger trigger, PointerEventData eventData)
@@ -306,7 +306,7 @@ namespace Jalledex
             RefreshItemDetail();
         }
 
-        void OnQuaClicked(EventTrigger trigger, PointerEventData eventData)
+        void OnEquipPositionClicked(EventTrigger trigger, PointerEventData eventData)
         {
             nowShowItemId = trigger.GetUserData<int>("id");
             // Clicking a slot also selects the matching row in the list, which must exist there or
