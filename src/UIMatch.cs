@@ -46,7 +46,7 @@ namespace Jalledex
 		private GameObject buyCDText;                                       //cd加速道具按钮上面的文字
 		private GameObject buySkillText;									//技能书按钮上面的文字
 
-		private GameObject carsProjress;                                    //比赛的进度条UI
+		private GameObject carsProgress;                                    //比赛的进度条UI
 		private Animator skillInfoAnimator;                                 //技能信息的动画播放器
 		private Image skillInfoRoleImage;                                   //技能信息的头像
 		public const int DisCDGold = 300;									//冷却加速的gold值
@@ -112,11 +112,10 @@ namespace Jalledex
             turnNumberText = Util.GetChildRecursion(item.panel, "TurnNumber").GetComponent<Text>();
             timeText = Util.GetChildRecursion(item.panel, "GameTime").GetComponent<Text>();
             gotGold = Util.GetChildRecursion(item.panel, "GotGold").GetComponent<Text>();
-			gotGold = Util.GetChildRecursion(item.panel, "GotGold").GetComponent<Text>();
 			tips = Util.GetChildRecursion(item.panel, "TipText").GetComponent<Text>();
 			obtainedItemIcon = Util.GetChildRecursion(item.panel.transform, "BagItems/ObtainedItem/Icon").GetComponent<Image>();
 
-            carsProjress = Util.GetChildRecursion(item.panel, "CarsProgress");
+            carsProgress = Util.GetChildRecursion(item.panel, "CarsProgress");
             eliminationCountdown = Util.GetChildRecursion(item.panel, "EliminationCountdown");
             accelerationText = Util.GetChildRecursion(item.panel, "Acceleration").GetComponent<Text>();
             accelerationText.gameObject.SetActive(false);
@@ -154,10 +153,10 @@ namespace Jalledex
             //如果是圈数赛，显示圈数进度条，否则就不显示进度条
             bool isCircleMatch = SettlementManager.Instance.matchCondition.turnNumber > 0;
             turnNumberText.gameObject.SetActive(isCircleMatch);
-            carsProjress.SetActive(isCircleMatch);
+            carsProgress.SetActive(isCircleMatch);
             if (isCircleMatch)
             {
-                InitCarsProgress(carsProjress);
+                InitCarsProgress(carsProgress);
             }
 
 			if(SettlementManager.Instance.matchCondition is EliminationMatch)
@@ -402,7 +401,7 @@ namespace Jalledex
             skillItem = Util.GetChildRecursion(item.panel, "SkillItem").GetComponent<Button>();
             skillCooldown = Util.GetChildRecursion(skillItem.transform, "Cooldown").GetComponent<Image>();
             GameObject number = Util.GetChildRecursion(skillItem.transform, "Number").gameObject;
-            FunctionBind num = number.GetOrAddComponent<FunctionBind>();
+            FunctionBind functionBind = number.GetOrAddComponent<FunctionBind>();
             TextBind tbind = number.GetOrAddComponent<TextBind>();
             tbind.Bind(skillBookItem,"number");
             
@@ -456,7 +455,7 @@ namespace Jalledex
 
 		    Item_userInfo skillBookItem = Account.Instance.item.FindUserItem(6);
 
-            bool isSKill = false;
+            bool isSkill = false;
             //背包没有技能书
             if (skillBookItem.number <= 0)
             {
@@ -473,10 +472,10 @@ namespace Jalledex
             {
                 Account.Instance.item.DeleteItem(ItemType.SkillBook, 1);
                 Account.plugin.LogEvent("UseItem_" + 6);
-                isSKill = true;
+                isSkill = true;
             }
 
-		    if (isSKill)
+		    if (isSkill)
 		    {
 		        scene.player.ExecuteSkill();
                 Singleton<EventDispatcher>.Instance.Dispatch("useSkill");
@@ -489,9 +488,9 @@ namespace Jalledex
 			Button button = itemTransform.GetComponent<Button>();
 			Image icon = Util.GetChildRecursion(itemTransform, "Icon").GetComponent<Image>();
 			icon.sprite = Singleton<GameAssetMgr>.Instance.gameConfig.itemIcons[ itemInfo.templateId ];
-			GameObject number0 = Util.GetChildRecursion(itemTransform, "Number").gameObject;
-			Text numberText = number0.GetComponent<Text>();
-			FunctionBind binding = number0.GetOrAddComponent<FunctionBind>();
+			GameObject number = Util.GetChildRecursion(itemTransform, "Number").gameObject;
+			Text numberText = number.GetComponent<Text>();
+			FunctionBind binding = number.GetOrAddComponent<FunctionBind>();
 
             //因为这个动画的悲剧命运，要在这里处理文字的改变，绑定数据的处理同样是在动画时进行的
             binding.SetFunc(((x, y) => { numberText.text = itemInfo.number.ToString(); }));
@@ -507,8 +506,8 @@ namespace Jalledex
         //使用道具，是点击按钮后需要消耗道具的
         public void UseShopItem(Item_userInfo itemInfo, bool showGift = true)
         {
-            bool isDele = false;
-            bool isDispath = true;
+            bool isDeleted = false;
+            bool isDispatch = true;
             // With no stock the gift offer is shown and nothing is used; when DeleteItem fails,
             // nothing happens at all.
             if (itemInfo.number <= 0)
@@ -518,10 +517,10 @@ namespace Jalledex
             else if (Account.Instance.item.DeleteItem((ItemType)itemInfo.templateId, 1))
             {
                 Account.plugin.LogEvent("UseItem_" + itemInfo.templateId);
-                isDele = true;
+                isDeleted = true;
             }
 
-            if (isDele)
+            if (isDeleted)
             {
 				// The item is built and applied only after one unit has been removed from the
 				// account, so a use is never applied without that removal.
@@ -529,7 +528,7 @@ namespace Jalledex
 				item.Use(scene.player);
 				if (Scene.Instance.player.ShopItemUse != null)
 					Scene.Instance.player.ShopItemUse.Invoke(item);
-                if (isDispath)
+                if (isDispatch)
                 {
                     Singleton<EventDispatcher>.Instance.Dispatch("useItem", item.type);
                 }
@@ -607,10 +606,10 @@ namespace Jalledex
 			//圈数
 			if (turnNumberText.gameObject.activeSelf)
 			{
-				int num = scene.player.turnNumber;
-				if (num != turnNumber)
+				int playerTurnNumber = scene.player.turnNumber;
+				if (playerTurnNumber != turnNumber)
 				{
-					turnNumber = num;
+					turnNumber = playerTurnNumber;
 					turnNumberText.text = String.Format (Utility.GetTxt("match/turnNumberFormat"), scene.player.turnNumber,SettlementManager.Instance.matchCondition.turnNumber);
 				}
 			}
@@ -675,7 +674,7 @@ namespace Jalledex
 			UpdateInput (deltaTime);
 			UpdateUI ();
 
-		    if (carsProjress.activeSelf)
+		    if (carsProgress.activeSelf)
 		    {
 		        UpdateCarProgress();
 		    }
@@ -730,9 +729,9 @@ namespace Jalledex
 		}
 
         //初始化赛车进度条
-        private void InitCarsProgress(GameObject carsProjress)
+        private void InitCarsProgress(GameObject carsProgress)
 	    {
-	        carProgress = carsProjress.GetComponent<Slider>();
+	        carProgress = carsProgress.GetComponent<Slider>();
 	        Image startHandle = Util.GetChildRecursion(carProgress.gameObject, "Handle").GetComponent<Image>();
 	        kartRoleMap = new Dictionary<KartRole, Image>();
 	        Transform parent = startHandle.transform.parent;
