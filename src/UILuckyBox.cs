@@ -59,13 +59,13 @@ namespace Jalledex
 			GameObject one = Util.GetChildRecursion(item.panel, "Button_One");
 			one.GetChildRecursion("Image").GetOrAddComponent<Image>().sprite = CurrencyTool.getMoneyIconSprite(CurrencyType.Diamond);
 			// Displayed prices only; nothing in this file charges these amounts.
-			one.GetChildRecursion ("Text_Price").GetComponent<Text> ().text = "" + 10;
+			one.GetChildRecursion ("Text_Price").GetComponent<Text> ().text = "" + LuckyTemplate.PAY_ONE_MONEY;
 			EventTrigger one_btn = one.GetOrAddComponent<EventTrigger>();
 			one_btn.onClicked += OnOneClicked;
 			
 			GameObject all = Util.GetChildRecursion(item.panel, "Button_All");
 			all.GetChildRecursion("Image").GetOrAddComponent<Image>().sprite = CurrencyTool.getMoneyIconSprite(CurrencyType.Diamond);
-			all.GetChildRecursion ("Text_Price").GetComponent<Text> ().text = "" + 90;
+			all.GetChildRecursion ("Text_Price").GetComponent<Text> ().text = "" + LuckyTemplate.PAY_ALL_MONEY;
 			EventTrigger all_btn = all.GetOrAddComponent<EventTrigger>();
 			all_btn.onClicked += OnAllClicked;
 			GameObject refresh = Util.GetChildRecursion(item.panel, "Button_Refresh");

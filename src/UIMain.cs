@@ -168,9 +168,9 @@ namespace Jalledex
         void onHeartChanged(string name , object value)
         {
             //体力未超过上限时,显示当前体力/上限
-            if (Account.Instance.currency.heart <= 10)
+            if (Account.Instance.currency.heart <= CurrencyData.MaxHeartCount)
             {                
-                heartText.text = string.Format("{0}/{1}", Account.Instance.currency.heart, 10);
+                heartText.text = string.Format("{0}/{1}", Account.Instance.currency.heart, CurrencyData.MaxHeartCount);
             }
             else
             {
@@ -181,7 +181,7 @@ namespace Jalledex
         void onHeartTimeChanged(string name, object value)
         {
             // The refill timer appears only below the cap of 10. At 10 or more the text is empty.
-            bool show = Account.Instance.currency.heart < 10;
+            bool show = Account.Instance.currency.heart < CurrencyData.MaxHeartCount;
             string val = string.Empty;
 
             if (show)

@@ -397,7 +397,7 @@ namespace Jalledex
 		{
             // Item id 6 is used here as the skill book; InitSkillItem and OnSkillClick both take
             // its count and price from that entry.
-            Item_userInfo skillBookItem = Account.Instance.item.FindUserItem(6);
+            Item_userInfo skillBookItem = Account.Instance.item.FindUserItem((int)ItemType.SkillBook);
             skillItem = Util.GetChildRecursion(item.panel, "SkillItem").GetComponent<Button>();
             skillCooldown = Util.GetChildRecursion(skillItem.transform, "Cooldown").GetComponent<Image>();
             GameObject number = Util.GetChildRecursion(skillItem.transform, "Number").gameObject;
@@ -453,7 +453,7 @@ namespace Jalledex
 		    if (skill == null || skill.isExecuting)
 		        return;
 
-		    Item_userInfo skillBookItem = Account.Instance.item.FindUserItem(6);
+		    Item_userInfo skillBookItem = Account.Instance.item.FindUserItem((int)ItemType.SkillBook);
 
             bool isSkill = false;
             //背包没有技能书
@@ -471,7 +471,7 @@ namespace Jalledex
             else
             {
                 Account.Instance.item.DeleteItem(ItemType.SkillBook, 1);
-                Account.plugin.LogEvent("UseItem_" + 6);
+                Account.plugin.LogEvent("UseItem_" + (int)ItemType.SkillBook);
                 isSkill = true;
             }
 
