@@ -83,7 +83,7 @@ namespace Jalledex
 
             bool bStart = false;
 			foreach(LuckyTemplate t in lbData.randomTemps) {
-				GameObject child = GameObject.Instantiate(template) as GameObject;
+				GameObject child = GameObject.Instantiate(template);
 				child.SetActive(true);
 				child.transform.SetParent(itemPanel, false);
 				EventTrigger child_evtGo = child.GetOrAddComponent<EventTrigger>();
