@@ -52,23 +52,22 @@ namespace Jalledex
 
         public static T GetValue<T>(this Dictionary<string, object> dict, string key)
         {
-            T local = default(T);
-            object obj2 = null;
-            if (dict.TryGetValue(key, out obj2))
+            object value = null;
+            if (dict.TryGetValue(key, out value))
             {
                 // A direct unboxing cast: it throws InvalidCastException when the stored type
                 // differs, e.g. a boxed int read as float. A missing key gives default(T).
-                return (T) obj2;
+                return (T) value;
             }
-            return local;
+            return default(T);
         }
 
         public static int RoundToInt(this float f)
         {
             // Rounds half up from the floor: 2.5 gives 3, 2.49 gives 2 and -2.7 gives -3.
-            var num = Mathf.FloorToInt(f);
-            var a = f - num;
-            return ((a >= 0.5f) ? (num + 1) : num);
+            var floor = Mathf.FloorToInt(f);
+            var fraction = f - floor;
+            return ((fraction >= 0.5f) ? (floor + 1) : floor);
         }
 
 
@@ -166,35 +165,35 @@ namespace Jalledex
             }
             LoadOperation op = AssetManager.LoadResourceAsync(carTemplate.showModelPath);
             yield return mono.StartCoroutine(op);
-            GameObject obj3 = op.Asset as GameObject;
+            GameObject carModel = op.Asset as GameObject;
             // If the car model is missing, nothing is shown.
-            if (obj3 == null)
+            if (carModel == null)
             {
                 Singleton<UIPanelManager>.Instance.panelStack.EnableInput(true);
                 yield break;
             }
             // getParent runs only after both loads finish, so the wrapper below clears old
             // children just before the new model arrives.
-            GameObject obj4 = getParent();
-            obj3 = UnityEngine.Object.Instantiate(obj3) as GameObject;
+            GameObject parent = getParent();
+            carModel = UnityEngine.Object.Instantiate(carModel);
             // The display copy has all its scripts disabled, so only its visuals remain.
-            Util.EnableComponents<MonoBehaviour>(obj3, false);
-            GameObject childRecursion =  Util.GetChildRecursion(obj3, "Body");
+            Util.EnableComponents<MonoBehaviour>(carModel, false);
+            GameObject body =  Util.GetChildRecursion(carModel, "Body");
             // Moves the model so its Body child sits at the parent origin. For example, Body at
             // local y 0.4 puts the car at y -0.4.
-            float offset = childRecursion != null ?  -childRecursion.transform.localPosition.y : 0;
+            float offset = body != null ?  -body.transform.localPosition.y : 0;
             Vector3 localPosition = new Vector3(0f, offset, 0f);
             if (uiLayer)
             {
                 // Layer 5 is Unity's built-in UI layer.
-                Singleton<UIPanelManager>.Instance.SetLayer(obj3.transform, 5, true);
+                Singleton<UIPanelManager>.Instance.SetLayer(carModel.transform, 5, true);
             }
-            obj3.transform.SetParent(obj4.transform, false);
-            obj3.transform.localPosition = localPosition;
-            obj3.transform.localRotation = Quaternion.identity;
+            carModel.transform.SetParent(parent.transform, false);
+            carModel.transform.localPosition = localPosition;
+            carModel.transform.localRotation = Quaternion.identity;
             if (roleModel != null)
             {
-                roleModel = UnityEngine.Object.Instantiate(roleModel) as GameObject;
+                roleModel = UnityEngine.Object.Instantiate(roleModel);
                 if (uiLayer)
                 {
                     Singleton<UIPanelManager>.Instance.SetLayer(roleModel.transform, 5, true);
@@ -203,7 +202,7 @@ namespace Jalledex
                 // once.
                 roleModel.GetComponent<Animator>().Play("Base Layer.Show");
                 // The driver sits at the car's Seat child, or at the car root if there is none.
-                roleModel.transform.SetParent(Util.GetChildRecursion(obj3.transform, "Seat") ?? obj3.transform, false);
+                roleModel.transform.SetParent(Util.GetChildRecursion(carModel.transform, "Seat") ?? carModel.transform, false);
                 roleModel.transform.localPosition = Vector3.zero;
                 roleModel.transform.localRotation = Quaternion.identity;
             }
@@ -215,10 +214,10 @@ namespace Jalledex
             // Always uses the UI layer and clears the panel's "scene" child, which also becomes
             // the rotation target.
             yield return mono.StartCoroutine(ShowRoleModel(mono, delegate {
-                GameObject childRecursion = Util.GetChildRecursion(modelPanel.gameObject, "scene");
-                Util.DestroyChildrenImmediate(childRecursion);
-                modelPanel.RotateTarget = childRecursion;
-                return childRecursion;
+                GameObject scene = Util.GetChildRecursion(modelPanel.gameObject, "scene");
+                Util.DestroyChildrenImmediate(scene);
+                modelPanel.RotateTarget = scene;
+                return scene;
             }, carTemplate, roleTemplate, true));
         }
 
@@ -228,22 +227,22 @@ namespace Jalledex
         /// </summary>
         public static void ClearCarStrengthEffect(GameObject carObject)
         {
-            Transform transform = carObject.transform.Find("Wheels");
-            if (transform != null)
+            Transform wheels = carObject.transform.Find("Wheels");
+            if (wheels != null)
             {
-                foreach (Transform transform2 in transform)
+                foreach (Transform wheel in wheels)
                 {
-                    Transform transform3 = transform2.Find("EffectPoint");
-                    if (transform3 != null)
+                    Transform effectPoint = wheel.Find("EffectPoint");
+                    if (effectPoint != null)
                     {
-                        Util.DestroyChildrenImmediate(transform3.gameObject);
+                        Util.DestroyChildrenImmediate(effectPoint.gameObject);
                     }
                 }
             }
-            Transform childRecursion = Util.GetChildRecursion(carObject.transform, "StrengthEffect");
-            if (childRecursion != null)
+            Transform strengthEffect = Util.GetChildRecursion(carObject.transform, "StrengthEffect");
+            if (strengthEffect != null)
             {
-                UnityEngine.Object.DestroyImmediate(childRecursion.gameObject);
+                UnityEngine.Object.DestroyImmediate(strengthEffect.gameObject);
             }
         }
 
@@ -260,12 +259,12 @@ namespace Jalledex
                     {
                         // One load per wheel that has an EffectPoint. Each effect copies that
                         // wheel's local rotation.
-                        LoadOperation roleOp = AssetManager.LoadResourceAsync(template.wheelEffectPath);
-                        yield return mono.StartCoroutine(roleOp);
-                        GameObject effectPrefab = roleOp.Asset as GameObject;
+                        LoadOperation effectOp = AssetManager.LoadResourceAsync(template.wheelEffectPath);
+                        yield return mono.StartCoroutine(effectOp);
+                        GameObject effectPrefab = effectOp.Asset as GameObject;
                         if (effectPrefab != null)
                         {
-                            effectPrefab = UnityEngine.Object.Instantiate(effectPrefab) as GameObject;
+                            effectPrefab = UnityEngine.Object.Instantiate(effectPrefab);
                             if (effectPrefab != null)
                             {
                                 if (uiLayer)
@@ -282,12 +281,12 @@ namespace Jalledex
             Transform strengthEffect = carObject.transform.Find("StrengthEffect");
             if (!string.IsNullOrEmpty(template.carEffectPath))
             {
-                LoadOperation roleOp = AssetManager.LoadResourceAsync(template.carEffectPath);
-                yield return mono.StartCoroutine(roleOp);
-                GameObject effectPrefab = roleOp.Asset as GameObject;
+                LoadOperation effectOp = AssetManager.LoadResourceAsync(template.carEffectPath);
+                yield return mono.StartCoroutine(effectOp);
+                GameObject effectPrefab = effectOp.Asset as GameObject;
                 if (effectPrefab != null)
                 {
-                    effectPrefab = UnityEngine.Object.Instantiate(effectPrefab) as GameObject;
+                    effectPrefab = UnityEngine.Object.Instantiate(effectPrefab);
                     // The fixed name lets ClearCarStrengthEffect find and remove this effect.
                     effectPrefab.name = "StrengthEffect";
                     if (uiLayer)
@@ -321,16 +320,16 @@ namespace Jalledex
 
         public static void SwapListElement<T>(this IList<T> list, int index1, int index2)
         {
-            T local = list[index1];
+            T temp = list[index1];
             list[index1] = list[index2];
-            list[index2] = local;
+            list[index2] = temp;
         }
 
         public static GoldMagnetEffect CreateGoldMagnetEffect(KartRole kartRole)
         {
-            GameObject obj2 = new GameObject("GoldMagnet");
-            obj2.transform.SetParent(kartRole.carController.Motor.PhysicsGameObject.transform, false);
-            GoldMagnetEffect effect = obj2.AddComponent<GoldMagnetEffect>();
+            GameObject magnet = new GameObject("GoldMagnet");
+            magnet.transform.SetParent(kartRole.carController.Motor.PhysicsGameObject.transform, false);
+            GoldMagnetEffect effect = magnet.AddComponent<GoldMagnetEffect>();
             effect.kartRole = kartRole;
             return effect;
         }
@@ -375,12 +374,10 @@ namespace Jalledex
 
         public static void SetFPS(int renderFPS, int phyFPS)
         {
-            int num = renderFPS;
-            Application.targetFrameRate = num;
+            Application.targetFrameRate = renderFPS;
             // The physics step is the reciprocal of the rate, e.g. 50 gives 0.02 s. Float division
             // by 0 gives infinity rather than throwing.
-            float num2 = ((float) 1) / ((float) phyFPS);
-            Time.fixedDeltaTime = num2;
+            Time.fixedDeltaTime = 1f / phyFPS;
         }
 
         public static void PauseGame(bool pauseMusic = true)
