@@ -46,8 +46,8 @@ namespace Jalledex
 			{
 				racingDistance += pointOffsetDistance;
 			}
-			float num2 = racingDistance + Mathf.Min(forwardMaxDistance, forwardDistance + (kartController.CurrentSpeed * forwardFactor));
-			Vector3 smoothPoint = Singleton<WaypointPathFinding>.Instance.GetSmoothPoint(num2);
+			float targetDistance = racingDistance + Mathf.Min(forwardMaxDistance, forwardDistance + (kartController.CurrentSpeed * forwardFactor));
+			Vector3 smoothPoint = Singleton<WaypointPathFinding>.Instance.GetSmoothPoint(targetDistance);
 			targetDirection = smoothPoint - kartController.Motor.position;
 			targetDirection = targetDirection.normalized;
 			targetPosition = smoothPoint;
@@ -58,9 +58,9 @@ namespace Jalledex
 			Vector3 forward = kartController.Motor.forward;
 			Vector3 from = new Vector3(targetDirection.x, 0f, targetDirection.z);
 			Vector3 to = new Vector3(forward.x, 0f, forward.z);
-			float num = Vector3.Angle(from, to);
-			float num2 = Mathf.Sign(Vector3.Cross(to, from).y);
-			return num * num2;
+			float angle = Vector3.Angle(from, to);
+			float sign = Mathf.Sign(Vector3.Cross(to, from).y);
+			return angle * sign;
 		}
 		//当前目标方向下，理想的移动角度
 		protected float GetPerfectAngle()

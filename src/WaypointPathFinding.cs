@@ -57,14 +57,13 @@ namespace Jalledex
 
 		public float CalculateDistanceInterval(float sourceDistance, float targetDistance)
 		{
-			float num = targetDistance % circuit.Length;
-			float num2 = sourceDistance % circuit.Length;
-			if (num < num2)
+			float target = targetDistance % circuit.Length;
+			float source = sourceDistance % circuit.Length;
+			if (target < source)
 			{
-				num += circuit.Length;
+				target += circuit.Length;
 			}
-			float result = num - num2;
-			return result;
+			return target - source;
 		}
 	}
 }
