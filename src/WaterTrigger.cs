@@ -14,7 +14,7 @@ namespace Jalledex
 
         public GameObject crossWaterEffect;
 
-        private AudioSource driftSource;
+        private AudioSource waterSource;
 
         public AudioClip waterClip;
 
@@ -39,15 +39,15 @@ namespace Jalledex
             effect.Execute(decelSpeed, accelSpeed, float.MaxValue, crossWaterEffect);
 
             //播放水泥音效。特效自己添加
-            if (driftSource == null && kartRole.IsPlayer)
+            if (waterSource == null && kartRole.IsPlayer)
             {
                 //驾驶音效
-                driftSource = Singleton<SoundManager>.Instance.PlayEffect(waterClip, true);
+                waterSource = Singleton<SoundManager>.Instance.PlayEffect(waterClip, true);
             }
             else if (kartRole.IsPlayer)
             {
                 // Paused on the way out, so it resumes on the way back in.
-                Singleton<SoundManager>.Instance.ResumeEffect(driftSource);
+                Singleton<SoundManager>.Instance.ResumeEffect(waterSource);
             }
         }
 
@@ -66,19 +66,19 @@ namespace Jalledex
             resultList.Clear();
 
             //取消水泥音效。特效自己添加
-            if (driftSource != null && kartRole.IsPlayer)
+            if (waterSource != null && kartRole.IsPlayer)
             {
                 //驾驶音效
-                Singleton<SoundManager>.Instance.PauseEffect(driftSource);
+                Singleton<SoundManager>.Instance.PauseEffect(waterSource);
             }
         }
 
         void OnDisable()
         {
             // Releases the sound object when the volume is disabled.
-            if (driftSource != null)
-                GameObjectPool.DestroyObject(driftSource.gameObject);
-            driftSource = null;
+            if (waterSource != null)
+                GameObjectPool.DestroyObject(waterSource.gameObject);
+            waterSource = null;
         }
     }
 }
