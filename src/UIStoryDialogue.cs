@@ -152,7 +152,7 @@ namespace Jalledex
                 {
                     // A model still loading is placed by its own load.
                     if (modelDataList[i].model != null)
-                        ClaculateModelPosition(camera, modelDataList[i].model, modelDataList[i].bounds);
+                        CalculateModelPosition(camera, modelDataList[i].model, modelDataList[i].bounds);
                     yield break;
                 }
             }
@@ -197,7 +197,7 @@ namespace Jalledex
             modelData.model = carObject;
             modelData.bounds = CalculateBounds(carObject);
 
-            ClaculateModelPosition(camera, modelData.model, modelData.bounds);
+            CalculateModelPosition(camera, modelData.model, modelData.bounds);
         }
 
         Bounds CalculateBounds(GameObject gameObject)
@@ -221,15 +221,15 @@ namespace Jalledex
             return bounds;
         }
 
-        void ClaculateModelPosition(Camera camera, GameObject model, Bounds bounds)
+        void CalculateModelPosition(Camera camera, GameObject model, Bounds bounds)
         {
             for (int i = camera.transform.childCount - 1; i >= 0; i--) // delete back
             {
-                var transform = camera.transform.GetChild(i);
-                if (transform == model.transform)
+                var child = camera.transform.GetChild(i);
+                if (child == model.transform)
                     return;
-                transform.gameObject.SetActive(false);
-                transform.SetParent(null);
+                child.gameObject.SetActive(false);
+                child.SetParent(null);
             }
 
 
