@@ -48,21 +48,21 @@ namespace Jalledex
 
             UIBuyGift.GiftMode mode = Singleton<GameAssetMgr>.Instance.gameConfig.giftMode;
             Transform modeTrans = Util.GetChildRecursion(transform, "Mode");
-            bool flag;
-            Button gb;
+            bool isCurrentMode;
+            Button getAllButton;
             Text price;
             foreach(Transform child in modeTrans)
             {
-                flag = child.name.Equals(mode.ToString());
-                child.gameObject.SetActive(flag);
-                gb = child.Find("GetAll").GetComponent<Button>();
-                gb.onClick.AddListener(GetAll);
-                gb.gameObject.SetActive(false);
-                if(flag)
+                isCurrentMode = child.name.Equals(mode.ToString());
+                child.gameObject.SetActive(isCurrentMode);
+                getAllButton = child.Find("GetAll").GetComponent<Button>();
+                getAllButton.onClick.AddListener(GetAll);
+                getAllButton.gameObject.SetActive(false);
+                if(isCurrentMode)
                 {
-                    getAll = gb;
+                    getAll = getAllButton;
                 }
-                price = Util.GetChildRecursion(gb.gameObject, "Price").GetComponent<Text>();
+                price = Util.GetChildRecursion(getAllButton.gameObject, "Price").GetComponent<Text>();
                 price.text = string.Format(price.text, priceTemplate.price);
 
             }
