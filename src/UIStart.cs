@@ -17,8 +17,8 @@ namespace Jalledex
         void OnEnable()
         {
             int id = Account.plugin.GetFamilyId();
-            bool isHuawei = id == 2002;
-            bool isMiGame = id == 2002;
+            bool isHuawei = id == Channel.ID_EGAME;
+            bool isMiGame = id == Channel.ID_EGAME;
             Util.GetChildRecursion(gameObject, "Button_More").SetActive(isHuawei);
             Util.GetChildRecursion(gameObject, "Button_About").SetActive(isMiGame);  
         }
