@@ -27,7 +27,7 @@ namespace Jalledex {
 				if(i == 0) {
 					item = template;
 				} else {
-					item = GameObject.Instantiate(template) as Transform;
+					item = GameObject.Instantiate(template);
 					item.SetParent(parent, false);
 				}
 				
@@ -62,7 +62,7 @@ namespace Jalledex {
 		
 		public static void SetItemData(KartRole kartRole, Transform item, int ranking, float startTime)
 		{
-			Image ranking1 = item.Find("RankingNumber/Image").GetComponent<Image>();
+			Image rankingImage = item.Find("RankingNumber/Image").GetComponent<Image>();
 			Image headIconSprite = item.Find("HeadIcon/Icon").GetComponent<Image>();
 			Text driverName = item.Find("DriverName").GetComponent<Text>();
 			Text carName = item.Find("CarName").GetComponent<Text>();
@@ -75,7 +75,7 @@ namespace Jalledex {
 			// sprite in place.
 			if (ranking < Singleton<GameAssetMgr>.Instance.gameConfig.rankNumbers.Length && ranking >= 0)
 			{
-				ranking1.sprite = Singleton<GameAssetMgr>.Instance.gameConfig.rankNumbers[ranking];
+				rankingImage.sprite = Singleton<GameAssetMgr>.Instance.gameConfig.rankNumbers[ranking];
 			}
 
 			driverName.text = kartRole.roleUserInfo.template.name;

@@ -338,8 +338,8 @@ namespace Jalledex {
 			RoleUserInfo roleInfo = trigger.GetUserData<RoleUserInfo>("role");
 			
 			int upgradeId = roleInfo.GetUpgradeId(roleInfo.level+1);
-			RoleUpgradeTemplate templeate = Singleton<GameAssetMgr>.Instance.roleUpgradeDB.GetRow<RoleUpgradeTemplate>(upgradeId);
-			if( CurrencyTool.ConsumeMoney(templeate.curType, templeate.price) )
+			RoleUpgradeTemplate upgradeTemplate = Singleton<GameAssetMgr>.Instance.roleUpgradeDB.GetRow<RoleUpgradeTemplate>(upgradeId);
+			if( CurrencyTool.ConsumeMoney(upgradeTemplate.curType, upgradeTemplate.price) )
 			{
 				roleInfo.Upgrade(1);
 				// Saves right after upgrading so the spent currency and new level are stored
