@@ -51,7 +51,7 @@ namespace Jalledex
 					continue;
 				}
 				
-				GameObject curIconObj = GameObject.Instantiate(iconObj) as GameObject;
+				GameObject curIconObj = GameObject.Instantiate(iconObj);
 				curIconObj.transform.SetParent(contentObj.transform, false);
 				
 				Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(curIconObj, "Image_Icon")).SetPath(carInfo.template.headIconPath);
@@ -70,7 +70,7 @@ namespace Jalledex
 			{
 				RoleUserInfo roleInfo = roleData.roleInfos[i];
 				
-				GameObject curIconObj = GameObject.Instantiate(iconObj) as GameObject;
+				GameObject curIconObj = GameObject.Instantiate(iconObj);
 				curIconObj.transform.SetParent(parentObj.transform, false);
 				
 				// show icon
