@@ -50,7 +50,7 @@ namespace Jalledex
 
         private static UnityEngine.AssetBundleManifest manifest = null;
 
-        public static UnityEngine.AssetBundleManifest Mainfest
+        public static UnityEngine.AssetBundleManifest Manifest
         {
             get { return manifest; }
             internal set { manifest = value; }
@@ -90,14 +90,14 @@ namespace Jalledex
         // 检查该 asset 是否存在 pack 的 assetbundle 中
         public static bool IsAssetExist(string assetBundleName)
         {
-            if (Mainfest == null)
+            if (Manifest == null)
             {
                 return false;
             }
 
             // 理论上用hash检查应该快, 但已处理过的asset会从ref中找到, 没有被处理的asset只能去manifest被查询, 综合下来这样更合理
             // A bundle the manifest does not list has an empty (invalid) hash.
-            return Mainfest.GetAssetBundleHash(assetBundleName).isValid;
+            return Manifest.GetAssetBundleHash(assetBundleName).isValid;
         }
 
         internal LoadOperation GetLoadOperation(string assetBundleName, string assetName)
@@ -125,12 +125,12 @@ namespace Jalledex
             }
 
             bool isDone = task.IsFinished();
-            if (Mainfest == null)
+            if (Manifest == null)
             {
                 return isDone ? 1 : 0;
             }
 
-            string[] dependencies = Mainfest.GetAllDependencies(assetBundleName);
+            string[] dependencies = Manifest.GetAllDependencies(assetBundleName);
             if (dependencies == null || dependencies.Length == 0)
             {
                 return isDone ? 1 : 0;
@@ -180,7 +180,7 @@ namespace Jalledex
             if (bytes != null)
             {
                 var ab = AssetBundle.LoadFromMemory(bytes);
-                Mainfest = ab.LoadAsset<UnityEngine.AssetBundleManifest>("AssetBundleManifest");
+                Manifest = ab.LoadAsset<UnityEngine.AssetBundleManifest>("AssetBundleManifest");
                 // Unload(false) frees the manifest's bundle but keeps the loaded manifest object
                 // in use.
                 ab.Unload(false);
@@ -199,12 +199,12 @@ namespace Jalledex
             task.IsRootTask = true;
 
             // Load dependencies.
-            if (Mainfest == null)
+            if (Manifest == null)
             {
                 return task;
             }
 
-            string[] dependencies = Mainfest.GetAllDependencies(assetBundleName);
+            string[] dependencies = Manifest.GetAllDependencies(assetBundleName);
             if (dependencies == null || dependencies.Length == 0)
             {
                 return task;
@@ -340,9 +340,9 @@ namespace Jalledex
 
         public void UnloadDependencies(string assetBundleName)
         {
-            // Mainfest must be set here; this is only reached from bundle scene loads, which need
+            // Manifest must be set here; this is only reached from bundle scene loads, which need
             // a manifest to start.
-            string[] dependencies = Mainfest.GetAllDependencies(assetBundleName);
+            string[] dependencies = Manifest.GetAllDependencies(assetBundleName);
             if (dependencies == null || dependencies.Length == 0)
             {
                 return;
@@ -438,12 +438,12 @@ namespace Jalledex
                 }
             }
 
-            if (Mainfest == null)
+            if (Manifest == null)
             {
                 return null;
             }
 
-            string[] dependencies = Mainfest.GetAllDependencies(assetBundleName);
+            string[] dependencies = Manifest.GetAllDependencies(assetBundleName);
             if (dependencies != null && dependencies.Length > 0)
             {
                 Debugger.Error("can't LoadAsset {0} sync with non empty dependency!", assetBundleName);
@@ -552,7 +552,7 @@ namespace Jalledex
                     if (editorOp == null)
                     {
                         editorOp = new EditorLoadAssetOperation(assetBundleName, assetName, type);
-                        editorOp.OnCompelete += OnAssetLoadComplete;
+                        editorOp.OnComplete += OnAssetLoadComplete;
                         loadingOperations.Add(editorOp);
                     }
 
@@ -579,7 +579,7 @@ namespace Jalledex
                     op = new RuntimeLoadAssetOperation(path, assetName, type);                   
                 }
 
-                op.OnCompelete += OnAssetLoadComplete;
+                op.OnComplete += OnAssetLoadComplete;
                 loadingOperations.Add(op);
             }
 

@@ -9,7 +9,7 @@ namespace Jalledex
     /// </summary>
     public class LoadOperation : IEnumerator
     {
-        public System.Action<LoadOperation> OnCompelete;
+        public System.Action<LoadOperation> OnComplete;
         protected object asset_;
 
         public object Current { get { return null; } }
@@ -28,15 +28,15 @@ namespace Jalledex
         }
 
         /// <summary>
-        /// OnCompelete runs every time MoveNext finds the operation done, so a caller that keeps
+        /// OnComplete runs every time MoveNext finds the operation done, so a caller that keeps
         /// polling gets the callback more than once.
         /// </summary>
         public bool MoveNext()
         {
             bool ret = !IsDone();
-            if (!ret && OnCompelete != null)
+            if (!ret && OnComplete != null)
             {
-                OnCompelete(this);
+                OnComplete(this);
             }
 
             return ret;
@@ -344,7 +344,7 @@ namespace Jalledex
         {
             if (base.IsDone())
             {
-                AssetBundleManager.Mainfest = Asset as UnityEngine.AssetBundleManifest;
+                AssetBundleManager.Manifest = Asset as UnityEngine.AssetBundleManifest;
                 return true;
             }
 
