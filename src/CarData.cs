@@ -108,7 +108,7 @@ namespace Jalledex
         }
         public float GetRealHp(RoleUserInfo roleInfo)
         {
-            CarStrengthUserInfo equippedStrengthInfo = Account.Instance.car.GetEquipedStrengthUserInfo();
+            CarStrengthUserInfo equippedStrengthInfo = Account.Instance.car.GetEquippedStrengthUserInfo();
             // The equipped boost and the role both give whole percentages, e.g. hp 200 with boost
             // 10 and role 5 gives 200 * 1.15 = 230.
             return hp* (1+ ((equippedStrengthInfo==null?0:equippedStrengthInfo.template.hp)+ roleInfo.hpRate)/100.0f);
@@ -193,7 +193,7 @@ namespace Jalledex
         /// <summary>
         /// Returns the first equipped boost found, or null when none is equipped.
         /// </summary>
-        public CarStrengthUserInfo GetEquipedStrengthUserInfo()
+        public CarStrengthUserInfo GetEquippedStrengthUserInfo()
         {
             for (int i = 0; i < strengthInfos.Count; i++)
             {

@@ -59,7 +59,7 @@ namespace Jalledex
             }
         }
 
-        public void Finaltion()
+        public void Finalization()
         {
 
         }

@@ -194,7 +194,7 @@ namespace Jalledex
 			{
 			    // The equipped strength bonus scales traction here and scales incoming health
 			    // changes in ModifyHealth. Only the player kart gets it.
-			    strengthInfo = Account.Instance.car.GetEquipedStrengthUserInfo ();
+			    strengthInfo = Account.Instance.car.GetEquippedStrengthUserInfo ();
                 if (this.strengthInfo != null )
 			    {
 			        this.carController.groundTractionFactor *= this.strengthInfo.template.groundScale;
@@ -221,11 +221,11 @@ namespace Jalledex
 			}
 		}
 
-		public void Finaltion ()
+		public void Finalization ()
 		{
 			if (skill != null)
 			{
-				skill.Finaltion ();
+				skill.Finalization ();
 			}
 			if (headUpDisplay != null)
 			{

@@ -174,16 +174,16 @@ namespace Jalledex
             initialized = true;
         }
 
-        public void Finaltion()
+        public void Finalization()
         {
             for (int i = 0; i < kartRoleList.Count; i++)
             {
-                kartRoleList[i].Finaltion();
+                kartRoleList[i].Finalization();
             }
 
             for (int i = 0; i < sceneNodeList.Count; i++)
             {
-                sceneNodeList[i].Finaltion();
+                sceneNodeList[i].Finalization();
             }
 
             initialized = false;

@@ -5,7 +5,7 @@ namespace Jalledex
 	/// <summary>
 	/// Something in a race scene that Scene drives through the race: LoadResource (may return
 	/// null when there is nothing to load), Initiation before the countdown, GameStart when the
-	/// race starts and Finaltion when it is torn down.
+	/// race starts and Finalization when it is torn down.
 	/// </summary>
 	public interface SceneNode
 	{
@@ -13,7 +13,7 @@ namespace Jalledex
 
 		void Initiation();
 
-		void Finaltion();
+		void Finalization();
 
 		void GameStart();
 	}

@@ -13,7 +13,7 @@ namespace Jalledex
         public delegate void OnMatchResultHandler(int levelId, int cupId, bool isSuccess, int star, int gold, int gotGoldCount);
         public OnMatchResultHandler OnMatchResult;
         public Action<bool> OnMatchReturn;
-        public StarCondition[] startConditions;
+        public StarCondition[] starConditions;
         public MatchCondition matchCondition
         {
             get;
@@ -37,10 +37,10 @@ namespace Jalledex
             var turnNumberMatch = GameObject.FindObjectOfType<TurnNumberMatch>();
             // starsCondition holds two entries per star.
             int starLength = levelTemplate.starsCondition.Length / 2;
-            startConditions = new StarCondition[starLength];
+            starConditions = new StarCondition[starLength];
             for (int i = 0; i < starLength; i++)
             {
-                startConditions[i] = levelTemplate.GetStarCondition(i);
+                starConditions[i] = levelTemplate.GetStarCondition(i);
             }
             // Lap races use the finish-line trigger. When an elimination start time is set, the
             // elimination rule replaces it but keeps the lap count.
@@ -66,9 +66,9 @@ namespace Jalledex
         public void Initiation()
         {
             isFinish = false;
-            for (int i = 0; i < startConditions.Length; i++)
+            for (int i = 0; i < starConditions.Length; i++)
             {
-                startConditions[i].Initiation();
+                starConditions[i].Initiation();
             }
             // Throws if the level has neither laps nor elimination, because no condition is ever
             // set.
@@ -85,7 +85,7 @@ namespace Jalledex
         /// </summary>
         public bool IsVictory()
         {
-            return startConditions[0].IsComplete();
+            return starConditions[0].IsComplete();
         }
 
         /// <summary>
@@ -94,9 +94,9 @@ namespace Jalledex
         public int CalculateStarNumber()
         {
             int starNumber = 0;
-            for (int i = 0; i < startConditions.Length; i++)
+            for (int i = 0; i < starConditions.Length; i++)
             {
-                if (!startConditions[i].IsComplete())
+                if (!starConditions[i].IsComplete())
                     break;
                 starNumber++;
             }

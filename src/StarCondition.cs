@@ -102,7 +102,7 @@ namespace Jalledex
             }
         }
 
-        public int GetActuallyNumber()
+        public int GetActualNumber()
         {
             switch (type)
             {

@@ -45,7 +45,7 @@ namespace Jalledex
 			// The first child is the row template; it is moved out so the container holds only
 			// cloned rows.
 			strengthTemplate = strengthContainer.transform.GetChild(0).gameObject;
-			Utility.DeattachTo(strengthTemplate, item.panel);
+			Utility.DetachTo(strengthTemplate, item.panel);
 			
 			leftBtn = Util.GetChildRecursion(item.panel, "Button_Left");
 			rightBtn = Util.GetChildRecursion(item.panel, "Button_Right");
@@ -210,7 +210,7 @@ namespace Jalledex
 				buyEventTrigger.onClicked += delegate(EventTrigger trigger, PointerEventData data) {
 					if (CurrencyTool.ConsumeMoney(userInfo.template.curType, userInfo.template.price)) {
 						userInfo.isGot = true;
-						userInfo.isEquip = Account.Instance.car.GetEquipedStrengthUserInfo() != null ? false : true;
+						userInfo.isEquip = Account.Instance.car.GetEquippedStrengthUserInfo() != null ? false : true;
 
 						UpdateStrengthItem(child, userInfo, template);
 						Utility.PlayAudioEffect(this, "Audio/UI/Magical.wav");

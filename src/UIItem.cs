@@ -85,7 +85,7 @@ namespace Jalledex
             template = itemPanel.GetChild(0).gameObject;
             // The template is detached before the content is cleared, so it survives and can be
             // cloned on every refresh.
-            Utility.DeattachTo(template, item.panel);
+            Utility.DetachTo(template, item.panel);
             Util.DestroyChildrenImmediate(itemPanel.gameObject);
 
             GameObject previewGroup = Util.GetChildRecursion(item.panel, "PreviewGroup");
@@ -108,7 +108,7 @@ namespace Jalledex
             positionTemplate = equipPanel.GetChild(0).gameObject;
             // Same pattern as the item template. The slot template is moved out before the equip
             // row is emptied.
-            Utility.DeattachTo(positionTemplate, item.panel);
+            Utility.DetachTo(positionTemplate, item.panel);
             Util.DestroyChildrenImmediate(equipPanel.gameObject);
         }
         void RefreshUI()

@@ -41,13 +41,13 @@ namespace Jalledex
             chapterTemplate = chapterContent.GetChild(0).gameObject;
             // The chapter template is detached before any clones are made, so it never shows as a
             // page of its own.
-            Utility.DeattachTo(chapterTemplate, item.panel);
+            Utility.DetachTo(chapterTemplate, item.panel);
 
             // 克隆一个关卡模板
             levelTemplate = Util.GetChildRecursion(chapterTemplate, "LevelContent").transform.GetChild(0).gameObject;
             // The level template is taken out of the chapter template before the loop, so each
             // cloned chapter starts with an empty LevelContent that FillChapter fills.
-            Utility.DeattachTo(levelTemplate, item.panel);
+            Utility.DetachTo(levelTemplate, item.panel);
 
             ExcelDatabase chapterDB = GameAssetMgr.Instance.chapterDB;
             List<int> chapterIds = chapterDB.GetKeys();

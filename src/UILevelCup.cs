@@ -39,7 +39,7 @@ namespace Jalledex
 			// Rounds: child 0 is the round template, cloned once per round.
 			Transform rounds = Util.GetChildRecursion(item.panel, "Rounds").transform;
 			GameObject roundTemplate = rounds.GetChild(0).gameObject;
-			Utility.DeattachTo(roundTemplate, item.panel);
+			Utility.DetachTo(roundTemplate, item.panel);
 			for (int i = 0; i < cup.cupLevelIds.Length; ++i)
 			{
 				LevelTemplate round = GameAssetMgr.Instance.levelDB.GetRow<LevelTemplate>(cup.cupLevelIds[i]);

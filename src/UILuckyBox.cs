@@ -53,7 +53,7 @@ namespace Jalledex
 			template = itemPanel.GetChild(0).gameObject;
 			// The template is moved out of the content before the children are destroyed, so it
 			// survives and can be cloned in RefreshUI.
-			Utility.DeattachTo(template, item.panel);
+			Utility.DetachTo(template, item.panel);
 			Util.DestroyChildrenImmediate(itemPanel.gameObject);
 
 			GameObject one = Util.GetChildRecursion(item.panel, "Button_One");

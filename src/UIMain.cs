@@ -43,7 +43,7 @@ namespace Jalledex
                 // The account is saved before the current scene is finalized, so progress is
                 // written before its resources are released.
                 Account.Save();
-                MonoSingleton<Scene>.Instance.Finaltion();
+                MonoSingleton<Scene>.Instance.Finalization();
             }
             Singleton<Engine>.Instance.StartCoroutine(GotoMainScene(showGift));
         }
@@ -407,7 +407,7 @@ namespace Jalledex
                 // there is none, only the old effect is cleared.
                 if (strengthTemplate == null)
                 {
-                    var userInfo = Account.Instance.car.GetEquipedStrengthUserInfo();
+                    var userInfo = Account.Instance.car.GetEquippedStrengthUserInfo();
                     if (userInfo != null)
                     {
                         strengthTemplate = userInfo.template;

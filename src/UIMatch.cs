@@ -132,7 +132,7 @@ namespace Jalledex
 
             //星星守卫通过条件的显示
             GameObject starPanel = Util.GetChildRecursion(item.panel, "StarPanel");
-            StarCondition[] starConditions = SettlementManager.Instance.startConditions;
+            StarCondition[] starConditions = SettlementManager.Instance.starConditions;
             for (int i = 0; i < starConditions.Length; i++)
             {
                 Text text = Util.GetChildRecursion(starPanel.transform, "Star" + (i + 1)).GetComponent<Text>();

@@ -32,7 +32,7 @@ namespace Jalledex {
 			Util.GetOrAddComponent<ImageSpriteLoader>(Util.GetChildRecursion(gameObject, "Image_Level")).SetPath("UI/Icons/Level/" + levelTemplate.previewIcon);
 
 			Transform starPanel = transform.Find("Content/StarPanel");
-			StarCondition[] conditions = Singleton<SettlementManager>.Instance.startConditions;
+			StarCondition[] conditions = Singleton<SettlementManager>.Instance.starConditions;
 			
 			for(int i = 0; i < conditions.Length; ++i)
 			{
@@ -41,7 +41,7 @@ namespace Jalledex {
 				star.text = conditions[i].ToString();
 				
 				Text number = star.transform.Find("Text").GetComponent<Text>();
-				number.text = conditions[i].GetActuallyNumber().ToString();
+				number.text = conditions[i].GetActualNumber().ToString();
 				
 				if (!conditions[i].IsComplete())
 				{

@@ -116,7 +116,7 @@ namespace Jalledex
             Transform sample = content.GetChild(0);
 
             GameObject itemSample = sample.gameObject;
-            Utility.DeattachTo(itemSample, page);
+            Utility.DetachTo(itemSample, page);
 
 
             for (int i = 0; i < items.Count; i++)

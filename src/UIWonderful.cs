@@ -45,7 +45,7 @@ namespace Jalledex
             //初始化左侧条目
             itemPanel = Util.GetChildRecursion(item.panel, "ActivityGroup/Scroll View/Viewport/Content").transform;
             template = itemPanel.GetChild(0).gameObject; //获得模板对象
-            Utility.DeattachTo(template,item.panel);
+            Utility.DetachTo(template,item.panel);
             Util.DestroyChildrenImmediate(itemPanel.gameObject);
 
 

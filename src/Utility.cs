@@ -71,7 +71,7 @@ namespace Jalledex
         }
 
 
-        public static void DeattachTo(this GameObject go, GameObject to)
+        public static void DetachTo(this GameObject go, GameObject to)
         {
             // SetParent keeps the world position, and the object is hidden after it is moved under
             // the new parent.

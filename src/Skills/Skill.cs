@@ -52,7 +52,7 @@ namespace Jalledex.Skills
 		/// <summary>
 		/// Ends a running skill early. It does nothing when the skill is idle.
 		/// </summary>
-		public void Finaltion()
+		public void Finalization()
 		{
 			if (isExecuting)
 				Finish();
@@ -62,7 +62,7 @@ namespace Jalledex.Skills
 		{
 			yield return new WaitForSeconds (seconds);
 
-			// Finaltion may have ended the skill already.
+			// Finalization may have ended the skill already.
 			if (isExecuting)
 				Finish ();
 		}
