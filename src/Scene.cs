@@ -388,7 +388,7 @@ namespace Jalledex
             yield return StartCoroutine(roleHeadIconLoadOperation);
 
             //create game object
-            var kartObject = Instantiate(carLoadOperation.Asset as GameObject, GetFormationPosition(totalKartCnt, posIndex, transform), Quaternion.identity) as GameObject;
+            var kartObject = Instantiate(carLoadOperation.Asset as GameObject, GetFormationPosition(totalKartCnt, posIndex, transform), Quaternion.identity);
             kartObject.transform.forward = transform.forward;
 
             //Add component to kart

@@ -122,7 +122,7 @@ namespace Jalledex
             // The panel pops itself one second after "Go" is shown.
             if (secondsLeft <= -1)
             {
-                Singleton<UIPanelManager>.Instance.PopUI(base.gameObject);
+                Singleton<UIPanelManager>.Instance.PopUI(gameObject);
             }
             lastTime = secondsLeft;
         }

@@ -37,7 +37,7 @@ namespace Jalledex
         public void UpdateUI()
         {
             DailySignedData dailySigned = Account.Instance.dailySigned;
-            Transform content = base.transform.Find("Content");
+            Transform content = transform.Find("Content");
             for (int i = 0; i < content.childCount; i++)
             {
                 // Child i uses row i + 1, and days below signedAmount are drawn as already signed.

@@ -49,7 +49,7 @@ namespace Jalledex
             }
             Object.Destroy(tabTemplate);
             EveryDayChallengeUserData curDay = Account.Instance.everyDayChallenge.CurrentChallengeUserData;
-            Transform items = Util.GetChildRecursion(base.transform, "Items");
+            Transform items = Util.GetChildRecursion(transform, "Items");
             for (int i = 0; i < items.childCount; i++)
             {
                 Transform child = items.GetChild(i);

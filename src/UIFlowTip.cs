@@ -32,7 +32,7 @@ namespace Jalledex
         public override IEnumerator OnOpened()
         {
             instance = item.panel;
-            Util.GetChildRecursion(base.gameObject, "Text").GetComponent<Text>().text = tips;
+            Util.GetChildRecursion(gameObject, "Text").GetComponent<Text>().text = tips;
             StartCoroutine(OnStop());
             return null;
         }
@@ -42,7 +42,7 @@ namespace Jalledex
             yield return new WaitForSeconds(2f);
             // This destroys the panel directly; Unity's null comparison then treats the stored
             // instance as null.
-            Object.DestroyImmediate(base.gameObject);
+            Object.DestroyImmediate(gameObject);
         }
     }
 }

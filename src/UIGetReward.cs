@@ -161,10 +161,10 @@ namespace Jalledex
             OnConfirm = null;
             Tips = string.Empty;
             ButtonText = string.Empty;
-            UIPanelItem uIPanelItem = new UIPanelItem();
-            uIPanelItem.hideBelowUI = false;
-            uIPanelItem.isModal = true;
-            Utility.PushUI<UIGetReward>("UI/GetReward.prefab", uIPanelItem);
+            UIPanelItem item = new UIPanelItem();
+            item.hideBelowUI = false;
+            item.isModal = true;
+            Utility.PushUI<UIGetReward>("UI/GetReward.prefab", item);
         }
 
         public override System.Collections.IEnumerator OnOpened()

@@ -11,9 +11,9 @@ namespace Jalledex
     {
         public static void Open()
         {
-            UIPanelItem uIPanelItem = new UIPanelItem();
-            uIPanelItem.isModal = true;
-            Utility.PushUI<UIHelp>("UI/Help.prefab", uIPanelItem);
+            UIPanelItem item = new UIPanelItem();
+            item.isModal = true;
+            Utility.PushUI<UIHelp>("UI/Help.prefab", item);
         }
 
         public override Dictionary<string, EventTrigger.PointerHandler> GetClickedHandlers()

@@ -54,7 +54,7 @@ namespace Jalledex {
 			// Shows the racer currently in use, and sets activeId to it since that racer is owned.
 			SelectRole(roleInfo, roleInfo.template);
 
-			base.StartCoroutine(PlayAudioEffectOnce(GetAudioPath(roleInfo.template)));
+			StartCoroutine(PlayAudioEffectOnce(GetAudioPath(roleInfo.template)));
 			return base.OnOpened ();
 		}
 

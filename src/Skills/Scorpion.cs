@@ -80,7 +80,7 @@ namespace Jalledex.Skills
             };
             for (int i = 0; i < fingers.Length; i++)
             {
-                GameObject warningEffect = GameObject.Instantiate(warningPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                GameObject warningEffect = GameObject.Instantiate(warningPrefab, Vector3.zero, Quaternion.identity);
                 warningEffect.transform.SetParent(fingers[i], false);
                 warningEffect.AddComponent<AutoDestroyEffect>();
             }
